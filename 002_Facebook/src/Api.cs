@@ -23,6 +23,7 @@ namespace Facebook
         public static Uri LoadFriendsUri = new Uri("https://graph.facebook.com/me/friends", UriKind.Absolute);
         public static string GraphRootUrl = "https://graph.facebook.com";
         public static Uri AmazonS3BucketUri = new Uri("http://s3.amazonaws.com/example-bucket", UriKind.Absolute);
+        public static string LoginRedirectUrl = "http://www.facebook.com/connect/login_success.html";
 
         #endregion Public Static Variables
 
@@ -47,7 +48,7 @@ namespace Facebook
                     throw new ArgumentException("Missing AppId, please set Facebook.Api.AppId before logging in to Facebook (public calls don't need app id)");
                 }
 
-                return new Uri(string.Format("https://graph.facebook.com/oauth/authorize?client_id={0}&redirect_uri=http://www.facebook.com/connect/login_success.html&type=user_agent&display=touch&scope=publish_stream,user_photos", AppId), UriKind.Absolute);
+                return new Uri(string.Format("{0}/oauth/authorize?client_id={1}&redirect_uri={2}&type=user_agent&display=touch&scope=publish_stream,user_photos", GraphRootUrl, AppId, LoginRedirectUrl), UriKind.Absolute);
             }
         }
         #region Constructors
@@ -334,6 +335,7 @@ namespace Facebook
                     webRequest = (HttpWebRequest)WebRequest.Create(current.Uri);
                     webRequest.Method = "POST";
                     webRequest.ContentType = PostContentType;
+                    webRequest.AllowReadStreamBuffering = true;
 
                     // execute request
                     webRequest.BeginGetRequestStream(BeginRequest, new HttpWebRequestData() { Request = webRequest, Item = current });
@@ -343,6 +345,7 @@ namespace Facebook
                     webRequest = (HttpWebRequest)WebRequest.Create(current.Uri);
                     webRequest.Method = "POST";
                     webRequest.ContentType = PostContentType;
+                    webRequest.AllowReadStreamBuffering = true;
 
                     // execute request
                     webRequest.BeginGetRequestStream(BeginRequestAmazonS3, new HttpWebRequestData() { Request = webRequest, Item = current });

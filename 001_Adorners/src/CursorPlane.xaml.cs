@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
@@ -75,6 +74,7 @@ namespace Adorners {
             var sysCursor = Cursors.None;
             switch (type) {
                 case CursorType.None:
+                case CursorType.Hidden:
                     // The system pointer is hidden for every custom cursor too, since sysCursor
                     // stays None for those cases, so only the drawn shape is seen.
                     sysCursor = Cursors.None;
@@ -131,6 +131,7 @@ namespace Adorners {
                     break;
 
                 case CursorType.Brush:
+                case CursorType.MoldTool:
                     _currentCursor = paneBrush;
                     _translate = pathBrushTranslate;
                     break;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
@@ -43,6 +42,18 @@ namespace Adorners
         SelectionBrush,
         Crosshair,
         MarkerSelect,
+        Hidden,
+        MoldTool,
+    }
+
+    /// <summary>
+    /// What a thumb's drag does to the adorner.
+    /// </summary>
+    public enum DragType
+    {
+        Size,
+        Rotate,
+        Move,
     }
 
     /// <summary>

@@ -1,0 +1,67 @@
+// Stand-in for the phone platform: the phone theme's resource keys as plain values (dark theme, blue accent).
+using System.Collections.Generic;
+using System.Windows.Media;
+
+namespace System.Windows.Markup
+{
+	internal static class PhoneThemeResources
+	{
+		private static readonly Dictionary<string, Func<object>> s_values = new Dictionary<string, Func<object>>
+		{
+			{ "PhoneAccentColor", () => Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2) },
+			{ "PhoneForegroundColor", () => Colors.White },
+			{ "PhoneBackgroundColor", () => Colors.Black },
+			{ "PhoneContrastForegroundColor", () => Colors.Black },
+			{ "PhoneContrastBackgroundColor", () => Colors.White },
+			{ "PhoneDisabledColor", () => Color.FromArgb(0x66, 0xFF, 0xFF, 0xFF) },
+			{ "PhoneSubtleColor", () => Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF) },
+			{ "PhoneChromeColor", () => Color.FromArgb(0xFF, 0x1F, 0x1F, 0x1F) },
+			{ "PhoneBorderColor", () => Color.FromArgb(0xBF, 0xFF, 0xFF, 0xFF) },
+			{ "PhoneInactiveColor", () => Color.FromArgb(0x33, 0xFF, 0xFF, 0xFF) },
+			{ "PhoneSemitransparentColor", () => Color.FromArgb(0xAA, 0x00, 0x00, 0x00) },
+			{ "PhoneTextBoxColor", () => Color.FromArgb(0xBF, 0xFF, 0xFF, 0xFF) },
+			{ "PhoneAccentBrush", () => new SolidColorBrush(Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2)) },
+			{ "PhoneForegroundBrush", () => new SolidColorBrush(Colors.White) },
+			{ "PhoneBackgroundBrush", () => new SolidColorBrush(Colors.Black) },
+			{ "PhoneContrastForegroundBrush", () => new SolidColorBrush(Colors.Black) },
+			{ "PhoneContrastBackgroundBrush", () => new SolidColorBrush(Colors.White) },
+			{ "PhoneDisabledBrush", () => new SolidColorBrush(Color.FromArgb(0x66, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneSubtleBrush", () => new SolidColorBrush(Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneChromeBrush", () => new SolidColorBrush(Color.FromArgb(0xFF, 0x1F, 0x1F, 0x1F)) },
+			{ "PhoneBorderBrush", () => new SolidColorBrush(Color.FromArgb(0xBF, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneInactiveBrush", () => new SolidColorBrush(Color.FromArgb(0x33, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneSemitransparentBrush", () => new SolidColorBrush(Color.FromArgb(0xAA, 0x00, 0x00, 0x00)) },
+			{ "PhoneTextBoxBrush", () => new SolidColorBrush(Color.FromArgb(0xBF, 0xFF, 0xFF, 0xFF)) },
+			{ "TransparentBrush", () => new SolidColorBrush(Colors.Transparent) },
+			{ "PhoneFontSizeSmall", () => 18.667 },
+			{ "PhoneFontSizeNormal", () => 20.0 },
+			{ "PhoneFontSizeMedium", () => 22.667 },
+			{ "PhoneFontSizeMediumLarge", () => 25.333 },
+			{ "PhoneFontSizeLarge", () => 32.0 },
+			{ "PhoneFontSizeExtraLarge", () => 42.667 },
+			{ "PhoneFontSizeExtraExtraLarge", () => 72.0 },
+			{ "PhoneFontSizeHuge", () => 186.667 },
+			{ "PhoneFontFamilyNormal", () => "Segoe WP" },
+			{ "PhoneFontFamilyLight", () => "Segoe WP Light" },
+			{ "PhoneFontFamilySemiLight", () => "Segoe WP SemiLight" },
+			{ "PhoneFontFamilySemiBold", () => "Segoe WP Semibold" },
+			{ "PhoneHorizontalMargin", () => new Thickness(12, 0, 12, 0) },
+			{ "PhoneVerticalMargin", () => new Thickness(0, 12, 0, 12) },
+			{ "PhoneMargin", () => new Thickness(12) },
+			{ "PhoneTouchTargetOverhang", () => new Thickness(12) },
+			{ "PhoneBorderThickness", () => new Thickness(3) },
+			{ "PhoneStrokeThickness", () => 3.0 },
+		};
+
+		internal static bool TryGet(string key, out object value)
+		{
+			if (s_values.TryGetValue(key, out Func<object> create))
+			{
+				value = create();
+				return true;
+			}
+			value = null;
+			return false;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the phone platform: System.Windows.Media.Geometry (kept, never drawn).
+namespace System.Windows.Media
+{
+	public abstract class Geometry : DependencyObject
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the phone platform: System.Windows.Shapes.Ellipse.
+namespace System.Windows.Shapes
+{
+	public sealed class Ellipse : Shape
+	{
+	}
+}

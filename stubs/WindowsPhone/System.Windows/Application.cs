@@ -1,0 +1,94 @@
+// Stand-in for the phone platform: System.Windows.Application (current instance, root visual, resources, XAML loading).
+using System.IO;
+using System.Windows.Markup;
+using System.Windows.Resources;
+using System.Windows.Threading;
+
+namespace System.Windows
+{
+	public class Application
+	{
+		private UIElement _rootVisual;
+		private ResourceDictionary _resources = new ResourceDictionary();
+
+		/// <summary>
+		/// The new instance becomes <see cref="Current"/> and its thread the UI thread.
+		/// </summary>
+		public Application()
+		{
+			Current = this;
+			Dispatcher.Current.ClaimCurrentThread();
+		}
+
+		public static Application Current { get; private set; }
+
+		/// <summary>
+		/// Raised for an exception escaping a call run by the dispatcher pump; unless a handler sets Handled the exception
+		/// goes on out of Dispatcher.Pump.
+		/// </summary>
+		public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+		/// <summary>
+		/// The element shown: setting it makes its tree live (Loaded, and SizeChanged for elements getting their size).
+		/// </summary>
+		public UIElement RootVisual
+		{
+			get { return _rootVisual; }
+			set
+			{
+				if (_rootVisual == value)
+				{
+					return;
+				}
+				UIElement old = _rootVisual;
+				_rootVisual = value;
+				old?.LeaveLiveTree();
+				if (value != null)
+				{
+					(value as FrameworkElement)?.UpdateActualSize();
+					value.EnterLiveTree();
+				}
+			}
+		}
+
+		public ResourceDictionary Resources
+		{
+			get { return _resources; }
+			set { _resources = value ?? new ResourceDictionary(); }
+		}
+
+		/// <summary>
+		/// Fills <paramref name="component"/> from the XAML embedded under the pack URI ("/Assembly;component/path.xaml").
+		/// </summary>
+		public static void LoadComponent(object component, Uri resourceLocator)
+		{
+			XamlLoader.LoadComponent(component, resourceLocator);
+		}
+
+		/// <summary>
+		/// Opens a resource: "/Assembly;component/path" (embedded resource of that assembly), or a relative path (embedded
+		/// in the application's assembly, else a file beside the program). Null when there is none.
+		/// </summary>
+		public static StreamResourceInfo GetResourceStream(Uri uriResource)
+		{
+			if (uriResource == null)
+			{
+				throw new ArgumentNullException(nameof(uriResource));
+			}
+			Stream stream = ComponentResources.Open(uriResource, Current?.GetType().Assembly);
+			return stream == null ? null : new StreamResourceInfo(stream, null);
+		}
+
+		internal bool RaiseUnhandledException(Exception ex)
+		{
+			EventHandler<ApplicationUnhandledExceptionEventArgs> handler = UnhandledException;
+			if (handler == null)
+			{
+				return false;
+			}
+			ApplicationUnhandledExceptionEventArgs e = new ApplicationUnhandledExceptionEventArgs(ex, false);
+			handler(this, e);
+			return e.Handled;
+		}
+	}
+}

@@ -1,0 +1,83 @@
+// Stand-in for the phone platform: System.Windows.ResourceDictionary, keyed resources of an element or the application.
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Media.Animation;
+
+namespace System.Windows
+{
+	public class ResourceDictionary : DependencyObject, IEnumerable<KeyValuePair<object, object>>
+	{
+		private readonly Dictionary<object, object> _items = new Dictionary<object, object>();
+		private FrameworkElement _owner;
+
+		public int Count
+		{
+			get { return _items.Count; }
+		}
+
+		/// <summary>
+		/// The element whose Resources this is; storyboards in it resolve Storyboard.TargetName from there.
+		/// </summary>
+		internal FrameworkElement Owner
+		{
+			get { return _owner; }
+			set
+			{
+				_owner = value;
+				foreach (object item in _items.Values)
+				{
+					Adopt(item);
+				}
+			}
+		}
+
+		public object this[object key]
+		{
+			get { return _items.TryGetValue(key, out object value) ? value : null; }
+			set
+			{
+				_items[key] = value;
+				Adopt(value);
+			}
+		}
+
+		public void Add(object key, object value)
+		{
+			_items.Add(key, value);
+			Adopt(value);
+		}
+
+		public bool Contains(object key)
+		{
+			return _items.ContainsKey(key);
+		}
+
+		public bool Remove(object key)
+		{
+			return _items.Remove(key);
+		}
+
+		public void Clear()
+		{
+			_items.Clear();
+		}
+
+		public IEnumerator<KeyValuePair<object, object>> GetEnumerator()
+		{
+			return _items.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
+		}
+
+		private void Adopt(object value)
+		{
+			if (_owner != null && value is Storyboard storyboard)
+			{
+				storyboard.Owner = _owner;
+			}
+		}
+	}
+}

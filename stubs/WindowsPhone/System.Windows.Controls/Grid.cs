@@ -5,8 +5,6 @@ namespace System.Windows.Controls
 	{
 		public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), new PropertyMetadata(0));
 		public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
-		public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
-		public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
 
 		public static int GetRow(FrameworkElement element)
 		{
@@ -26,26 +24,6 @@ namespace System.Windows.Controls
 		public static void SetColumn(FrameworkElement element, int value)
 		{
 			element.SetValue(ColumnProperty, value);
-		}
-
-		public static int GetRowSpan(FrameworkElement element)
-		{
-			return (int)element.GetValue(RowSpanProperty);
-		}
-
-		public static void SetRowSpan(FrameworkElement element, int value)
-		{
-			element.SetValue(RowSpanProperty, value);
-		}
-
-		public static int GetColumnSpan(FrameworkElement element)
-		{
-			return (int)element.GetValue(ColumnSpanProperty);
-		}
-
-		public static void SetColumnSpan(FrameworkElement element, int value)
-		{
-			element.SetValue(ColumnSpanProperty, value);
 		}
 	}
 }

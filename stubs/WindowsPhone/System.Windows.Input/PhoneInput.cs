@@ -32,6 +32,7 @@ namespace System.Windows.Input
 			{
 				throw new ArgumentNullException(nameof(element));
 			}
+			UIElement.MouseCaptor?.ReleaseMouseCapture();
 			s_pressed = element;
 			s_pressedMatrix = element.GetRootMatrix();
 			RootPosition = s_pressedMatrix.Transform(positionInElement);

@@ -1,19 +1,13 @@
 // Stand-in for the phone platform: System.Windows.ResourceDictionary, keyed resources of an element or the application.
-using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
 
 namespace System.Windows
 {
-	public class ResourceDictionary : DependencyObject, IEnumerable<KeyValuePair<object, object>>
+	public class ResourceDictionary : DependencyObject
 	{
 		private readonly Dictionary<object, object> _items = new Dictionary<object, object>();
 		private FrameworkElement _owner;
-
-		public int Count
-		{
-			get { return _items.Count; }
-		}
 
 		/// <summary>
 		/// The element whose Resources this is; storyboards in it resolve Storyboard.TargetName from there.
@@ -50,26 +44,6 @@ namespace System.Windows
 		public bool Contains(object key)
 		{
 			return _items.ContainsKey(key);
-		}
-
-		public bool Remove(object key)
-		{
-			return _items.Remove(key);
-		}
-
-		public void Clear()
-		{
-			_items.Clear();
-		}
-
-		public IEnumerator<KeyValuePair<object, object>> GetEnumerator()
-		{
-			return _items.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
 		}
 
 		private void Adopt(object value)

@@ -195,7 +195,7 @@ namespace System.Windows.Markup
 				switch (name)
 				{
 					case "Name":
-						RegisterName(attribute.Value, instance);
+						Invoke(attribute, () => RegisterName(attribute.Value, instance));
 						return;
 					case "Key":
 					case "Class":
@@ -218,7 +218,7 @@ namespace System.Windows.Markup
 			}
 			if (name == "Name" && instance is FrameworkElement)
 			{
-				RegisterName(attribute.Value, instance);
+				Invoke(attribute, () => RegisterName(attribute.Value, instance));
 				return;
 			}
 			if (!SetMember(instance, name, attribute.Value, attribute))

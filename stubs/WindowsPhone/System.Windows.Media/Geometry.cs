@@ -3,5 +3,9 @@ namespace System.Windows.Media
 {
 	public abstract class Geometry : DependencyObject
 	{
+		public virtual Rect Bounds
+		{
+			get { return Rect.Empty; }
+		}
 	}
 }

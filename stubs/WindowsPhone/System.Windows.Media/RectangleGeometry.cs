@@ -10,5 +10,10 @@ namespace System.Windows.Media
 			get { return (Rect)GetValue(RectProperty); }
 			set { SetValue(RectProperty, value); }
 		}
+
+		public override Rect Bounds
+		{
+			get { return Rect; }
+		}
 	}
 }

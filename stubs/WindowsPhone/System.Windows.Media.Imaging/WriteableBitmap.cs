@@ -1,0 +1,98 @@
+// Stand-in for the phone platform: System.Windows.Media.Imaging.WriteableBitmap, premultiplied ARGB32 pixels in an int[].
+namespace System.Windows.Media.Imaging
+{
+	public sealed class WriteableBitmap : BitmapSource
+	{
+		public WriteableBitmap(int pixelWidth, int pixelHeight)
+		{
+			SetPixels(pixelWidth, pixelHeight, new int[pixelWidth * pixelHeight]);
+		}
+
+		public WriteableBitmap(BitmapSource source)
+		{
+			SetPixels(source.PixelWidth, source.PixelHeight, (int[])source.PixelData.Clone());
+		}
+
+		public int[] Pixels
+		{
+			get { return PixelData; }
+		}
+
+		/// <summary>
+		/// Nothing is drawn on screen here, so there is nothing to redraw.
+		/// </summary>
+		public void Invalidate()
+		{
+		}
+
+		/// <summary>
+		/// Composites the Image elements of the element's subtree (their source pixels under their transforms, then the
+		/// given one) over the pixels; text and shapes are not drawn.
+		/// </summary>
+		public void Render(UIElement element, Transform transform)
+		{
+			Matrix toBitmap = transform == null ? Matrix.Identity : transform.Value;
+			RenderTree(element, element, toBitmap);
+		}
+
+		private void RenderTree(UIElement root, UIElement element, Matrix toBitmap)
+		{
+			if (element.Visibility == Visibility.Collapsed)
+			{
+				return;
+			}
+
+			var image = element as Controls.Image;
+			if (image != null && image.Source is BitmapSource source && source.PixelWidth > 0 && source.PixelHeight > 0)
+			{
+				Matrix toRoot = Matrix.Multiply(image.GetRootMatrix(), root.GetRootMatrix().Invert());
+				Draw(source, image.ActualWidth / source.PixelWidth, image.ActualHeight / source.PixelHeight, Matrix.Multiply(toRoot, toBitmap), image.Opacity);
+			}
+
+			foreach (UIElement child in element.LogicalChildren)
+			{
+				RenderTree(root, child, toBitmap);
+			}
+		}
+
+		private void Draw(BitmapSource source, double scaleX, double scaleY, Matrix toBitmap, double opacity)
+		{
+			Matrix fromSource = Matrix.Multiply(Matrix.CreateScale(scaleX, scaleY, 0, 0), toBitmap);
+			Matrix toSource = fromSource.Invert();
+			int[] pixels = Pixels;
+			int[] sourcePixels = source.PixelData;
+			int alphaScale = (int)(Math.Max(0, Math.Min(1, opacity)) * 256);
+
+			for (int y = 0; y < PixelHeight; y++)
+			{
+				for (int x = 0; x < PixelWidth; x++)
+				{
+					Point at = toSource.Transform(new Point(x + 0.5, y + 0.5));
+					int sx = (int)Math.Floor(at.X);
+					int sy = (int)Math.Floor(at.Y);
+					if (sx < 0 || sy < 0 || sx >= source.PixelWidth || sy >= source.PixelHeight)
+					{
+						continue;
+					}
+
+					int color = sourcePixels[sy * source.PixelWidth + sx];
+					if (alphaScale < 256)
+					{
+						color = Scale(color, alphaScale);
+					}
+					int inverseAlpha = 255 - ((color >> 24) & 0xFF);
+					pixels[y * PixelWidth + x] = color + Scale(pixels[y * PixelWidth + x], inverseAlpha * 256 / 255);
+				}
+			}
+		}
+
+		private static int Scale(int color, int factor256)
+		{
+			int a = ((color >> 24) & 0xFF) * factor256 >> 8;
+			int r = ((color >> 16) & 0xFF) * factor256 >> 8;
+			int g = ((color >> 8) & 0xFF) * factor256 >> 8;
+			int b = (color & 0xFF) * factor256 >> 8;
+			return (a << 24) | (r << 16) | (g << 8) | b;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Fantasia
+{
+    public enum SelectionType
+    {
+        None = 0,
+        Geometry,
+        OpacityMask
+    }
+}

@@ -1,0 +1,10 @@
+namespace FantasiaPhone.Brushes
+{
+    public enum DisplacementBrushMode
+    {
+        Bloat = 0,
+        Shrink,
+        Move,
+        Repair
+    }
+}

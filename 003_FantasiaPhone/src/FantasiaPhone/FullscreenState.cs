@@ -1,0 +1,9 @@
+namespace FantasiaPhone
+{
+    public enum FullscreenState
+    {
+        Fullscreen = 0,
+        MainBarShowing,
+        MainBarHiddenDrawingOnTop
+    }
+}

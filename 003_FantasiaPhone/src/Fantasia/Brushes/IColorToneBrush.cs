@@ -1,0 +1,7 @@
+namespace Fantasia.Brushes
+{
+    public interface IColorToneBrush
+    {
+        ColorTone ColorTone { get; set; }
+    }
+}

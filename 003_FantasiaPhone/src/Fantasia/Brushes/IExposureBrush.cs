@@ -1,0 +1,7 @@
+namespace Fantasia.Brushes
+{
+    public interface IExposureBrush
+    {
+        float Exposure { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fantasia.Brushes
+{
+    public interface IJitterBrush
+    {
+        float Jitter { get; set; }
+    }
+}

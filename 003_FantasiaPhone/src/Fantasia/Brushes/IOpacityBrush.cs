@@ -1,0 +1,7 @@
+namespace Fantasia.Brushes
+{
+    public interface IOpacityBrush
+    {
+        byte Opacity { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fantasia.Brushes
+{
+    public interface ISpacingBrush
+    {
+        float Spacing { get; set; }
+    }
+}

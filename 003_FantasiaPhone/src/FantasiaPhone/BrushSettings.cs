@@ -1,0 +1,19 @@
+using Fantasia.Brushes;
+
+namespace FantasiaPhone
+{
+    /// <summary>
+    /// The face a brush last used and the settings stored for each face. Plain faces are indexed
+    /// by their value (0..9), bitmap tip i by 10 + i.
+    /// </summary>
+    public class BrushSettings
+    {
+        /// <summary>
+        /// 10 plain face slots plus the 14 bitmap tips.
+        /// </summary>
+        private const int FACE_SETTINGS_COUNT = 24;
+
+        public BrushFaceType FaceType;
+        public BrushFaceSettings[] FaceSettings = new BrushFaceSettings[FACE_SETTINGS_COUNT];
+    }
+}

@@ -226,6 +226,17 @@ namespace Fantasia.Brushes
             switch (_type)
             {
                 case BrushFaceType.Radial:
+                    if (size < 3)
+                    {
+                        // GenericHelper.CreateBrush has radius 0 here and returns an empty face, so
+                        // such tiny faces are a solid dot.
+                        square = new byte[size * size];
+                        for (int i = 0; i < square.Length; i++)
+                        {
+                            square[i] = _opacity;
+                        }
+                        break;
+                    }
                     square = GenericHelper.CreateBrush(size, hardness, 0, alpha);
                     break;
                 case BrushFaceType.Rectangle:
@@ -247,11 +258,13 @@ namespace Fantasia.Brushes
 
         /// <summary>
         /// A square face whose edge falls off like the radial one, but by the larger of the
-        /// horizontal and vertical distances from the centre instead of the round distance.
+        /// horizontal and vertical distances from the centre instead of the round distance. The
+        /// falloff ends half a pixel outside the outermost pixels, so a hard face fills the whole
+        /// square.
         /// </summary>
         private static byte[] CreateRectangle(int size, float hardness, float alpha)
         {
-            int radius = (size - 1) >> 1;
+            int radius = (size + 1) >> 1;
             byte[] table = GenericHelper.CreateBrushLookupTable(radius, hardness, 0, alpha);
             byte[] face = new byte[size * size];
             float center = (size - 1) * 0.5f;

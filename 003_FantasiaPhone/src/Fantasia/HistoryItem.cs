@@ -2,7 +2,6 @@ using FantasiaPhone;
 using System.Windows;
 using Fantasia.Brushes;
 using Fantasia.Imaging;
-using Fantasia.Brushes.Pixel;
 using Fantasia;
 using Fantasia.Imaging.Silverlight;
 

@@ -5,7 +5,6 @@ using Fantasia.Brushes;
 using Fantasia.Imaging.Silverlight;
 using System.Windows;
 using System.Collections.Generic;
-using Fantasia.History;
 using System.Diagnostics;
 using Fantasia.Imaging.Silverlight.Utilities;
 using Fantasia.Utilities;
@@ -169,6 +168,8 @@ namespace Fantasia
         /// </summary>
         int _maxUndoSize = 50 * 1024 * 1024 * 8; // bytes
 
+        const string DRAW_ENTRY_NAME = "Draw";
+
         /// <summary>
         /// Stores edit history. Each items stores a diff from its previous item.
         /// </summary>
@@ -207,7 +208,7 @@ namespace Fantasia
         /// </summary>
         public void CommitIfNeeded()
         {
-            CommitIfNeeded("Draw");
+            CommitIfNeeded(DRAW_ENTRY_NAME);
         }
         public void AddUndoEntry(string historyEntryName)
         {
@@ -1344,6 +1345,12 @@ namespace Fantasia
                 return string.Empty;
             }
 
+            // A pending edit is what Undo takes back first, under the name CommitIfNeeded gives it.
+            if (_commitNeeded)
+            {
+                return DRAW_ENTRY_NAME;
+            }
+
             return _history[_historyIndex].Title;
         }
         public string GetRedoTitle()
@@ -1591,15 +1598,15 @@ namespace Fantasia
 
                     if (mem <= _maxUndoSize)
                     {
+                        i++;
                         break;
                     }
                 }
 
-                // The removed range is i + 1 entries. When the loop breaks at i = 0 nothing is
-                // removed, so a single oversized first entry stays in place.
+                // The i scanned entries are removed; the latest one always stays.
                 if (i > 0)
                 {
-                    _history.RemoveRange(0, i + 1);
+                    _history.RemoveRange(0, i);
                 }
 
                 // Keeps the index inside the shortened list. Earlier indices are not shifted by

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using FantasiaPhone.Globals;
+using static FantasiaPhone.Globals;
 using Fantasia.Imaging.Silverlight.Utilities;
 
 namespace FantasiaPhone

@@ -1,3 +1,4 @@
+using Fantasia.Imaging.Silverlight;
 using Fantasia.Imaging.Silverlight.Filters.Effects.Phone;
 
 
@@ -11,6 +12,11 @@ namespace Fantasia.Brushes
 		protected override void SetEffectParameters()
 		{
 			Effect.FilterColor = _color;
+		}
+
+		protected override SilverlightBitmap ApplyEffect(SilverlightBitmap bitmap)
+		{
+			return Effect.Apply(bitmap);
 		}
 	}
 }

@@ -16,5 +16,10 @@ namespace Fantasia.Brushes
 		{
 			Effect.FilterColor = _color;
 		}
+
+		protected override SilverlightBitmap ApplyEffect(SilverlightBitmap bitmap)
+		{
+			return Effect.Apply(bitmap);
+		}
 	}
 }

@@ -3,7 +3,6 @@ using Fantasia.Imaging;
 using Fantasia.Imaging.Silverlight;
 using Fantasia.Imaging.Silverlight.Filters;
 using FantasiaPhone;
-using Fantasia.Imaging.Silverlight.Effects;
 
 namespace Fantasia.Brushes
 {

@@ -2,7 +2,6 @@ using Fantasia.Imaging;
 using Fantasia.Imaging.Silverlight;
 using Fantasia.Imaging.Silverlight.Filters;
 using System.Windows.Media;
-using Fantasia.Imaging.Silverlight.Effects;
 using FantasiaPhone;
 
 namespace Fantasia.Brushes

@@ -2,7 +2,6 @@ namespace Fantasia.Brushes
 {
     using System;
     using System.Windows.Media;
-    using Fantasia.Filters;
     using Fantasia.Imaging.Silverlight;
     using Fantasia.Imaging.Silverlight.Utilities;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 
 
 using Fantasia;
-using Fantasia.Filters;
 using Fantasia.Brushes;
 using FantasiaPhone;
 using Fantasia.Utilities;

@@ -9,7 +9,7 @@ using Fantasia.Imaging;
 using Fantasia.Brushes;
 using FantasiaPhone;
 using Fantasia.Utilities;
-using Fantasia.Imaging.Pixel;
+using Fantasia.Imaging.Silverlight;
 using Fantasia.Imaging.Silverlight.Filters.Effects.Phone;
 
 namespace Fantasia.Brushes
@@ -20,6 +20,11 @@ namespace Fantasia.Brushes
         {
             // Copies the brush colour into the filter whenever the effect parameters are applied.
             Effect.FilterColor = _color;
+        }
+
+        protected override SilverlightBitmap ApplyEffect(SilverlightBitmap bitmap)
+        {
+            return Effect.Apply(bitmap);
         }
     }
 }

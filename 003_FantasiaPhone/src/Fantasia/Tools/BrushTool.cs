@@ -425,10 +425,9 @@ namespace Fantasia.Tools
                 float x = deltaX / intermediateCount;
                 float y = deltaY / intermediateCount;
                 float t = deltaTime / intermediateCount;
-                // Starts at 1 and stops before the count, so the last piece, which ends at the new
-                // point, is not drawn here; it gets covered from the next move's start. For
-                // example a count of 4 draws the points at 1/4, 2/4 and 3/4.
-                for (int i = 1; i < intermediateCount; i++)
+                // Starts at 1 and ends at the count, so the last piece ends at the new point. For
+                // example a count of 4 draws the points at 1/4, 2/4, 3/4 and 4/4.
+                for (int i = 1; i <= intermediateCount; i++)
                     _currentBrush.Stroke(_oldX + x * i, _oldY + y * i, t);
             }
             _currentBrush.EndStrokesBatch();

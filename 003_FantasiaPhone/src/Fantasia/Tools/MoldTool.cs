@@ -5,7 +5,6 @@ using Fantasia.Brushes;
 using Fantasia.Imaging.Silverlight;
 using FantasiaPhone;
 using FantasiaPhone.Brushes;
-using Microsoft.Phone.Controls;
 using Adorners;
 using System.Windows.Media;
 

@@ -2,7 +2,6 @@ using System.Windows;
 
 using System.Windows.Media;
 using Adorners;
-using Brushes = System.Windows.Media.Brushes;
 using Fantasia.Imaging.Silverlight;
 using Fantasia.Brushes;
 using FantasiaPhone;

@@ -797,9 +797,8 @@ namespace Fantasia.Utilities
                         alpha = (byte)(brushSourceIndex >> 24);
                         if (alpha == 255)
                         {
-                            // Full brush alpha sets the mask to 255 and dirty, the same value
-                            // DrawOpacityBlendUp writes.
-                            destPixels[destPixelIndex] = DIRTY_AND_MAX_OPACITY;
+                            // Full brush alpha clears the mask to 0 and marks it dirty.
+                            destPixels[destPixelIndex] = DIRTY_BIT;
                             ++brushDestIndex;
                             ++destPixelIndex;
                         }

@@ -1,0 +1,12 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace FantasiaPhone
+{
+    public delegate void ColorSelectedHandler(UIElement sender, Color color);
+
+    /// <summary>
+    /// True while a slider is dragged, false when the drag ends.
+    /// </summary>
+    public delegate void PreviewEventHandler(bool isPreviewing);
+}

@@ -12,7 +12,7 @@ namespace FantasiaPhone
     /// <summary>
     /// State shared by the pages, the controls and the imaging core.
     /// </summary>
-    public static class Globals
+    public static partial class Globals
     {
         public const int MAX_BRUSH_SIZE = 200;
 

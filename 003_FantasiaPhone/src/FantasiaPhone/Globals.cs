@@ -113,7 +113,7 @@ namespace FantasiaPhone
         /// <summary>
         /// Bitmaps shared by the pickers and the brushes, made on first use.
         /// </summary>
-        public static class Bitmaps
+        public static partial class Bitmaps
         {
             private const int BRUSH_TIP_COUNT = 14;
             private const int BRUSH_TIP_SIZE = 64;

@@ -7,7 +7,8 @@ using System.Windows.Media.Animation;
 namespace Adorners
 {
     /// <summary>
-    /// Fixed aspect presets for the crop frame, plus one free-form choice.
+    /// Fixed aspect presets for the crop frame, plus one free-form choice. The short names are the
+    /// same presets under the names the crop selector and the crop dialog use.
     /// </summary>
     public enum CropRegion
     {
@@ -17,6 +18,17 @@ namespace Adorners
         Movie16by9,
         FacebookCover851x315,
         FreeForm,
+
+        Wallpaper = Phone,
+        Sq1_1 = Square,
+        Desktop = Desktop4by3,
+        CaptionPic = Desktop4by3,
+        Movie = Movie16by9,
+        HDScreen = Movie16by9,
+        FacebookCover = FacebookCover851x315,
+        Facebook = FacebookCover851x315,
+        Original = FreeForm,
+        Free = FreeForm,
     }
 
     /// <summary>
@@ -57,7 +69,8 @@ namespace Adorners
     }
 
     /// <summary>
-    /// Scaling modes, each with a horizontal and a vertical variant.
+    /// Scaling modes, each with a horizontal and a vertical variant; the upper-case names are the
+    /// same modes.
     /// </summary>
     public enum FitOp
     {
@@ -65,5 +78,10 @@ namespace Adorners
         FitVert,
         Fill,
         FillVert,
+
+        FIT = Fit,
+        FITVERT = FitVert,
+        FILL = Fill,
+        FILLVERT = FillVert,
     }
 }

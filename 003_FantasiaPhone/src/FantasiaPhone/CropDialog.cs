@@ -467,12 +467,12 @@ namespace FantasiaPhone
             {
                 // Wallpaper and Facebook get a fixed output width, which may enlarge the crop; the
                 // other regions are only ever reduced.
-                if (_ctlCropMustInit.CropRegion == CropRegion.Wallpaper)
+                if (_ctlCropMustInit.CropRegion == CropRegion.Phone)
                 {
                     scale = Globals.SCREEN_PHYSICAL_WIDTH / targetImageWidth;
                     DOES_SAMPLE = false;
                 }
-                else if (_ctlCropMustInit.CropRegion == CropRegion.Facebook)
+                else if (_ctlCropMustInit.CropRegion == CropRegion.FacebookCover851x315)
                 {
                     scale = 851.0 / targetImageWidth;
                     DOES_SAMPLE = false;
@@ -656,7 +656,7 @@ namespace FantasiaPhone
             // w and h are only an aspect ratio here; they are scaled to screen units below.
             switch (ctlCrop.CropRegion)
             {
-                case CropRegion.CaptionPic:
+                case CropRegion.Desktop4by3:
                     w = 4;
                     h = 3;
                     _adorner.LockAspectRatio(w, h);
@@ -665,7 +665,7 @@ namespace FantasiaPhone
                     textAspect.Text = "4:3";
                     break;
 
-                case CropRegion.Facebook:
+                case CropRegion.FacebookCover851x315:
                     w = 851;
                     h = 315;
                     _adorner.LockAspectRatio(w, h);
@@ -674,7 +674,7 @@ namespace FantasiaPhone
                     textAspect.Text = "fb";
                     break;
 
-                case CropRegion.HDScreen:
+                case CropRegion.Movie16by9:
                     w = 16;
                     h = 9;
                     _adorner.LockAspectRatio(w, h);
@@ -683,7 +683,7 @@ namespace FantasiaPhone
                     textAspect.Text = "16:9";
                     break;
 
-                case CropRegion.Free:
+                case CropRegion.FreeForm:
                     w = _controller.BitmapOrigWidth;
                     h = _controller.BitmapOrigHeight;
                     _adorner.UnlockAspectRatio();
@@ -691,7 +691,7 @@ namespace FantasiaPhone
                     textAspect.Visibility = Visibility.Collapsed;
                     break;
 
-                case CropRegion.Wallpaper:
+                case CropRegion.Phone:
                     w = Globals.SCREEN_PHYSICAL_WIDTH;
                     h = Globals.SCREEN_PHYSICAL_HEIGHT;
                     scaleMod = 0.8f;
@@ -701,7 +701,7 @@ namespace FantasiaPhone
                     textAspect.Text = "wall";
                     break;
 
-                case CropRegion.Sq1_1:
+                case CropRegion.Square:
                     w = 100;
                     h = w;
                     scaleMod = 0.8f;

@@ -21,7 +21,7 @@ namespace FantasiaPhone
         }
 
         public NotificationHandler RegionSelected;
-        private CropRegion _region = CropRegion.Original;
+        private CropRegion _region = CropRegion.FreeForm;
         
         /// <summary>
         /// Setting this moves the check mark by hand: the old button is cleared first, then the new
@@ -43,16 +43,16 @@ namespace FantasiaPhone
                 //uncheck the current choice
                 switch( _region )
                 {
-                    case (CropRegion.Desktop):
+                    case (CropRegion.Desktop4by3):
                         btnDesktop.IsChecked = false;
                         break;
-                    case (CropRegion.Movie):
+                    case (CropRegion.Movie16by9):
                         btnMovie.IsChecked = false;
                         break;
-                    case (CropRegion.FacebookCover):
+                    case (CropRegion.FacebookCover851x315):
                         btnFacebookCover.IsChecked = false;
                         break;
-                    case (CropRegion.Original):
+                    case (CropRegion.FreeForm):
                         btnOriginal.IsChecked = false;
                         break;
                     case (CropRegion.Phone):
@@ -72,16 +72,16 @@ namespace FantasiaPhone
 
                 switch( _region )
                 {
-                    case (CropRegion.Desktop):
+                    case (CropRegion.Desktop4by3):
                         btnDesktop.IsChecked = true;
                         break;
-                    case (CropRegion.Movie):
+                    case (CropRegion.Movie16by9):
                         btnMovie.IsChecked = true;
                         break;
-                    case (CropRegion.FacebookCover):
+                    case (CropRegion.FacebookCover851x315):
                         btnFacebookCover.IsChecked = true;
                         break;
-                    case (CropRegion.Original):
+                    case (CropRegion.FreeForm):
                         btnOriginal.IsChecked = true;
                         break;
                     case (CropRegion.Phone):
@@ -109,7 +109,7 @@ namespace FantasiaPhone
 
         private void orig_Checked(object sender, RoutedEventArgs e)
         {
-            _region = CropRegion.Original;
+            _region = CropRegion.FreeForm;
         }
 
         private void square_Checked(object sender, RoutedEventArgs e)
@@ -119,17 +119,17 @@ namespace FantasiaPhone
 
         private void desktop_Checked(object sender, RoutedEventArgs e)
         {
-            _region = CropRegion.Desktop;
+            _region = CropRegion.Desktop4by3;
         }
 
         private void movie_Checked(object sender, RoutedEventArgs e)
         {
-            _region = CropRegion.Movie;
+            _region = CropRegion.Movie16by9;
         }
 
         private void fbCover_Checked(object sender, RoutedEventArgs e)
         {
-            _region = CropRegion.FacebookCover;
+            _region = CropRegion.FacebookCover851x315;
         }
 
         private void button_Click(object sender, RoutedEventArgs e)

@@ -29,25 +29,25 @@ namespace FantasiaPhone
         {
             // The choice is stored before FitSelected is raised so a handler reading FitOp sees
             // the button just pressed.
-            _fitOp = FitOp.FIT;
+            _fitOp = FitOp.Fit;
             FitSelected();
         }
 
         private void fill_Click(object sender, RoutedEventArgs e)
         {
-            _fitOp = FitOp.FILL;
+            _fitOp = FitOp.Fill;
             FitSelected();
         }
 
         private void fitVert_Click(object sender, RoutedEventArgs e)
         {
-            _fitOp = FitOp.FITVERT;
+            _fitOp = FitOp.FitVert;
             FitSelected();
         }
 
         private void fillVert_Click(object sender, RoutedEventArgs e)
         {
-            _fitOp = FitOp.FILLVERT;
+            _fitOp = FitOp.FillVert;
             FitSelected();
         }
   

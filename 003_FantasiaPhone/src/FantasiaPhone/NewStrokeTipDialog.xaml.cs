@@ -44,7 +44,7 @@ namespace FantasiaPhone
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
             if (Result != null)
-                Result(this, ResultType.Ok, true);
+                Result(this, ResultType.OK, true);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ namespace FantasiaPhone
 {
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
     using System.Windows.Media.Animation;
 
     // Horizontal/Vertical switch control

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using Fantasia.Imaging.Silverlight.Utilities;
 
 namespace FantasiaPhone
 {
@@ -15,12 +16,16 @@ namespace FantasiaPhone
 
         public ColorInfo(Color color)
         {
-            Color = color;
+            SetColor(color);
         }
 
+        /// <summary>
+        /// Takes a colour picked elsewhere and finds its place on the wheel and the fine picker.
+        /// </summary>
         public void SetColor(Color color)
         {
             Color = color;
+            ColorHelper.GetWheelCoordinatesFromColor(color.R, color.G, color.B, out X, out Y, out FineX, out FineY);
         }
     }
 }

@@ -1,4 +1,6 @@
 // Stand-in for the phone platform: System.Windows.Application (current instance, root visual, resources, XAML loading).
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Markup;
 using System.Windows.Resources;
@@ -10,6 +12,7 @@ namespace System.Windows
 	{
 		private UIElement _rootVisual;
 		private ResourceDictionary _resources = new ResourceDictionary();
+		private readonly List<object> _lifetimeObjects = new List<object>();
 
 		/// <summary>
 		/// The new instance becomes <see cref="Current"/> and its thread the UI thread.
@@ -49,6 +52,15 @@ namespace System.Windows
 					value.EnterLiveTree();
 				}
 			}
+		}
+
+		/// <summary>
+		/// Objects living as long as the app, such as App.xaml's PhoneApplicationService (which becomes Current when
+		/// created); only kept here.
+		/// </summary>
+		public IList ApplicationLifetimeObjects
+		{
+			get { return _lifetimeObjects; }
 		}
 
 		public ResourceDictionary Resources

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls
 {
@@ -26,6 +27,11 @@ namespace Microsoft.Phone.Controls
 		public PageOrientation Orientation { get; set; } = PageOrientation.PortraitUp;
 
 		public SupportedPageOrientation SupportedOrientations { get; set; } = SupportedPageOrientation.Portrait;
+
+		/// <summary>
+		/// The page's application bar (not drawn); null when it has none.
+		/// </summary>
+		public IApplicationBar ApplicationBar { get; set; }
 
 		protected virtual void OnNavigatedTo(NavigationEventArgs e)
 		{

@@ -136,6 +136,18 @@ namespace System.IO.IsolatedStorage
 		}
 
 		/// <summary>
+		/// For the tests only (internal, visible to the test assembly): the next use of ApplicationSettings loads the
+		/// saved file again, as a new run of the app would.
+		/// </summary>
+		internal static void ForgetLoadedSettingsForTests()
+		{
+			lock (s_lock)
+			{
+				s_applicationSettings = null;
+			}
+		}
+
+		/// <summary>
 		/// Writes the settings into the application's isolated storage.
 		/// </summary>
 		public void Save()

@@ -19,6 +19,10 @@ namespace System.Windows.Controls
 		{
 			get
 			{
+				foreach (UIElement element in base.LogicalChildren)
+				{
+					yield return element;
+				}
 				if (Content is UIElement child)
 				{
 					yield return child;

@@ -1,10 +1,25 @@
-// Stand-in for the phone platform: System.Windows.Controls.Grid (its cells are not laid out).
+// Stand-in for the phone platform: System.Windows.Controls.Grid (rows, columns and cells kept; nothing is laid out).
 namespace System.Windows.Controls
 {
 	public class Grid : Panel
 	{
 		public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), new PropertyMetadata(0));
 		public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
+		public static readonly DependencyProperty RowSpanProperty = DependencyProperty.RegisterAttached("RowSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
+		public static readonly DependencyProperty ColumnSpanProperty = DependencyProperty.RegisterAttached("ColumnSpan", typeof(int), typeof(Grid), new PropertyMetadata(1));
+
+		private readonly RowDefinitionCollection _rowDefinitions = new RowDefinitionCollection();
+		private readonly ColumnDefinitionCollection _columnDefinitions = new ColumnDefinitionCollection();
+
+		public RowDefinitionCollection RowDefinitions
+		{
+			get { return _rowDefinitions; }
+		}
+
+		public ColumnDefinitionCollection ColumnDefinitions
+		{
+			get { return _columnDefinitions; }
+		}
 
 		public static int GetRow(FrameworkElement element)
 		{
@@ -24,6 +39,26 @@ namespace System.Windows.Controls
 		public static void SetColumn(FrameworkElement element, int value)
 		{
 			element.SetValue(ColumnProperty, value);
+		}
+
+		public static int GetRowSpan(FrameworkElement element)
+		{
+			return (int)element.GetValue(RowSpanProperty);
+		}
+
+		public static void SetRowSpan(FrameworkElement element, int value)
+		{
+			element.SetValue(RowSpanProperty, value);
+		}
+
+		public static int GetColumnSpan(FrameworkElement element)
+		{
+			return (int)element.GetValue(ColumnSpanProperty);
+		}
+
+		public static void SetColumnSpan(FrameworkElement element, int value)
+		{
+			element.SetValue(ColumnSpanProperty, value);
 		}
 	}
 }

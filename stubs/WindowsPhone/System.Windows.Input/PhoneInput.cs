@@ -1,5 +1,6 @@
 // Stand-in for the phone platform: the touch screen and keys, driven by the host program and the tests.
 using System.ComponentModel;
+using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace System.Windows.Input
@@ -12,6 +13,8 @@ namespace System.Windows.Input
 	{
 		private static UIElement s_pressed;
 		private static Matrix s_pressedMatrix;
+		private static Point s_pressedPosition;
+		private static Point s_lastPosition;
 
 		/// <summary>
 		/// Raised by <see cref="Back"/>; a handler sets Cancel when the app handles the key.
@@ -24,7 +27,8 @@ namespace System.Windows.Input
 		internal static Point RootPosition { get; private set; }
 
 		/// <summary>
-		/// Puts the finger down: Touch.FrameReported (Down), then MouseLeftButtonDown on the element, bubbling.
+		/// Puts the finger down: Touch.FrameReported (Down), then MouseLeftButtonDown on the element, bubbling, then
+		/// ManipulationStarted on the element, bubbling.
 		/// </summary>
 		public static void Press(UIElement element, Point positionInElement)
 		{
@@ -37,34 +41,50 @@ namespace System.Windows.Input
 			s_pressedMatrix = element.GetRootMatrix();
 			RootPosition = s_pressedMatrix.Transform(positionInElement);
 			Touch.RaiseFrameReported(TouchAction.Down, RootPosition);
+			s_pressedPosition = positionInElement;
+			s_lastPosition = positionInElement;
 			UIElement.RaiseRoutedEvent(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs(RootPosition));
+			UIElement.RaiseRoutedEvent(element, UIElement.ManipulationStartedEvent, new ManipulationStartedEventArgs(element, positionInElement));
 		}
 
 		/// <summary>
 		/// Moves the finger: Touch.FrameReported (Move), then MouseMove on the element holding the mouse capture, or else
-		/// on the pressed element, bubbling.
+		/// on the pressed element, bubbling; then, when the finger moved, ManipulationDelta on the pressed element, bubbling
+		/// (translations in the pressed element's coordinates as it was when pressed).
 		/// </summary>
 		public static void Move(Point positionInElement)
 		{
 			RequirePressed();
+			UIElement pressed = s_pressed;
 			RootPosition = s_pressedMatrix.Transform(positionInElement);
 			Touch.RaiseFrameReported(TouchAction.Move, RootPosition);
-			UIElement.RaiseRoutedEvent(UIElement.MouseCaptor ?? s_pressed, UIElement.MouseMoveEvent, new MouseEventArgs(RootPosition));
+			UIElement.RaiseRoutedEvent(UIElement.MouseCaptor ?? pressed, UIElement.MouseMoveEvent, new MouseEventArgs(RootPosition));
+			Point last = s_lastPosition;
+			s_lastPosition = positionInElement;
+			if (positionInElement != last)
+			{
+				ManipulationDelta delta = new ManipulationDelta(new Point(positionInElement.X - last.X, positionInElement.Y - last.Y));
+				ManipulationDelta cumulative = new ManipulationDelta(new Point(positionInElement.X - s_pressedPosition.X, positionInElement.Y - s_pressedPosition.Y));
+				UIElement.RaiseRoutedEvent(pressed, UIElement.ManipulationDeltaEvent, new ManipulationDeltaEventArgs(pressed, s_pressedPosition, delta, cumulative));
+			}
 		}
 
 		/// <summary>
 		/// Lifts the finger: Touch.FrameReported (Up), then MouseLeftButtonUp on the capturing or pressed element, bubbling;
-		/// the mouse capture ends.
+		/// the mouse capture ends; then ManipulationCompleted on the pressed element, bubbling.
 		/// </summary>
 		public static void Release(Point positionInElement)
 		{
 			RequirePressed();
 			RootPosition = s_pressedMatrix.Transform(positionInElement);
-			UIElement target = UIElement.MouseCaptor ?? s_pressed;
+			UIElement pressed = s_pressed;
+			UIElement target = UIElement.MouseCaptor ?? pressed;
 			s_pressed = null;
 			Touch.RaiseFrameReported(TouchAction.Up, RootPosition);
 			UIElement.RaiseRoutedEvent(target, UIElement.MouseLeftButtonUpEvent, new MouseButtonEventArgs(RootPosition));
 			UIElement.MouseCaptor?.ReleaseMouseCapture();
+			ManipulationDelta total = new ManipulationDelta(new Point(positionInElement.X - s_pressedPosition.X, positionInElement.Y - s_pressedPosition.Y));
+			UIElement.RaiseRoutedEvent(pressed, UIElement.ManipulationCompletedEvent, new ManipulationCompletedEventArgs(pressed, s_pressedPosition, total));
 		}
 
 		/// <summary>
@@ -76,6 +96,24 @@ namespace System.Windows.Input
 			Point rootPosition = RootPosition;
 			Release(positionInElement);
 			UIElement.RaiseRoutedEvent(element, UIElement.TapEvent, new GestureEventArgs(rootPosition));
+		}
+
+		/// <summary>
+		/// The keyboard: puts the text into the TextBox that has the focus, in place of its selection. Returns false when no
+		/// TextBox has the focus.
+		/// </summary>
+		public static bool Type(string text)
+		{
+			if (text == null)
+			{
+				throw new ArgumentNullException(nameof(text));
+			}
+			if (!(UIElement.FocusedElement is TextBox textBox))
+			{
+				return false;
+			}
+			textBox.TypeText(text);
+			return true;
 		}
 
 		/// <summary>

@@ -14,7 +14,10 @@ namespace System.Windows.Markup
 	/// <summary>
 	/// Builds objects from XAML by reflection: elements are types, attributes are properties, events (hooked to the
 	/// component's methods) or attached properties; property elements, content properties, collections, x:Name,
-	/// x:Key and {StaticResource}. {Binding} and {TemplateBinding} are ignored.
+	/// x:Key and {StaticResource}. Styles: a Setter's Property is looked up on the enclosing Style's TargetType and its
+	/// Value converted to that property's type; a Style without x:Key is keyed by its TargetType. Templates
+	/// (ControlTemplate) keep their XAML and build it anew for each control, with their own name scope, {TemplateBinding}
+	/// copying the control's value at that time. {Binding} is ignored.
 	/// </summary>
 	internal sealed class XamlLoader
 	{
@@ -29,6 +32,7 @@ namespace System.Windows.Markup
 		private readonly HashSet<string> _ignorableNamespaces = new HashSet<string> { MarkupCompatibilityNamespace, BlendNamespace };
 		private readonly List<object> _ancestors = new List<object>();
 		private readonly Dictionary<string, object> _names = new Dictionary<string, object>();
+		private readonly DependencyObject _templatedParent;
 		private object _root;
 
 		private XamlLoader(string source, object component)
@@ -36,6 +40,27 @@ namespace System.Windows.Markup
 			_source = source;
 			_component = component;
 			_componentAssembly = component?.GetType().Assembly;
+		}
+
+		private XamlLoader(string source, Assembly assembly)
+		{
+			_source = source;
+			_componentAssembly = assembly;
+		}
+
+		/// <summary>
+		/// A loader for one use of a template: the names it registers go into <paramref name="names"/>, resources are
+		/// looked up from where the template was declared.
+		/// </summary>
+		private XamlLoader(XamlLoader declaring, List<object> ancestors, DependencyObject templatedParent, Dictionary<string, object> names)
+		{
+			_source = declaring._source;
+			_component = declaring._component;
+			_componentAssembly = declaring._componentAssembly;
+			_ignorableNamespaces = declaring._ignorableNamespaces;
+			_ancestors.AddRange(ancestors);
+			_templatedParent = templatedParent;
+			_names = names;
 		}
 
 		internal static void LoadComponent(object component, Uri resourceLocator)
@@ -66,6 +91,15 @@ namespace System.Windows.Markup
 		internal static object Load(string xaml)
 		{
 			return new XamlLoader("XAML text", null).Run(xaml);
+		}
+
+		/// <summary>
+		/// Loads XAML that has no code-behind (Themes/generic.xaml); clr-namespace without an assembly means
+		/// <paramref name="assembly"/>.
+		/// </summary>
+		internal static object Load(string xaml, string source, Assembly assembly)
+		{
+			return new XamlLoader(source, assembly).Run(xaml);
 		}
 
 		private object Run(string text)
@@ -129,6 +163,23 @@ namespace System.Windows.Markup
 				_root = instance;
 				(instance as FrameworkElement)?.CreateNameScope();
 			}
+			if (instance is FrameworkTemplate template)
+			{
+				_ancestors.Add(instance);
+				try
+				{
+					foreach (XAttribute attribute in element.Attributes())
+					{
+						ApplyAttribute(element, instance, attribute);
+					}
+				}
+				finally
+				{
+					_ancestors.RemoveAt(_ancestors.Count - 1);
+				}
+				CaptureTemplate(element, template);
+				return instance;
+			}
 			if (instance is Storyboard storyboard && storyboard.Owner == null)
 			{
 				storyboard.Owner = _root as FrameworkElement;
@@ -136,7 +187,13 @@ namespace System.Windows.Markup
 			_ancestors.Add(instance);
 			try
 			{
-				foreach (XAttribute attribute in element.Attributes())
+				IEnumerable<XAttribute> attributes = element.Attributes();
+				if (instance is Setter)
+				{
+					// The property first: the value is converted to its type.
+					attributes = attributes.OrderBy(a => a.Name.LocalName == "Property" && a.Name.Namespace == XNamespace.None ? 0 : 1);
+				}
+				foreach (XAttribute attribute in attributes)
 				{
 					ApplyAttribute(element, instance, attribute);
 				}
@@ -164,6 +221,42 @@ namespace System.Windows.Markup
 				_ancestors.RemoveAt(_ancestors.Count - 1);
 			}
 			return instance;
+		}
+
+		/// <summary>
+		/// Keeps a template's single content element to be built for each control it is applied to.
+		/// </summary>
+		private void CaptureTemplate(XElement element, FrameworkTemplate template)
+		{
+			List<XElement> content = element.Elements().Where(e => !e.Name.LocalName.Contains('.') && !_ignorableNamespaces.Contains(e.Name.NamespaceName)).ToList();
+			if (element.Elements().Any(e => e.Name.LocalName.Contains('.')))
+			{
+				throw Error(element, "property elements of a template are not supported");
+			}
+			if (content.Count > 1)
+			{
+				throw Error(content[1], "a template holds one root element");
+			}
+			if (content.Count == 0)
+			{
+				return;
+			}
+			XElement root = content[0];
+			List<object> ancestors = new List<object>(_ancestors);
+			template.Content = (templatedParent, names) => new XamlLoader(this, ancestors, templatedParent, names).BuildTemplateRoot(root);
+		}
+
+		private object BuildTemplateRoot(XElement root)
+		{
+			FrameworkElement.SuspendSizeEvents();
+			try
+			{
+				return Build(root, null);
+			}
+			finally
+			{
+				FrameworkElement.ResumeSizeEvents();
+			}
 		}
 
 		private object CreateInstance(Type type, XElement element)
@@ -221,10 +314,50 @@ namespace System.Windows.Markup
 				Invoke(attribute, () => RegisterName(attribute.Value, instance));
 				return;
 			}
+			if (instance is Setter setter && (name == "Property" || (name == "Value" && setter.Property != null)))
+			{
+				ApplySetterAttribute(setter, name, attribute);
+				return;
+			}
 			if (!SetMember(instance, name, attribute.Value, attribute))
 			{
 				throw Error(attribute, instance.GetType().FullName + " has no property or event '" + name + "'");
 			}
+		}
+
+		/// <summary>
+		/// Setter.Property ("Background", "Grid.Row") is the property of that name on the enclosing Style's TargetType (or
+		/// the owner named); Setter.Value is converted to that property's type.
+		/// </summary>
+		private void ApplySetterAttribute(Setter setter, string name, XAttribute attribute)
+		{
+			if (name == "Value")
+			{
+				object value = ParseValue(attribute.Value, setter.Property.PropertyType, attribute);
+				if (value != s_ignoredValue)
+				{
+					setter.Value = Coerce(value, setter.Property.PropertyType, attribute);
+				}
+				return;
+			}
+			string propertyName = attribute.Value.Trim();
+			Type ownerType = null;
+			int dot = propertyName.LastIndexOf('.');
+			if (dot >= 0)
+			{
+				ownerType = ResolveTypeName(propertyName.Substring(0, dot), attribute);
+				propertyName = propertyName.Substring(dot + 1);
+			}
+			else
+			{
+				ownerType = _ancestors.OfType<Style>().LastOrDefault()?.TargetType;
+				if (ownerType == null)
+				{
+					throw Error(attribute, "a Setter's Property needs the Style's TargetType or an owner type");
+				}
+			}
+			setter.Property = DependencyProperty.Find(ownerType, propertyName)
+				?? throw Error(attribute, ownerType.FullName + " has no dependency property '" + propertyName + "'");
 		}
 
 		private void ApplyAttachedAttribute(XElement element, object instance, XAttribute attribute)
@@ -398,9 +531,13 @@ namespace System.Windows.Markup
 		{
 			if (collection is ResourceDictionary dictionary)
 			{
-				string key = child.Attribute(XName.Get("Key", XamlTypes.XamlNamespace))?.Value
+				object key = child.Attribute(XName.Get("Key", XamlTypes.XamlNamespace))?.Value
 					?? child.Attribute(XName.Get("Name", XamlTypes.XamlNamespace))?.Value
 					?? child.Attribute("Name")?.Value;
+				if (key == null && value is Style style && style.TargetType != null)
+				{
+					key = style.TargetType;
+				}
 				if (key == null)
 				{
 					throw Error(child, "a resource needs an x:Key");
@@ -456,8 +593,9 @@ namespace System.Windows.Markup
 						}
 						return FindResource(argument, location);
 					case "Binding":
-					case "TemplateBinding":
 						return s_ignoredValue;
+					case "TemplateBinding":
+						return TemplateBindingValue(argument);
 					case "x:Null":
 						return null;
 					case "x:Type":
@@ -474,6 +612,29 @@ namespace System.Windows.Markup
 			{
 				throw Error(location, "'" + text + "' is not a valid " + type.Name + ": " + ex.Message, ex);
 			}
+		}
+
+		/// <summary>
+		/// {TemplateBinding Name}: the templated control's value of that property now (ignored outside a template, for a
+		/// property the control does not have, and for an element that already has a parent).
+		/// </summary>
+		private object TemplateBindingValue(string propertyName)
+		{
+			if (_templatedParent == null)
+			{
+				return s_ignoredValue;
+			}
+			PropertyInfo property = FindProperty(_templatedParent.GetType(), propertyName.Trim());
+			if (property == null || !property.CanRead)
+			{
+				return s_ignoredValue;
+			}
+			object value = property.GetValue(_templatedParent);
+			if (value == null || (value is UIElement element && element.ParentElement != null))
+			{
+				return s_ignoredValue;
+			}
+			return value;
 		}
 
 		private object Coerce(object value, Type type, XObject location)
@@ -526,11 +687,15 @@ namespace System.Windows.Markup
 			{
 				element.Name = name;
 			}
+			if (_templatedParent != null)
+			{
+				_names[name] = instance;
+			}
 			if (_root is FrameworkElement root)
 			{
 				root.RegisterName(name, instance);
 			}
-			else
+			else if (_templatedParent == null)
 			{
 				_names[name] = instance;
 			}

@@ -104,6 +104,23 @@ namespace System.Windows.Markup
 				}
 				return collection;
 			}
+			if (type == typeof(GridLength))
+			{
+				if (string.Equals(trimmed, "Auto", StringComparison.OrdinalIgnoreCase))
+				{
+					return GridLength.Auto;
+				}
+				if (trimmed.EndsWith("*", StringComparison.Ordinal))
+				{
+					string factor = trimmed.Substring(0, trimmed.Length - 1);
+					return new GridLength(factor.Length == 0 ? 1.0 : ParseDouble(factor), GridUnitType.Star);
+				}
+				return new GridLength(ParseDouble(trimmed));
+			}
+			if (type == typeof(FontFamily))
+			{
+				return new FontFamily(trimmed);
+			}
 			if (type == typeof(PropertyPath))
 			{
 				return new PropertyPath(trimmed);

@@ -10,6 +10,24 @@ namespace System.Windows.Media
 			return TransformPoint(point);
 		}
 
+		/// <summary>
+		/// The box around the transformed corners of <paramref name="rect"/>.
+		/// </summary>
+		public Rect TransformBounds(Rect rect)
+		{
+			if (rect.IsEmpty)
+			{
+				return rect;
+			}
+			Rect bounds = Rect.Empty;
+			foreach (Point corner in new[] { new Point(rect.Left, rect.Top), new Point(rect.Right, rect.Top), new Point(rect.Left, rect.Bottom), new Point(rect.Right, rect.Bottom) })
+			{
+				Point p = TransformPoint(corner);
+				bounds.Union(new Rect(p.X, p.Y, 0, 0));
+			}
+			return bounds;
+		}
+
 		internal abstract Point TransformPoint(Point point);
 	}
 }

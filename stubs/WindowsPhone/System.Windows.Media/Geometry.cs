@@ -1,11 +1,32 @@
-// Stand-in for the phone platform: System.Windows.Media.Geometry (kept, never drawn).
+// Stand-in for the phone platform: System.Windows.Media.Geometry (kept, never drawn); Bounds include its Transform.
 namespace System.Windows.Media
 {
 	public abstract class Geometry : DependencyObject
 	{
-		public virtual Rect Bounds
+		public static readonly DependencyProperty TransformProperty = DependencyProperty.Register("Transform", typeof(Transform), typeof(Geometry), new PropertyMetadata(null));
+
+		public Transform Transform
 		{
-			get { return Rect.Empty; }
+			get { return (Transform)GetValue(TransformProperty); }
+			set { SetValue(TransformProperty, value); }
 		}
+
+		/// <summary>
+		/// The box around the geometry after its Transform.
+		/// </summary>
+		public Rect Bounds
+		{
+			get
+			{
+				Rect bounds = LocalBounds;
+				Transform transform = Transform;
+				return transform == null || bounds.IsEmpty ? bounds : transform.TransformBounds(bounds);
+			}
+		}
+
+		/// <summary>
+		/// The box around the geometry before its Transform.
+		/// </summary>
+		internal abstract Rect LocalBounds { get; }
 	}
 }

@@ -11,7 +11,7 @@ namespace System.Windows.Media
 			set { SetValue(RectProperty, value); }
 		}
 
-		public override Rect Bounds
+		internal override Rect LocalBounds
 		{
 			get { return Rect; }
 		}

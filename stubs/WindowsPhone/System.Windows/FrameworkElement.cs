@@ -1,6 +1,7 @@
 // Stand-in for the phone platform: System.Windows.FrameworkElement (size without layout, names, resources, Loaded).
 using System.Collections.Generic;
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace System.Windows
 {
@@ -18,10 +19,17 @@ namespace System.Windows
 		public static readonly DependencyProperty CursorProperty = DependencyProperty.Register("Cursor", typeof(Cursor), typeof(FrameworkElement), new PropertyMetadata(null));
 		public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(FrameworkElement), new PropertyMetadata(string.Empty));
 		public static readonly DependencyProperty TagProperty = DependencyProperty.Register("Tag", typeof(object), typeof(FrameworkElement), new PropertyMetadata(null));
+		public static readonly DependencyProperty StyleProperty = DependencyProperty.Register("Style", typeof(Style), typeof(FrameworkElement), new PropertyMetadata(null, OnStyleChanged));
 
 		// While XAML is being loaded no element gets a size: the code-behind fields are not assigned yet.
 		[ThreadStatic]
 		private static int s_sizeEventsSuspended;
+
+		// Elements with LayoutUpdated handlers, and whether a raise of it is queued.
+		private static readonly List<FrameworkElement> s_layoutListeners = new List<FrameworkElement>();
+		private static bool s_layoutUpdateQueued;
+
+		private EventHandler _layoutUpdated;
 
 		private Dictionary<string, object> _nameScope;
 		private ResourceDictionary _resources;
@@ -33,6 +41,37 @@ namespace System.Windows
 		public event RoutedEventHandler Unloaded;
 
 		public event SizeChangedEventHandler SizeChanged;
+
+		/// <summary>
+		/// There is no layout pass: it is raised through the dispatcher, once, after elements joined or left a tree or
+		/// changed size or visibility, on every shown element that has handlers.
+		/// </summary>
+		public event EventHandler LayoutUpdated
+		{
+			add
+			{
+				if (_layoutUpdated == null && value != null)
+				{
+					s_layoutListeners.Add(this);
+				}
+				_layoutUpdated += value;
+				QueueLayoutUpdated();
+			}
+			remove
+			{
+				_layoutUpdated -= value;
+				if (_layoutUpdated == null)
+				{
+					s_layoutListeners.Remove(this);
+				}
+			}
+		}
+
+		public Style Style
+		{
+			get { return (Style)GetValue(StyleProperty); }
+			set { SetValue(StyleProperty, value); }
+		}
 
 		public double Width
 		{
@@ -179,6 +218,57 @@ namespace System.Windows
 			}
 		}
 
+		internal static void QueueLayoutUpdated()
+		{
+			if (s_layoutUpdateQueued || s_layoutListeners.Count == 0)
+			{
+				return;
+			}
+			s_layoutUpdateQueued = true;
+			Dispatcher.Current.BeginInvoke(RaiseLayoutUpdated);
+		}
+
+		protected virtual Size MeasureOverride(Size availableSize)
+		{
+			double width = 0;
+			double height = 0;
+			foreach (UIElement child in LogicalChildren)
+			{
+				child.Measure(availableSize);
+				width = Math.Max(width, child.DesiredSize.Width);
+				height = Math.Max(height, child.DesiredSize.Height);
+			}
+			return new Size(width, height);
+		}
+
+		protected virtual Size ArrangeOverride(Size finalSize)
+		{
+			return finalSize;
+		}
+
+		/// <summary>
+		/// Width/Height where set, else what MeasureOverride asks for; Margin added.
+		/// </summary>
+		internal override Size MeasureCore(Size availableSize)
+		{
+			Thickness margin = Margin;
+			Size inner = new Size(Math.Max(0, availableSize.Width - margin.Left - margin.Right), Math.Max(0, availableSize.Height - margin.Top - margin.Bottom));
+			double width = Width;
+			double height = Height;
+			if (double.IsNaN(width) || double.IsNaN(height))
+			{
+				Size measured = MeasureOverride(new Size(double.IsNaN(width) ? inner.Width : width, double.IsNaN(height) ? inner.Height : height));
+				width = double.IsNaN(width) ? measured.Width : width;
+				height = double.IsNaN(height) ? measured.Height : height;
+			}
+			return new Size(width + margin.Left + margin.Right, height + margin.Top + margin.Bottom);
+		}
+
+		internal override void ArrangeCore(Rect finalRect)
+		{
+			ArrangeOverride(new Size(finalRect.Width, finalRect.Height));
+		}
+
 		internal static void SuspendSizeEvents()
 		{
 			s_sizeEventsSuspended++;
@@ -225,6 +315,7 @@ namespace System.Windows
 				_hasSize = true;
 				_size = size;
 				SizeChanged?.Invoke(this, new SizeChangedEventArgs(previousSize, size) { OriginalSource = this });
+				QueueLayoutUpdated();
 			}
 			foreach (UIElement child in new List<UIElement>(LogicalChildren))
 			{
@@ -238,6 +329,23 @@ namespace System.Windows
 		internal override void OnParentChanged()
 		{
 			UpdateActualSize();
+		}
+
+		private static void RaiseLayoutUpdated()
+		{
+			s_layoutUpdateQueued = false;
+			foreach (FrameworkElement element in s_layoutListeners.ToArray())
+			{
+				if (element.IsLive)
+				{
+					element._layoutUpdated?.Invoke(element, EventArgs.Empty);
+				}
+			}
+		}
+
+		private static void OnStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			(e.NewValue as Style)?.ApplyTo((FrameworkElement)d);
 		}
 
 		internal override void OnEnteredLiveTree()

@@ -10,22 +10,29 @@ namespace System.Windows
 {
 	public abstract class UIElement : DependencyObject
 	{
-		public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible));
+		public static readonly DependencyProperty VisibilityProperty = DependencyProperty.Register("Visibility", typeof(Visibility), typeof(UIElement), new PropertyMetadata(Visibility.Visible, OnVisibilityChanged));
 		public static readonly DependencyProperty OpacityProperty = DependencyProperty.Register("Opacity", typeof(double), typeof(UIElement), new PropertyMetadata(1.0));
 		public static readonly DependencyProperty RenderTransformProperty = DependencyProperty.Register("RenderTransform", typeof(Transform), typeof(UIElement), new PropertyMetadata(null));
 		public static readonly DependencyProperty RenderTransformOriginProperty = DependencyProperty.Register("RenderTransformOrigin", typeof(Point), typeof(UIElement), new PropertyMetadata(new Point()));
 		public static readonly DependencyProperty IsHitTestVisibleProperty = DependencyProperty.Register("IsHitTestVisible", typeof(bool), typeof(UIElement), new PropertyMetadata(true));
 		public static readonly DependencyProperty ClipProperty = DependencyProperty.Register("Clip", typeof(Geometry), typeof(UIElement), new PropertyMetadata(null));
+		public static readonly DependencyProperty CacheModeProperty = DependencyProperty.Register("CacheMode", typeof(CacheMode), typeof(UIElement), new PropertyMetadata(null));
 
 		public static readonly RoutedEvent MouseLeftButtonDownEvent = new RoutedEvent("MouseLeftButtonDown");
 		public static readonly RoutedEvent MouseLeftButtonUpEvent = new RoutedEvent("MouseLeftButtonUp");
 		internal static readonly RoutedEvent MouseMoveEvent = new RoutedEvent("MouseMove");
 		internal static readonly RoutedEvent LostMouseCaptureEvent = new RoutedEvent("LostMouseCapture");
 		internal static readonly RoutedEvent TapEvent = new RoutedEvent("Tap");
+		internal static readonly RoutedEvent GotFocusEvent = new RoutedEvent("GotFocus");
+		internal static readonly RoutedEvent LostFocusEvent = new RoutedEvent("LostFocus");
+		internal static readonly RoutedEvent ManipulationStartedEvent = new RoutedEvent("ManipulationStarted");
+		internal static readonly RoutedEvent ManipulationDeltaEvent = new RoutedEvent("ManipulationDelta");
+		internal static readonly RoutedEvent ManipulationCompletedEvent = new RoutedEvent("ManipulationCompleted");
 
 		private readonly List<RoutedHandler> _handlers = new List<RoutedHandler>();
 		private UIElement _parent;
 		private bool _isLive;
+		private Size _desiredSize;
 
 		public event MouseButtonEventHandler MouseLeftButtonDown
 		{
@@ -55,6 +62,36 @@ namespace System.Windows
 		{
 			add { AddHandler(TapEvent, value, false); }
 			remove { RemoveHandler(TapEvent, value); }
+		}
+
+		public event RoutedEventHandler GotFocus
+		{
+			add { AddHandler(GotFocusEvent, value, false); }
+			remove { RemoveHandler(GotFocusEvent, value); }
+		}
+
+		public event RoutedEventHandler LostFocus
+		{
+			add { AddHandler(LostFocusEvent, value, false); }
+			remove { RemoveHandler(LostFocusEvent, value); }
+		}
+
+		public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted
+		{
+			add { AddHandler(ManipulationStartedEvent, value, false); }
+			remove { RemoveHandler(ManipulationStartedEvent, value); }
+		}
+
+		public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta
+		{
+			add { AddHandler(ManipulationDeltaEvent, value, false); }
+			remove { RemoveHandler(ManipulationDeltaEvent, value); }
+		}
+
+		public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted
+		{
+			add { AddHandler(ManipulationCompletedEvent, value, false); }
+			remove { RemoveHandler(ManipulationCompletedEvent, value); }
 		}
 
 		public Visibility Visibility
@@ -92,6 +129,33 @@ namespace System.Windows
 			get { return (Geometry)GetValue(ClipProperty); }
 			set { SetValue(ClipProperty, value); }
 		}
+
+		public CacheMode CacheMode
+		{
+			get { return (CacheMode)GetValue(CacheModeProperty); }
+			set { SetValue(CacheModeProperty, value); }
+		}
+
+		/// <summary>
+		/// The size the last Measure asked for (there is no layout pass: only explicit Measure calls set it).
+		/// </summary>
+		public Size DesiredSize
+		{
+			get { return _desiredSize; }
+		}
+
+		/// <summary>
+		/// The element's own size: its actual width and height.
+		/// </summary>
+		public Size RenderSize
+		{
+			get { return OwnSize; }
+		}
+
+		/// <summary>
+		/// The element that has the focus (Control.Focus, a tap on a TextBox), or null.
+		/// </summary>
+		internal static UIElement FocusedElement { get; private set; }
 
 		/// <summary>
 		/// The element holding the mouse capture, which gets the moves and the release.
@@ -170,6 +234,22 @@ namespace System.Windows
 			RaiseRoutedEvent(this, LostMouseCaptureEvent, new MouseEventArgs(PhoneInput.RootPosition));
 		}
 
+		/// <summary>
+		/// Sets DesiredSize to the size the element asks for: collapsed elements ask for nothing.
+		/// </summary>
+		public void Measure(Size availableSize)
+		{
+			_desiredSize = Visibility == Visibility.Collapsed ? new Size() : MeasureCore(availableSize);
+		}
+
+		/// <summary>
+		/// Gives the element its slot. Positions still come from Canvas.Left/Top, Margin and RenderTransform.
+		/// </summary>
+		public void Arrange(Rect finalRect)
+		{
+			ArrangeCore(finalRect);
+		}
+
 		public GeneralTransform TransformToVisual(UIElement visual)
 		{
 			Matrix matrix = GetRootMatrix();
@@ -207,11 +287,45 @@ namespace System.Windows
 		/// </summary>
 		internal virtual Point GetLayoutOffset()
 		{
-			if (_parent is Canvas)
-			{
-				return new Point(Canvas.GetLeft(this), Canvas.GetTop(this));
-			}
+			return _parent == null ? new Point() : _parent.GetChildOffset(this);
+		}
+
+		/// <summary>
+		/// Where the parent puts a child (Canvas.Left/Top under a Canvas, minus the offsets in a ScrollViewer).
+		/// </summary>
+		internal virtual Point GetChildOffset(UIElement child)
+		{
 			return new Point();
+		}
+
+		internal virtual Size MeasureCore(Size availableSize)
+		{
+			return new Size();
+		}
+
+		internal virtual void ArrangeCore(Rect finalRect)
+		{
+		}
+
+		/// <summary>
+		/// Moves the focus: LostFocus on the element that had it, then GotFocus on the new one (both bubbling).
+		/// </summary>
+		internal static void MoveFocusTo(UIElement element)
+		{
+			UIElement previous = FocusedElement;
+			if (previous == element)
+			{
+				return;
+			}
+			FocusedElement = element;
+			if (previous != null)
+			{
+				RaiseRoutedEvent(previous, LostFocusEvent, new RoutedEventArgs());
+			}
+			if (element != null)
+			{
+				RaiseRoutedEvent(element, GotFocusEvent, new RoutedEventArgs());
+			}
 		}
 
 		/// <summary>
@@ -271,6 +385,7 @@ namespace System.Windows
 			}
 			child._parent = this;
 			child.OnParentChanged();
+			FrameworkElement.QueueLayoutUpdated();
 			if (_isLive)
 			{
 				child.EnterLiveTree();
@@ -285,6 +400,11 @@ namespace System.Windows
 			}
 			child._parent = null;
 			child.LeaveLiveTree();
+			if (FocusedElement != null && FocusedElement.IsInSubtreeOf(child))
+			{
+				MoveFocusTo(null);
+			}
+			FrameworkElement.QueueLayoutUpdated();
 		}
 
 		/// <summary>
@@ -329,6 +449,23 @@ namespace System.Windows
 		/// </summary>
 		internal virtual void OnRoutedEvent(RoutedEvent routedEvent, RoutedEventArgs e)
 		{
+		}
+
+		private bool IsInSubtreeOf(UIElement ancestor)
+		{
+			for (UIElement element = this; element != null; element = element._parent)
+			{
+				if (element == ancestor)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static void OnVisibilityChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			FrameworkElement.QueueLayoutUpdated();
 		}
 
 		private static void Invoke(Delegate handler, object sender, RoutedEventArgs e)

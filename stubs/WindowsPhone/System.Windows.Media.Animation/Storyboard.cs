@@ -7,7 +7,8 @@ namespace System.Windows.Media.Animation
 {
 	/// <summary>
 	/// Begin sets each child animation's end value on its target and raises Completed through the dispatcher (never for
-	/// a storyboard repeating forever). Stop puts back the values from before the first Begin.
+	/// a storyboard repeating forever). Stop puts back the values from before the first Begin. SkipToFill sets the end
+	/// values again.
 	/// </summary>
 	[ContentProperty("Children")]
 	public sealed class Storyboard : Timeline
@@ -81,6 +82,27 @@ namespace System.Windows.Media.Animation
 			{
 				int generation = _generation;
 				Dispatcher.Current.BeginInvoke(() => Complete(generation));
+			}
+		}
+
+		/// <summary>
+		/// Jumps to the end: the end values are there already since Begin, so they are only set again; a pending Completed
+		/// still comes through the dispatcher.
+		/// </summary>
+		public void SkipToFill()
+		{
+			if (!_isActive)
+			{
+				return;
+			}
+			foreach (Timeline child in _children)
+			{
+				PropertyPathTarget target = ResolveTarget(child);
+				object finalValue = child.GetFinalValue(target.GetValue());
+				if (finalValue != DependencyProperty.UnsetValue)
+				{
+					target.SetValue(finalValue);
+				}
 			}
 		}
 

@@ -25,6 +25,11 @@ namespace System.Windows
 			_timeSpan = TimeSpan.Zero;
 		}
 
+		public static implicit operator Duration(TimeSpan timeSpan)
+		{
+			return new Duration(timeSpan);
+		}
+
 		public static Duration Automatic
 		{
 			get { return new Duration(Kind.Automatic); }

@@ -9,9 +9,27 @@ namespace System.Windows
 {
 	public sealed class PropertyPath
 	{
+		private readonly DependencyProperty _property;
+
 		public PropertyPath(string path)
 		{
 			Path = path ?? throw new ArgumentNullException(nameof(path));
+		}
+
+		/// <summary>
+		/// A path of one dependency property (or, given text, the path the text spells).
+		/// </summary>
+		public PropertyPath(object parameter)
+		{
+			if (parameter is DependencyProperty property)
+			{
+				_property = property;
+				Path = "(" + property.OwnerType.Name + "." + property.Name + ")";
+			}
+			else
+			{
+				Path = parameter as string ?? throw new ArgumentException("A property path is a DependencyProperty or text.", nameof(parameter));
+			}
 		}
 
 		public string Path { get; }
@@ -27,6 +45,14 @@ namespace System.Windows
 		/// </summary>
 		internal PropertyPathTarget Resolve(object root)
 		{
+			if (_property != null)
+			{
+				if (!(root is DependencyObject target))
+				{
+					throw new InvalidOperationException("Property path '" + Path + "' needs a DependencyObject target.");
+				}
+				return new PropertyPathTarget(target, _property, null);
+			}
 			object current = root;
 			List<Step> steps = Parse();
 			for (int i = 0; i < steps.Count; i++)

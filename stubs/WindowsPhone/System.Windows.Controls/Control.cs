@@ -127,6 +127,11 @@ namespace System.Windows.Controls
 			{
 				_defaultStyleApplied = true;
 				DefaultStyles.Apply(this, DefaultStyleKey);
+				if (_templateRoot != null)
+				{
+					// The style's Template was applied as it was set.
+					return true;
+				}
 			}
 			ControlTemplate template = Template;
 			if (template == null)

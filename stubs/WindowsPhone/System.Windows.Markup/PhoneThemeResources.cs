@@ -1,5 +1,6 @@
-// Stand-in for the phone platform: the phone theme's resource keys as plain values (dark theme, blue accent).
+// Stand-in for the phone platform: the phone theme's resource keys as plain values (dark theme, blue accent, text styles).
 using System.Collections.Generic;
+using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace System.Windows.Markup
@@ -51,6 +52,15 @@ namespace System.Windows.Markup
 			{ "PhoneTouchTargetOverhang", () => new Thickness(12) },
 			{ "PhoneBorderThickness", () => new Thickness(3) },
 			{ "PhoneStrokeThickness", () => 3.0 },
+			{ "PhoneTextNormalStyle", () => TextStyle("Segoe WP", 20.0, Colors.White) },
+			{ "PhoneTextSubtleStyle", () => TextStyle("Segoe WP", 20.0, Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneTextSmallStyle", () => TextStyle("Segoe WP", 18.667, Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF)) },
+			{ "PhoneTextAccentStyle", () => TextStyle("Segoe WP Semibold", 20.0, Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2)) },
+			{ "PhoneTextLargeStyle", () => TextStyle("Segoe WP SemiLight", 32.0, Colors.White) },
+			{ "PhoneTextExtraLargeStyle", () => TextStyle("Segoe WP SemiLight", 42.667, Colors.White) },
+			{ "PhoneTextTitle1Style", () => TextStyle("Segoe WP SemiLight", 72.0, Colors.White) },
+			{ "PhoneTextTitle2Style", () => TextStyle("Segoe WP", 32.0, Colors.White) },
+			{ "PhoneTextTitle3Style", () => TextStyle("Segoe WP SemiLight", 22.667, Colors.White) },
 		};
 
 		internal static bool TryGet(string key, out object value)
@@ -62,6 +72,19 @@ namespace System.Windows.Markup
 			}
 			value = null;
 			return false;
+		}
+
+		/// <summary>
+		/// A TextBlock style of the theme: font, size, colour and the phone's horizontal margin.
+		/// </summary>
+		private static Style TextStyle(string fontFamily, double fontSize, Color foreground)
+		{
+			Style style = new Style(typeof(TextBlock));
+			style.Setters.Add(new Setter(TextBlock.FontFamilyProperty, new FontFamily(fontFamily)));
+			style.Setters.Add(new Setter(TextBlock.FontSizeProperty, fontSize));
+			style.Setters.Add(new Setter(TextBlock.ForegroundProperty, new SolidColorBrush(foreground)));
+			style.Setters.Add(new Setter(FrameworkElement.MarginProperty, new Thickness(12, 0, 12, 0)));
+			return style;
 		}
 	}
 }

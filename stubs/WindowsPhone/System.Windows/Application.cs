@@ -11,7 +11,7 @@ namespace System.Windows
 	public class Application
 	{
 		private UIElement _rootVisual;
-		private ResourceDictionary _resources = new ResourceDictionary();
+		private ResourceDictionary _resources = new ResourceDictionary { IncludesTheme = true };
 		private readonly List<object> _lifetimeObjects = new List<object>();
 
 		/// <summary>
@@ -66,7 +66,11 @@ namespace System.Windows
 		public ResourceDictionary Resources
 		{
 			get { return _resources; }
-			set { _resources = value ?? new ResourceDictionary(); }
+			set
+			{
+				_resources = value ?? new ResourceDictionary();
+				_resources.IncludesTheme = true;
+			}
 		}
 
 		/// <summary>

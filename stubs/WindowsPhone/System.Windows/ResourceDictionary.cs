@@ -1,5 +1,6 @@
 // Stand-in for the phone platform: System.Windows.ResourceDictionary, keyed resources of an element or the application.
 using System.Collections.Generic;
+using System.Windows.Markup;
 using System.Windows.Media.Animation;
 
 namespace System.Windows
@@ -8,6 +9,12 @@ namespace System.Windows
 	{
 		private readonly Dictionary<object, object> _items = new Dictionary<object, object>();
 		private FrameworkElement _owner;
+
+		/// <summary>
+		/// True for the application's resources, which also answer the phone theme's keys (as on the phone, where the
+		/// theme is merged into them).
+		/// </summary>
+		internal bool IncludesTheme { get; set; }
 
 		/// <summary>
 		/// The element whose Resources this is; storyboards in it resolve Storyboard.TargetName from there.
@@ -27,7 +34,14 @@ namespace System.Windows
 
 		public object this[object key]
 		{
-			get { return _items.TryGetValue(key, out object value) ? value : null; }
+			get
+			{
+				if (_items.TryGetValue(key, out object value))
+				{
+					return value;
+				}
+				return IncludesTheme && key is string name && PhoneThemeResources.TryGet(name, out object themeValue) ? themeValue : null;
+			}
 			set
 			{
 				_items[key] = value;
@@ -43,7 +57,7 @@ namespace System.Windows
 
 		public bool Contains(object key)
 		{
-			return _items.ContainsKey(key);
+			return _items.ContainsKey(key) || (IncludesTheme && key is string name && PhoneThemeResources.TryGet(name, out _));
 		}
 
 		private void Adopt(object value)

@@ -1,14 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using FantasiaPhone;
 using Fantasia.Imaging;
-using Fantasia.Imaging.Geometry;
 using System.ComponentModel;
 
 namespace FantasiaPhone

@@ -5,6 +5,7 @@ namespace FantasiaPhone
 	using System.Windows.Controls;
 	using System.Windows.Media.Animation;
 	using System.Windows.Navigation;
+	using Microsoft.Phone.Controls;
 
 	using Fantasia.Imaging;
 

@@ -2,7 +2,6 @@ using System;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using System.IO.IsolatedStorage;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 
 namespace FantasiaPhone
@@ -16,6 +15,15 @@ namespace FantasiaPhone
         public TipOverlay()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Called by a page that is left while the overlay shows: the page's handlers are dropped.
+        /// </summary>
+        public void ReleaseResources()
+        {
+            UseCurrent = null;
+            OpenOrTakePicture = null;
         }
 
         private void UseCurrent_Click(object sender, RoutedEventArgs e)

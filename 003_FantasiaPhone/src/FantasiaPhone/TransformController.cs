@@ -92,6 +92,42 @@ namespace FantasiaPhone
         }
 
         /// <summary>
+        /// Places the picture at scale with its unturned top-left corner at (translateX, translateY),
+        /// keeping its angle, and tells the owner.
+        /// </summary>
+        public void SetTransform(float scale, float translateX, float translateY)
+        {
+            SetTransform(scale, translateX, translateY, (float)_transform.Rotation);
+        }
+
+        /// <summary>
+        /// Places and turns the picture, and tells the owner.
+        /// </summary>
+        public void SetTransform(float scale, float translateX, float translateY, float angle)
+        {
+            _scale = scale;
+            _transform.TranslateX = translateX;
+            _transform.TranslateY = translateY;
+            _transform.Rotation = angle;
+            RaiseUpdate();
+        }
+
+        public void GetTransformValues(out float scale, out float translateX, out float translateY)
+        {
+            scale = _scale;
+            translateX = (float)_transform.TranslateX;
+            translateY = (float)_transform.TranslateY;
+        }
+
+        /// <summary>
+        /// Tells the owner the picture's size and angle again, after it changed the transform itself.
+        /// </summary>
+        public void UpdateObject()
+        {
+            RaiseUpdate();
+        }
+
+        /// <summary>
         /// The picture's rectangle before its rotation.
         /// </summary>
         public Rect GetBoundsAtZeroRotation()
@@ -289,6 +325,9 @@ namespace FantasiaPhone
             if (scale < minScale) scale = minScale;
             double zoom = scale / _scaleAtPinch;
             double turn = angle - _pinchAngle;
+            // The finger line's angle jumps by 360 degrees where it crosses the negative X axis.
+            if (turn > 180) turn -= 360;
+            else if (turn <= -180) turn += 360;
 
             // The picture centre keeps its place relative to the fingers: its offset from their
             // middle is scaled and turned with them.

@@ -170,7 +170,7 @@ namespace System.Windows.Markup
 				{
 					foreach (XAttribute attribute in element.Attributes())
 					{
-						ApplyAttribute(element, instance, attribute);
+						ApplyAttribute(element, instance, type, attribute);
 					}
 				}
 				finally
@@ -195,7 +195,7 @@ namespace System.Windows.Markup
 				}
 				foreach (XAttribute attribute in attributes)
 				{
-					ApplyAttribute(element, instance, attribute);
+					ApplyAttribute(element, instance, type, attribute);
 				}
 				foreach (XNode node in element.Nodes())
 				{
@@ -275,7 +275,11 @@ namespace System.Windows.Markup
 			}
 		}
 
-		private void ApplyAttribute(XElement element, object instance, XAttribute attribute)
+		/// <summary>
+		/// <paramref name="declaredType"/> is the element's type as the XAML names it: its members are the ones set, as
+		/// for the root of a code-behind class that hides a member of its base with one of the same name.
+		/// </summary>
+		private void ApplyAttribute(XElement element, object instance, Type declaredType, XAttribute attribute)
 		{
 			if (attribute.IsNamespaceDeclaration)
 			{
@@ -319,7 +323,7 @@ namespace System.Windows.Markup
 				ApplySetterAttribute(setter, name, attribute);
 				return;
 			}
-			if (!SetMember(instance, name, attribute.Value, attribute))
+			if (!SetMember(instance, declaredType, name, attribute.Value, attribute))
 			{
 				throw Error(attribute, instance.GetType().FullName + " has no property or event '" + name + "'");
 			}
@@ -379,7 +383,7 @@ namespace System.Windows.Markup
 				}
 				return;
 			}
-			if (ownerType.IsInstanceOfType(instance) && SetMember(instance, propertyName, attribute.Value, attribute))
+			if (ownerType.IsInstanceOfType(instance) && SetMember(instance, ownerType, propertyName, attribute.Value, attribute))
 			{
 				return;
 			}
@@ -389,15 +393,15 @@ namespace System.Windows.Markup
 		/// <summary>
 		/// Sets a property or hooks an event of <paramref name="instance"/> from attribute text; false when it has neither.
 		/// </summary>
-		private bool SetMember(object instance, string name, string text, XObject location)
+		private bool SetMember(object instance, Type declaredType, string name, string text, XObject location)
 		{
-			EventInfo eventInfo = instance.GetType().GetEvent(name, BindingFlags.Public | BindingFlags.Instance);
+			EventInfo eventInfo = declaredType.GetEvent(name, BindingFlags.Public | BindingFlags.Instance);
 			if (eventInfo != null)
 			{
 				HookEvent(instance, eventInfo, text.Trim(), location);
 				return true;
 			}
-			PropertyInfo property = FindProperty(instance.GetType(), name);
+			PropertyInfo property = FindProperty(declaredType, name);
 			if (property == null)
 			{
 				return false;
@@ -464,7 +468,7 @@ namespace System.Windows.Markup
 				Invoke(propertyElement, () => setter.Invoke(null, new[] { instance, Coerce(value, valueType, propertyElement) }));
 				return;
 			}
-			PropertyInfo property = FindProperty(instance.GetType(), propertyName);
+			PropertyInfo property = FindProperty(ownerType, propertyName);
 			if (property == null)
 			{
 				throw Error(propertyElement, instance.GetType().FullName + " has no property '" + propertyName + "'");
@@ -474,7 +478,7 @@ namespace System.Windows.Markup
 				string text = propertyElement.Value;
 				if (!string.IsNullOrWhiteSpace(text))
 				{
-					SetMember(instance, propertyName, text.Trim(), propertyElement);
+					SetMember(instance, ownerType, propertyName, text.Trim(), propertyElement);
 				}
 				return;
 			}

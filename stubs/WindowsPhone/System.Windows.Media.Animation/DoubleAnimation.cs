@@ -34,6 +34,11 @@ namespace System.Windows.Media.Animation
 
 		internal override object GetFinalValue(object currentValue)
 		{
+			if (AutoReverse)
+			{
+				double? from = From;
+				return from.HasValue ? (object)from.Value : DependencyProperty.UnsetValue;
+			}
 			double? to = To;
 			if (to.HasValue)
 			{

@@ -4,6 +4,7 @@ namespace System.Windows.Media.Animation
 	public abstract class Timeline : DependencyObject
 	{
 		public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(Duration), typeof(Timeline), new PropertyMetadata(Duration.Automatic));
+		public static readonly DependencyProperty AutoReverseProperty = DependencyProperty.Register("AutoReverse", typeof(bool), typeof(Timeline), new PropertyMetadata(false));
 		public static readonly DependencyProperty RepeatBehaviorProperty = DependencyProperty.Register("RepeatBehavior", typeof(RepeatBehavior), typeof(Timeline), new PropertyMetadata(new RepeatBehavior(1.0)));
 
 		public event EventHandler Completed;
@@ -12,6 +13,15 @@ namespace System.Windows.Media.Animation
 		{
 			get { return (Duration)GetValue(DurationProperty); }
 			set { SetValue(DurationProperty, value); }
+		}
+
+		/// <summary>
+		/// When set the animation plays back to its start, so it leaves its start value (From, else the value it found).
+		/// </summary>
+		public bool AutoReverse
+		{
+			get { return (bool)GetValue(AutoReverseProperty); }
+			set { SetValue(AutoReverseProperty, value); }
 		}
 
 		public RepeatBehavior RepeatBehavior

@@ -83,7 +83,8 @@ namespace System.Windows
 
 		/// <summary>
 		/// Opens a resource: "/Assembly;component/path" (embedded resource of that assembly), or a relative path (embedded
-		/// in the application's assembly, else a file beside the program). Null when there is none.
+		/// in the application's assembly, else a file beside the program). A missing picture (.png, .jpg) is a blank
+		/// placeholder picture, since the app's art is not in the sources; anything else missing gives null.
 		/// </summary>
 		public static StreamResourceInfo GetResourceStream(Uri uriResource)
 		{
@@ -91,7 +92,8 @@ namespace System.Windows
 			{
 				throw new ArgumentNullException(nameof(uriResource));
 			}
-			Stream stream = ComponentResources.Open(uriResource, Current?.GetType().Assembly);
+			Stream stream = ComponentResources.Open(uriResource, Current?.GetType().Assembly)
+				?? PlaceholderArt.Open(uriResource.IsAbsoluteUri ? uriResource.AbsolutePath : uriResource.OriginalString);
 			return stream == null ? null : new StreamResourceInfo(stream, null);
 		}
 

@@ -190,7 +190,9 @@ namespace FantasiaPhone
             GradientMark mark = (GradientMark)sender;
             mark.ResetRopeLengthExtension();
             mark.ReleaseMouseCapture();
-            if (!_isMoving) {
+            // A mark pulled off in one long move was deleted before the move counted as a move, so
+            // its release selected the deleted mark (Tag -1) and the next CurrentColor failed.
+            if (!_isMoving && (int)mark.Tag >= 0) {
                 int num = Gradients.Count;
                 var marks = panelMarks.Children;
                 // The loop relies on panelMarks holding exactly one mark per gradient entry.

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using Fantasia.Imaging.Silverlight.Utilities;
 
 namespace FantasiaPhone
 {
@@ -24,7 +25,19 @@ namespace FantasiaPhone
         public Color Color
         {
             get { return _color; }
-            set { _color = value; ColorChanged(); }
+            set
+            {
+                _color = value;
+                // A colour set in code left the picker mark where the last touch was; it now goes to
+                // the place on the strip that shows the colour (the strip is the line picker turned
+                // upright, as in UpdateColor).
+                int x, y;
+                ColorHelper.GetLinePickerCoordinatesFromColor(_color.R, _color.G, _color.B, out x, out y);
+                _brushPicker.Color = _color;
+                Canvas.SetLeft(panelPicker, 60 - y - 1);
+                Canvas.SetTop(panelPicker, x);
+                ColorChanged();
+            }
         }
 
         private Color _color = Colors.White;

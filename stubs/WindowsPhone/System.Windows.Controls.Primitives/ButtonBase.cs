@@ -14,11 +14,6 @@ namespace System.Windows.Controls.Primitives
 
 		public event RoutedEventHandler Click;
 
-		public bool IsPressed
-		{
-			get { return _isPressed; }
-		}
-
 		protected virtual void OnClick()
 		{
 			Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });

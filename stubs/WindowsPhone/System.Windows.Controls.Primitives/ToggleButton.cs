@@ -2,30 +2,21 @@
 namespace System.Windows.Controls.Primitives
 {
 	/// <summary>
-	/// A click toggles IsChecked (false, true, and null too when IsThreeState) before Click is raised. Checked, Unchecked
-	/// and Indeterminate follow every change of IsChecked, from a click, from code or from XAML.
+	/// A click toggles IsChecked before Click is raised. Checked or Unchecked follows every change of IsChecked, from a
+	/// click, from code or from XAML.
 	/// </summary>
 	public class ToggleButton : ButtonBase
 	{
 		public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register("IsChecked", typeof(bool?), typeof(ToggleButton), new PropertyMetadata(false, OnIsCheckedChanged));
-		public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(ToggleButton), new PropertyMetadata(false));
 
 		public event RoutedEventHandler Checked;
 
 		public event RoutedEventHandler Unchecked;
 
-		public event RoutedEventHandler Indeterminate;
-
 		public bool? IsChecked
 		{
 			get { return (bool?)GetValue(IsCheckedProperty); }
 			set { SetValue(IsCheckedProperty, value); }
-		}
-
-		public bool IsThreeState
-		{
-			get { return (bool)GetValue(IsThreeStateProperty); }
-			set { SetValue(IsThreeStateProperty, value); }
 		}
 
 		protected override void OnClick()
@@ -36,15 +27,7 @@ namespace System.Windows.Controls.Primitives
 
 		protected internal virtual void OnToggle()
 		{
-			bool? isChecked = IsChecked;
-			if (isChecked == true)
-			{
-				IsChecked = IsThreeState ? (bool?)null : false;
-			}
-			else
-			{
-				IsChecked = isChecked.HasValue;
-			}
+			IsChecked = IsChecked != true;
 		}
 
 		protected virtual void OnChecked(RoutedEventArgs e)
@@ -57,11 +40,6 @@ namespace System.Windows.Controls.Primitives
 			Unchecked?.Invoke(this, e);
 		}
 
-		protected virtual void OnIndeterminate(RoutedEventArgs e)
-		{
-			Indeterminate?.Invoke(this, e);
-		}
-
 		private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			ToggleButton button = (ToggleButton)d;
@@ -71,13 +49,9 @@ namespace System.Windows.Controls.Primitives
 			{
 				button.OnChecked(args);
 			}
-			else if (value == false)
-			{
-				button.OnUnchecked(args);
-			}
 			else
 			{
-				button.OnIndeterminate(args);
+				button.OnUnchecked(args);
 			}
 		}
 	}

@@ -10,7 +10,6 @@ namespace System.Windows.Controls
 	{
 		public static readonly DependencyProperty ChildProperty = DependencyProperty.Register("Child", typeof(UIElement), typeof(Border), new PropertyMetadata(null, OnChildPropertyChanged));
 		public static readonly DependencyProperty BackgroundProperty = DependencyProperty.Register("Background", typeof(Brush), typeof(Border), new PropertyMetadata(null));
-		public static readonly DependencyProperty BorderBrushProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof(Border), new PropertyMetadata(null));
 		public static readonly DependencyProperty BorderThicknessProperty = DependencyProperty.Register("BorderThickness", typeof(Thickness), typeof(Border), new PropertyMetadata(new Thickness()));
 		public static readonly DependencyProperty PaddingProperty = DependencyProperty.Register("Padding", typeof(Thickness), typeof(Border), new PropertyMetadata(new Thickness()));
 
@@ -24,12 +23,6 @@ namespace System.Windows.Controls
 		{
 			get { return (Brush)GetValue(BackgroundProperty); }
 			set { SetValue(BackgroundProperty, value); }
-		}
-
-		public Brush BorderBrush
-		{
-			get { return (Brush)GetValue(BorderBrushProperty); }
-			set { SetValue(BorderBrushProperty, value); }
 		}
 
 		public Thickness BorderThickness

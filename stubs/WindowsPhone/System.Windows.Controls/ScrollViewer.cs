@@ -49,22 +49,22 @@ namespace System.Windows.Controls
 			get { return ActualHeight; }
 		}
 
-		public double ExtentWidth
+		internal double ExtentWidth
 		{
 			get { return MeasureExtent().Width; }
 		}
 
-		public double ExtentHeight
+		internal double ExtentHeight
 		{
 			get { return MeasureExtent().Height; }
 		}
 
-		public double ScrollableWidth
+		internal double ScrollableWidth
 		{
 			get { return Math.Max(0, ExtentWidth - ViewportWidth); }
 		}
 
-		public double ScrollableHeight
+		internal double ScrollableHeight
 		{
 			get { return Math.Max(0, ExtentHeight - ViewportHeight); }
 		}

@@ -30,37 +30,10 @@ namespace System.Windows.Controls
 			set { SetValue(TextWrappingProperty, value); }
 		}
 
-		public int SelectionStart
-		{
-			get { return _selectionStart; }
-			set { Select(value, _selectionLength); }
-		}
-
-		public int SelectionLength
-		{
-			get { return _selectionLength; }
-			set { Select(_selectionStart, value); }
-		}
-
-		public string SelectedText
-		{
-			get { return Text.Substring(_selectionStart, _selectionLength); }
-		}
-
-		public void Select(int start, int length)
-		{
-			if (start < 0 || length < 0)
-			{
-				throw new ArgumentOutOfRangeException(start < 0 ? nameof(start) : nameof(length));
-			}
-			int textLength = Text.Length;
-			_selectionStart = Math.Min(start, textLength);
-			_selectionLength = Math.Min(length, textLength - _selectionStart);
-		}
-
 		public void SelectAll()
 		{
-			Select(0, Text.Length);
+			_selectionStart = 0;
+			_selectionLength = Text.Length;
 		}
 
 		/// <summary>
@@ -72,7 +45,8 @@ namespace System.Windows.Controls
 			string before = text.Substring(0, _selectionStart);
 			string after = text.Substring(_selectionStart + _selectionLength);
 			Text = before + typed + after;
-			Select(before.Length + typed.Length, 0);
+			_selectionStart = before.Length + typed.Length;
+			_selectionLength = 0;
 		}
 
 		protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)

@@ -1,4 +1,4 @@
-// Stand-in for the phone platform: System.Windows.Input.ManipulationDelta, a movement of one finger (no pinch: the scale stays 1).
+// Stand-in for the phone platform: System.Windows.Input.ManipulationDelta, a movement of one finger.
 namespace System.Windows.Input
 {
 	public sealed class ManipulationDelta
@@ -6,11 +6,8 @@ namespace System.Windows.Input
 		internal ManipulationDelta(Point translation)
 		{
 			Translation = translation;
-			Scale = new Point(1, 1);
 		}
 
 		public Point Translation { get; }
-
-		public Point Scale { get; }
 	}
 }

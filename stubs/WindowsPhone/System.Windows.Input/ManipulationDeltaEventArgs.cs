@@ -3,27 +3,15 @@ namespace System.Windows.Input
 {
 	public sealed class ManipulationDeltaEventArgs : RoutedEventArgs
 	{
-		internal ManipulationDeltaEventArgs(UIElement container, Point origin, ManipulationDelta delta, ManipulationDelta cumulative)
+		internal ManipulationDeltaEventArgs(ManipulationDelta delta)
 		{
-			ManipulationContainer = container;
-			ManipulationOrigin = origin;
 			DeltaManipulation = delta;
-			CumulativeManipulation = cumulative;
 		}
 
-		public UIElement ManipulationContainer { get; }
-
-		public Point ManipulationOrigin { get; }
-
 		/// <summary>
-		/// The movement since the last delta.
+		/// The movement since the last delta, in the coordinates of the element the finger went down on.
 		/// </summary>
 		public ManipulationDelta DeltaManipulation { get; }
-
-		/// <summary>
-		/// The movement since the finger went down.
-		/// </summary>
-		public ManipulationDelta CumulativeManipulation { get; }
 
 		public bool Handled
 		{

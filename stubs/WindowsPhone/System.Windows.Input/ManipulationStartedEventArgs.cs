@@ -3,18 +3,9 @@ namespace System.Windows.Input
 {
 	public sealed class ManipulationStartedEventArgs : RoutedEventArgs
 	{
-		internal ManipulationStartedEventArgs(UIElement container, Point origin)
+		internal ManipulationStartedEventArgs()
 		{
-			ManipulationContainer = container;
-			ManipulationOrigin = origin;
 		}
-
-		public UIElement ManipulationContainer { get; }
-
-		/// <summary>
-		/// Where the finger went down, in the container's coordinates.
-		/// </summary>
-		public Point ManipulationOrigin { get; }
 
 		public bool Handled
 		{

@@ -13,7 +13,6 @@ namespace System.Windows.Input
 	{
 		private static UIElement s_pressed;
 		private static Matrix s_pressedMatrix;
-		private static Point s_pressedPosition;
 		private static Point s_lastPosition;
 
 		/// <summary>
@@ -41,10 +40,9 @@ namespace System.Windows.Input
 			s_pressedMatrix = element.GetRootMatrix();
 			RootPosition = s_pressedMatrix.Transform(positionInElement);
 			Touch.RaiseFrameReported(TouchAction.Down, RootPosition);
-			s_pressedPosition = positionInElement;
 			s_lastPosition = positionInElement;
 			UIElement.RaiseRoutedEvent(element, UIElement.MouseLeftButtonDownEvent, new MouseButtonEventArgs(RootPosition));
-			UIElement.RaiseRoutedEvent(element, UIElement.ManipulationStartedEvent, new ManipulationStartedEventArgs(element, positionInElement));
+			UIElement.RaiseRoutedEvent(element, UIElement.ManipulationStartedEvent, new ManipulationStartedEventArgs());
 		}
 
 		/// <summary>
@@ -64,27 +62,23 @@ namespace System.Windows.Input
 			if (positionInElement != last)
 			{
 				ManipulationDelta delta = new ManipulationDelta(new Point(positionInElement.X - last.X, positionInElement.Y - last.Y));
-				ManipulationDelta cumulative = new ManipulationDelta(new Point(positionInElement.X - s_pressedPosition.X, positionInElement.Y - s_pressedPosition.Y));
-				UIElement.RaiseRoutedEvent(pressed, UIElement.ManipulationDeltaEvent, new ManipulationDeltaEventArgs(pressed, s_pressedPosition, delta, cumulative));
+				UIElement.RaiseRoutedEvent(pressed, UIElement.ManipulationDeltaEvent, new ManipulationDeltaEventArgs(delta));
 			}
 		}
 
 		/// <summary>
 		/// Lifts the finger: Touch.FrameReported (Up), then MouseLeftButtonUp on the capturing or pressed element, bubbling;
-		/// the mouse capture ends; then ManipulationCompleted on the pressed element, bubbling.
+		/// the mouse capture ends.
 		/// </summary>
 		public static void Release(Point positionInElement)
 		{
 			RequirePressed();
 			RootPosition = s_pressedMatrix.Transform(positionInElement);
-			UIElement pressed = s_pressed;
-			UIElement target = UIElement.MouseCaptor ?? pressed;
+			UIElement target = UIElement.MouseCaptor ?? s_pressed;
 			s_pressed = null;
 			Touch.RaiseFrameReported(TouchAction.Up, RootPosition);
 			UIElement.RaiseRoutedEvent(target, UIElement.MouseLeftButtonUpEvent, new MouseButtonEventArgs(RootPosition));
 			UIElement.MouseCaptor?.ReleaseMouseCapture();
-			ManipulationDelta total = new ManipulationDelta(new Point(positionInElement.X - s_pressedPosition.X, positionInElement.Y - s_pressedPosition.Y));
-			UIElement.RaiseRoutedEvent(pressed, UIElement.ManipulationCompletedEvent, new ManipulationCompletedEventArgs(pressed, s_pressedPosition, total));
 		}
 
 		/// <summary>

@@ -11,7 +11,6 @@ namespace System.Windows.Shapes
 		public static readonly DependencyProperty StrokeDashArrayProperty = DependencyProperty.Register("StrokeDashArray", typeof(DoubleCollection), typeof(Shape), new PropertyMetadata(null));
 		public static readonly DependencyProperty StrokeDashOffsetProperty = DependencyProperty.Register("StrokeDashOffset", typeof(double), typeof(Shape), new PropertyMetadata(0.0));
 		public static readonly DependencyProperty StrokeDashCapProperty = DependencyProperty.Register("StrokeDashCap", typeof(PenLineCap), typeof(Shape), new PropertyMetadata(PenLineCap.Flat));
-		public static readonly DependencyProperty StretchProperty = DependencyProperty.Register("Stretch", typeof(Stretch), typeof(Shape), new PropertyMetadata(Stretch.None));
 
 		public Brush Fill
 		{
@@ -47,12 +46,6 @@ namespace System.Windows.Shapes
 		{
 			get { return (PenLineCap)GetValue(StrokeDashCapProperty); }
 			set { SetValue(StrokeDashCapProperty, value); }
-		}
-
-		public Stretch Stretch
-		{
-			get { return (Stretch)GetValue(StretchProperty); }
-			set { SetValue(StretchProperty, value); }
 		}
 	}
 }

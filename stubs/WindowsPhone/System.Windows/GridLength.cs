@@ -39,21 +39,6 @@ namespace System.Windows
 			get { return _unitType; }
 		}
 
-		public bool IsAuto
-		{
-			get { return _unitType == GridUnitType.Auto; }
-		}
-
-		public bool IsStar
-		{
-			get { return _unitType == GridUnitType.Star; }
-		}
-
-		public bool IsAbsolute
-		{
-			get { return _unitType == GridUnitType.Pixel; }
-		}
-
 		public bool Equals(GridLength other)
 		{
 			return _unitType == other._unitType && _value.Equals(other._value);

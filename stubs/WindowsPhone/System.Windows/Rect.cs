@@ -18,14 +18,6 @@ namespace System.Windows
 		{
 		}
 
-		/// <summary>
-		/// The smallest rectangle holding both points.
-		/// </summary>
-		public Rect(Point point1, Point point2)
-			: this(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y), Math.Abs(point2.X - point1.X), Math.Abs(point2.Y - point1.Y))
-		{
-		}
-
 		public double X { get; set; }
 
 		public double Y { get; set; }

@@ -27,7 +27,6 @@ namespace System.Windows
 		internal static readonly RoutedEvent LostFocusEvent = new RoutedEvent("LostFocus");
 		internal static readonly RoutedEvent ManipulationStartedEvent = new RoutedEvent("ManipulationStarted");
 		internal static readonly RoutedEvent ManipulationDeltaEvent = new RoutedEvent("ManipulationDelta");
-		internal static readonly RoutedEvent ManipulationCompletedEvent = new RoutedEvent("ManipulationCompleted");
 
 		private readonly List<RoutedHandler> _handlers = new List<RoutedHandler>();
 		private UIElement _parent;
@@ -86,12 +85,6 @@ namespace System.Windows
 		{
 			add { AddHandler(ManipulationDeltaEvent, value, false); }
 			remove { RemoveHandler(ManipulationDeltaEvent, value); }
-		}
-
-		public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted
-		{
-			add { AddHandler(ManipulationCompletedEvent, value, false); }
-			remove { RemoveHandler(ManipulationCompletedEvent, value); }
 		}
 
 		public Visibility Visibility

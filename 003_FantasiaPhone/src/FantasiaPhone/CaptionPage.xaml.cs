@@ -219,7 +219,9 @@ namespace FantasiaPhone
                     progressBar.IsLoading = false;
                     btnOK.Visibility = Visibility.Visible;
                     panelSaved.Visibility = Visibility.Visible;
-                    if ( Globals.SaveTo == Globals.SaveLocation.Email )
+                    // The mail links to the uploaded picture, so it is opened only when the upload
+                    // succeeded.
+                    if ( Globals.SaveTo == Globals.SaveLocation.Email && item.Error == null )
                     {
                         EmailComposeTask task = new EmailComposeTask();
                         task.Subject = "Check out this pic";
@@ -398,7 +400,8 @@ namespace FantasiaPhone
 
                 pic.SaveJpeg(stream, pic.PixelWidth, pic.PixelHeight, 0, quality);
                 // The stream is rewound so that the media library reads the JPEG from its start.
-                // The uploads use GetBuffer instead, which ignores the position.
+                // The uploads use ToArray instead, which ignores the position. (GetBuffer would also
+                // upload the stream's unused capacity after the JPEG.)
                 stream.Seek(0, SeekOrigin.Begin);
 
                 String caption = textCaption.Text;
@@ -433,7 +436,7 @@ namespace FantasiaPhone
                                 filename = Guid.NewGuid().ToString("N") + ".jpg";
                             }
                             
-                            Facebook.Api.QueueFileUploadAmazonS3(Facebook.Api.AmazonS3BucketUri, "image/jpeg", stream.GetBuffer(), string.Format("{0}/{1}", Facebook.Api.AmazonS3BucketUri.OriginalString, filename),
+                            Facebook.Api.QueueFileUploadAmazonS3(Facebook.Api.AmazonS3BucketUri, "image/jpeg", stream.ToArray(), string.Format("{0}/{1}", Facebook.Api.AmazonS3BucketUri.OriginalString, filename),
                                 new WebWorkItem.CompletedHandler(FileUpload_Completed),
                                  new string[] { "acl", "public-read", "success_action_status", "201", "key", filename });
 
@@ -448,7 +451,7 @@ namespace FantasiaPhone
                         progressBar.IsLoading = true;
                         btnOK.Visibility = Visibility.Collapsed;
                         panelSaved.Visibility = Visibility.Visible;
-                        Facebook.Api.QueueFileUpload(Facebook.Api.PostPhotoUri, Globals.AccessToken, "image/jpeg", stream.GetBuffer(), new WebWorkItem.CompletedHandler(FileUpload_Completed),
+                        Facebook.Api.QueueFileUpload(Facebook.Api.PostPhotoUri, Globals.AccessToken, "image/jpeg", stream.ToArray(), new WebWorkItem.CompletedHandler(FileUpload_Completed),
                             new string[] { "message", caption });
                         break;
                     case Globals.SaveLocation.Phone:

@@ -406,8 +406,9 @@ namespace FantasiaPhone
 
         private void SetFromImageSource(Stream source)
         {
-            _bitmap = Globals.DecodeImage(source);
-            SetFromBitmap(_bitmap);
+            // The decoded photo is not kept in _bitmap: that field tells which bitmap the clone
+            // layer shows, and holding the photo there made SetCloneLayerBitmap skip the preview.
+            SetFromBitmap(Globals.DecodeImage(source));
         }
 
         private void SetFromBitmap(WriteableBitmap bitmap)

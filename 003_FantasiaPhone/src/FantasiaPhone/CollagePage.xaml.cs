@@ -1276,6 +1276,9 @@ namespace FantasiaPhone
             }
             ShowSaveDialog(false);
             SetView(ViewType.SelectFrame);
+            // The discarded frame is forgotten, or tapping it again would be taken for a second
+            // tap on the current frame and do nothing.
+            _currentFrameInfo = null;
         }
 
         private void btnSaveCancel_Click(object sender, RoutedEventArgs e)

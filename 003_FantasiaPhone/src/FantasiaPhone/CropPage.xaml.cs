@@ -114,6 +114,14 @@ namespace FantasiaPhone
 			// only through its buttons.
 			base.OnBackKeyPress(e);
 			
+			// An open region selector is closed first; before this the key toggled the save
+			// prompt and the selector could not be closed with it.
+			if (_cropDialog.BackKeyPressed())
+			{
+				e.Cancel = true;
+				return;
+			}
+
 			if (_isSaveVisible)
 			{
 				ShowSaveDialog(false);

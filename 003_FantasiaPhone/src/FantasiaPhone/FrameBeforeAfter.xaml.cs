@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Microsoft.Windows;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 

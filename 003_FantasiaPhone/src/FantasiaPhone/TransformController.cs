@@ -136,21 +136,21 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Shows the whole picture as large as it fits in rect, centred on it. Without keepRotation
-        /// the picture is turned upright first.
+        /// Shows the whole picture, at its current angle, as large as it fits in rect, centred on
+        /// it. The callers that want it upright set the rotation to 0 first. No caller animates.
         /// </summary>
-        public void Fit(Rect rect, bool keepRotation)
+        public void Fit(Rect rect, bool animate)
         {
-            Place(rect, keepRotation, false);
+            Place(rect, false);
         }
 
         /// <summary>
-        /// Covers rect with the picture at the smallest scale that does, centred on it. Without
-        /// keepRotation the picture is turned upright first.
+        /// Covers rect with the picture, at its current angle, at the smallest scale that does,
+        /// centred on it.
         /// </summary>
-        public void Fill(Rect rect, bool keepRotation)
+        public void Fill(Rect rect, bool animate)
         {
-            Place(rect, keepRotation, true);
+            Place(rect, true);
         }
 
         /// <summary>
@@ -168,9 +168,9 @@ namespace FantasiaPhone
             transform.TranslateY = rect.Y + (rect.Height - image.Height) / 2;
         }
 
-        private void Place(Rect rect, bool keepRotation, bool cover)
+        private void Place(Rect rect, bool cover)
         {
-            double angle = keepRotation ? _transform.Rotation : 0;
+            double angle = _transform.Rotation;
             double radians = angle * Math.PI / 180;
             double cos = Math.Abs(Math.Cos(radians));
             double sin = Math.Abs(Math.Sin(radians));

@@ -348,9 +348,18 @@ namespace System.Windows
 			(e.NewValue as Style)?.ApplyTo((FrameworkElement)d);
 		}
 
+		/// <summary>
+		/// Loaded comes through the dispatcher, as on the phone, so handlers added just after the element joined still get it.
+		/// </summary>
 		internal override void OnEnteredLiveTree()
 		{
-			Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+			Dispatcher.BeginInvoke(() =>
+			{
+				if (IsLive)
+				{
+					Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+				}
+			});
 		}
 
 		internal override void OnLeftLiveTree()

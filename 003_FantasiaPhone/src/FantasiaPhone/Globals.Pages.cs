@@ -4,10 +4,12 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
 using Fantasia;
 using Fantasia.Imaging.Silverlight;
+using Fantasia.Imaging.Silverlight.Utilities;
 using Microsoft.Phone;
 using Microsoft.Phone.Info;
 using Microsoft.Phone.Marketplace;
@@ -434,6 +436,46 @@ namespace FantasiaPhone
             ColorPickerTipShown = Read(settings, "ColorPickerTipShown", ColorPickerTipShown);
             TutorialGradientShown = Read(settings, "TutorialGradientShown", TutorialGradientShown);
             FineColorPickerActivatedAtLeastOnce = Read(settings, "FineColorPickerActivatedAtLeastOnce", FineColorPickerActivatedAtLeastOnce);
+
+            int[] colors = Read<int[]>(settings, "Colors", null);
+            if (colors != null)
+            {
+                ReadColor(colors, 0, CurrentColor);
+                ReadColor(colors, 5, CurrentBackgroundColor);
+                for (int i = 0; i < RecentAndSavedColors.Length && 10 + i * 5 < colors.Length; i++)
+                {
+                    ReadColor(colors, 10 + i * 5, RecentAndSavedColors[i]);
+                    RecentAndSavedBrushes[i].Color = RecentAndSavedColors[i].Color;
+                }
+            }
+
+            BrushSettings[] brushSettings = Read<BrushSettings[]>(settings, "BrushSettings", null);
+            if (brushSettings != null)
+            {
+                BrushSettings[] current = AllBrushSettings();
+                for (int i = 0; i < current.Length && i < brushSettings.Length; i++)
+                {
+                    current[i].FaceType = brushSettings[i].FaceType;
+                    Array.Copy(brushSettings[i].FaceSettings, current[i].FaceSettings, Math.Min(brushSettings[i].FaceSettings.Length, current[i].FaceSettings.Length));
+                }
+                Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
+                Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
+            }
+            CurrentBrushType = (Fantasia.Brushes.BrushType)Read(settings, "BrushType", (int)Fantasia.Brushes.BrushType.Paint);
+
+            MainImage = LoadImage();
+
+            Facebook.Api.AppId = FacebookAppId;
+            string server = Environment.GetEnvironmentVariable(FacebookServerSetting);
+            if (!string.IsNullOrEmpty(server))
+            {
+                Facebook.Api.GraphRootUrl = server;
+                Facebook.Api.PostPhotoUri = new Uri(server + "/me/photos", UriKind.Absolute);
+                Facebook.Api.PostMessageUri = new Uri(server + "/me/feed", UriKind.Absolute);
+                Facebook.Api.LoadFriendsUri = new Uri(server + "/me/friends", UriKind.Absolute);
+                Facebook.Api.AmazonS3BucketUri = new Uri(server + "/s3/example-bucket", UriKind.Absolute);
+                Facebook.Api.LoginRedirectUrl = server + "/connect/login_success.html";
+            }
         }
 
         /// <summary>
@@ -458,7 +500,101 @@ namespace FantasiaPhone
             settings["ColorPickerTipShown"] = ColorPickerTipShown;
             settings["TutorialGradientShown"] = TutorialGradientShown;
             settings["FineColorPickerActivatedAtLeastOnce"] = FineColorPickerActivatedAtLeastOnce;
+
+            int[] colors = new int[10 + RecentAndSavedColors.Length * 5];
+            WriteColor(colors, 0, CurrentColor);
+            WriteColor(colors, 5, CurrentBackgroundColor);
+            for (int i = 0; i < RecentAndSavedColors.Length; i++)
+            {
+                WriteColor(colors, 10 + i * 5, RecentAndSavedColors[i]);
+            }
+            settings["Colors"] = colors;
+            settings["BrushSettings"] = AllBrushSettings();
+            settings["BrushType"] = (int)CurrentBrushType;
             settings.Save();
+
+            SaveImage(MainImage);
+        }
+
+        /// <summary>
+        /// The app's id at the Graph API; the real one is not in the sources.
+        /// </summary>
+        public const string FacebookAppId = "123456";
+
+        /// <summary>
+        /// The environment value, read at start, that points the Graph and S3 addresses at a server such as
+        /// http://127.0.0.1:8085 (the stand-in in stubs/FacebookServer).
+        /// </summary>
+        public const string FacebookServerSetting = "FANTASIA_FACEBOOK_SERVER";
+
+        private const string ImageFileName = "MainImage.dat";
+
+        private static BrushSettings[] AllBrushSettings()
+        {
+            return new[] { BrushSettingsPaint, BrushSettingsHighlight, BrushSettingsLight, BrushSettingsHdr, BrushSettingsSmudge,
+                BrushSettingsDirtyPaint, BrushSettingsDarkMakeup, BrushSettingsLightMakeup, BrushSettingsTint };
+        }
+
+        private static void WriteColor(int[] to, int index, ColorInfo color)
+        {
+            to[index] = ColorHelper.IntFromColor(color.Color);
+            to[index + 1] = color.X;
+            to[index + 2] = color.Y;
+            to[index + 3] = color.FineX;
+            to[index + 4] = color.FineY;
+        }
+
+        private static void ReadColor(int[] from, int index, ColorInfo color)
+        {
+            int c = from[index];
+            color.Color = Color.FromArgb((byte)(c >> 24), (byte)(c >> 16), (byte)(c >> 8), (byte)c);
+            color.X = from[index + 1];
+            color.Y = from[index + 2];
+            color.FineX = from[index + 3];
+            color.FineY = from[index + 4];
+        }
+
+        /// <summary>
+        /// Keeps the picture being edited, pixel for pixel, in the isolated storage.
+        /// </summary>
+        private static void SaveImage(ImageData image)
+        {
+            if (image == null)
+            {
+                return;
+            }
+
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var writer = new BinaryWriter(store.CreateFile(ImageFileName)))
+            {
+                writer.Write(image.Width);
+                writer.Write(image.Height);
+                foreach (int pixel in image.CommitSurface.Pixels)
+                {
+                    writer.Write(pixel);
+                }
+            }
+        }
+
+        private static ImageData LoadImage()
+        {
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (!store.FileExists(ImageFileName))
+                {
+                    return null;
+                }
+
+                using (var reader = new BinaryReader(store.OpenFile(ImageFileName, FileMode.Open, FileAccess.Read)))
+                {
+                    var bitmap = new WriteableBitmap(reader.ReadInt32(), reader.ReadInt32());
+                    for (int i = 0; i < bitmap.Pixels.Length; i++)
+                    {
+                        bitmap.Pixels[i] = reader.ReadInt32();
+                    }
+                    return new ImageData(bitmap);
+                }
+            }
         }
 
         private static T Read<T>(IsolatedStorageSettings settings, string key, T defaultValue)

@@ -22,7 +22,31 @@ namespace FantasiaPhone
 
         public static bool NewStrokeEnabled;
 
-        public static FullscreenState FullscreenState { get; set; }
+        private static FullscreenState _fullscreenState = FullscreenState.MainBarShowing;
+
+        /// <summary>
+        /// Whether the main page shows its bar; the page follows through FullscreenStateChanged.
+        /// </summary>
+        public static FullscreenState FullscreenState
+        {
+            get { return _fullscreenState; }
+            set
+            {
+                if (_fullscreenState == value)
+                    return;
+
+                _fullscreenState = value;
+                if (FullscreenStateChanged != null)
+                    FullscreenStateChanged();
+            }
+        }
+
+        public static NotificationHandler FullscreenStateChanged;
+
+        /// <summary>
+        /// Set by the main page, which shows the new-stroke button for the current brush.
+        /// </summary>
+        public static NotificationHandler NewStrokeButtonStateChanged;
 
         #region Brush settings
 
@@ -108,6 +132,8 @@ namespace FantasiaPhone
 
         public static void UpdateNewStrokeButtonState()
         {
+            if (NewStrokeButtonStateChanged != null)
+                NewStrokeButtonStateChanged();
         }
 
         /// <summary>

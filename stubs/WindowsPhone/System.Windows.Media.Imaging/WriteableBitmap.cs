@@ -46,7 +46,10 @@ namespace System.Windows.Media.Imaging
 			if (image != null && image.Source is BitmapSource source && source.PixelWidth > 0 && source.PixelHeight > 0)
 			{
 				Matrix toRoot = Matrix.Multiply(image.GetRootMatrix(), root.GetRootMatrix().Invert());
-				Draw(source, image.ActualWidth / source.PixelWidth, image.ActualHeight / source.PixelHeight, Matrix.Multiply(toRoot, toBitmap), image.Opacity);
+				// An image given no size shows its picture at the picture's own size.
+				double width = double.IsNaN(image.Width) ? source.PixelWidth : image.ActualWidth;
+				double height = double.IsNaN(image.Height) ? source.PixelHeight : image.ActualHeight;
+				Draw(source, width / source.PixelWidth, height / source.PixelHeight, Matrix.Multiply(toRoot, toBitmap), image.Opacity);
 			}
 
 			foreach (UIElement child in element.LogicalChildren)

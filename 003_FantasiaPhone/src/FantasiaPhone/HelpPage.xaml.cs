@@ -1,0 +1,12 @@
+namespace FantasiaPhone
+{
+    using Microsoft.Phone.Controls;
+
+    public partial class HelpPage : PhoneApplicationPage
+    {
+        public HelpPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,197 @@
+// The start: stands in for the phone's part of running the app. It creates the app, launches it on /MainPage.xaml and
+// pumps the dispatcher until the app closes. Standard input is the touch screen and the keys, one command a line:
+//   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
+//                                 such as barFile/rootPanel is the element rootPanel inside the element barFile
+//   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps to (x2, y2), release
+//   back                          the Back key
+//   wait <ms>                     let the app run for a while
+//   screen <file.png>             write what the shown page's pictures show (480 x 800) to a PNG file
+//   close                         close the app (also at the end of the input)
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using Microsoft.Phone;
+using Microsoft.Phone.Shell;
+using Dispatcher = System.Windows.Threading.Dispatcher;
+
+namespace PhoneHost
+{
+	public static class Program
+	{
+		private static readonly TimeSpan FrameTime = TimeSpan.FromMilliseconds(33);
+
+		public static int Main(string[] args)
+		{
+			if (args.Length > 0)
+			{
+				PhoneHostSettings.PictureFile = Path.GetFullPath(args[0]);
+			}
+
+			var commands = new BlockingCollection<string>();
+			var reader = new Thread(() =>
+			{
+				string line;
+				while ((line = Console.ReadLine()) != null)
+				{
+					commands.Add(line);
+				}
+				commands.Add("close");
+			}) { IsBackground = true };
+
+			new FantasiaPhone.App();
+			PhoneLifetime.Launch();
+			reader.Start();
+
+			var clock = Stopwatch.StartNew();
+			TimeSpan last = TimeSpan.Zero;
+			DateTime busyUntil = DateTime.MinValue;
+			while (!PhoneLifetime.IsClosed)
+			{
+				string command;
+				if (DateTime.Now >= busyUntil && commands.TryTake(out command))
+				{
+					busyUntil = Run(command.Trim());
+				}
+
+				Dispatcher.Pump(clock.Elapsed - last);
+				last = clock.Elapsed;
+				Thread.Sleep(FrameTime);
+			}
+			Console.WriteLine("[phone] the app closed");
+			return 0;
+		}
+
+		/// <summary>
+		/// Runs one command; returns until when the next one waits.
+		/// </summary>
+		private static DateTime Run(string command)
+		{
+			string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+			{
+				return DateTime.MinValue;
+			}
+
+			try
+			{
+				switch (words[0])
+				{
+					case "tap":
+						PhoneInput.Tap(Find(words[1]), words.Length > 3 ? new Point(double.Parse(words[2]), double.Parse(words[3])) : new Point(1, 1));
+						break;
+					case "drag":
+						Drag(Find(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), new Point(double.Parse(words[4]), double.Parse(words[5])));
+						break;
+					case "back":
+						PhoneInput.Back();
+						break;
+					case "wait":
+						return DateTime.Now.AddMilliseconds(double.Parse(words[1]));
+					case "screen":
+						Screen(words[1]);
+						break;
+					case "close":
+						PhoneLifetime.Close();
+						break;
+					default:
+						Console.WriteLine("[phone] unknown command: " + command);
+						break;
+				}
+			}
+			catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is ArgumentException)
+			{
+				Console.WriteLine("[phone] " + command + ": " + ex.Message);
+			}
+			return DateTime.MinValue;
+		}
+
+		private static void Drag(UIElement element, Point from, Point to)
+		{
+			PhoneInput.Press(element, from);
+			for (int step = 1; step <= 10; step++)
+			{
+				Dispatcher.Pump(FrameTime);
+				PhoneInput.Move(new Point(from.X + (to.X - from.X) * step / 10, from.Y + (to.Y - from.Y) * step / 10));
+			}
+			PhoneInput.Release(to);
+		}
+
+		/// <summary>
+		/// The element of that name on the shown page, looked up in the page and in the controls it holds; each part of a
+		/// path "a/b" is looked up inside the element found for the part before it.
+		/// </summary>
+		private static UIElement Find(string path)
+		{
+			UIElement found = PhoneLifetime.RootFrame.Content as UIElement;
+			foreach (string name in path.Split('/'))
+			{
+				found = Find(found as FrameworkElement, name);
+				if (found == null)
+				{
+					throw new ArgumentException("no element named " + path + " on the shown page");
+				}
+			}
+			return found;
+		}
+
+		private static UIElement Find(FrameworkElement element, string name)
+		{
+			if (element == null)
+			{
+				return null;
+			}
+			if (element.Name == name)
+			{
+				return element;
+			}
+			if (element.FindName(name) is UIElement named)
+			{
+				return named;
+			}
+
+			object content = element is Panel panel ? panel.Children : element is ContentControl control ? control.Content
+				: element is UserControl user ? user.Content : (element as Border)?.Child;
+			if (content is UIElementCollection children)
+			{
+				foreach (UIElement child in children)
+				{
+					UIElement inChild = Find(child as FrameworkElement, name);
+					if (inChild != null)
+					{
+						return inChild;
+					}
+				}
+				return null;
+			}
+			return Find(content as FrameworkElement, name);
+		}
+
+		private static void Screen(string file)
+		{
+			var screen = new WriteableBitmap(480, 800);
+			screen.Render((UIElement)PhoneLifetime.RootFrame.Content, null);
+			using (Stream stream = File.Create(file))
+			{
+				var png = new StbImageWriteSharp.ImageWriter();
+				var rgba = new byte[480 * 800 * 4];
+				for (int i = 0; i < screen.Pixels.Length; i++)
+				{
+					int p = screen.Pixels[i];
+					int a = (p >> 24) & 0xFF;
+					rgba[i * 4] = (byte)(a == 0 ? 0 : ((p >> 16) & 0xFF) * 255 / a);
+					rgba[i * 4 + 1] = (byte)(a == 0 ? 0 : ((p >> 8) & 0xFF) * 255 / a);
+					rgba[i * 4 + 2] = (byte)(a == 0 ? 0 : (p & 0xFF) * 255 / a);
+					rgba[i * 4 + 3] = (byte)a;
+				}
+				png.WritePng(rgba, 480, 800, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+			}
+			Console.WriteLine("[phone] screen written to " + file);
+		}
+	}
+}

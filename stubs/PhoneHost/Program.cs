@@ -53,14 +53,14 @@ namespace PhoneHost
 			DateTime busyUntil = DateTime.MinValue;
 			while (!PhoneLifetime.IsClosed)
 			{
+				Dispatcher.Pump(clock.Elapsed - last);
+				last = clock.Elapsed;
+
 				string command;
-				if (DateTime.Now >= busyUntil && commands.TryTake(out command))
+				if (!PhoneLifetime.IsClosed && DateTime.Now >= busyUntil && commands.TryTake(out command))
 				{
 					busyUntil = Run(command.Trim());
 				}
-
-				Dispatcher.Pump(clock.Elapsed - last);
-				last = clock.Elapsed;
 				Thread.Sleep(FrameTime);
 			}
 			Console.WriteLine("[phone] the app closed");
@@ -126,7 +126,7 @@ namespace PhoneHost
 		/// The element of that name on the shown page, looked up in the page and in the controls it holds; each part of a
 		/// path "a/b" is looked up inside the element found for the part before it.
 		/// </summary>
-		private static UIElement Find(string path)
+		public static UIElement Find(string path)
 		{
 			UIElement found = PhoneLifetime.RootFrame.Content as UIElement;
 			foreach (string name in path.Split('/'))

@@ -1,12 +1,13 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Fantasia;
 using Fantasia.Tools;
 using FantasiaPhone;
 
-namespace Tests.Fantasia
+namespace Tests
 {
 	/// <summary>
 	/// A picture and a tool driven the way ImageFrame drives them.
@@ -48,6 +49,26 @@ namespace Tests.Fantasia
 		{
 			double r = (pixel >> 16) & 0xFF, g = (pixel >> 8) & 0xFF, b = pixel & 0xFF;
 			return (Math.Atan2(Math.Sqrt(3) * (g - b), 2 * r - g - b) * 180 / Math.PI + 360) % 360;
+		}
+
+		/// <summary>
+		/// A pixel rounded to steps of 10, for pictures that went through JPEG.
+		/// </summary>
+		public static Color Near(int pixel)
+		{
+			return Color.FromArgb((byte)(pixel >> 24), (byte)(((pixel >> 16 & 0xFF) + 5) / 10 * 10), (byte)(((pixel >> 8 & 0xFF) + 5) / 10 * 10), (byte)(((pixel & 0xFF) + 5) / 10 * 10));
+		}
+
+		public static void Drag(UIElement element, Point from, Point to)
+		{
+			PhoneInput.Press(element, from);
+			for (int step = 1; step <= 10; step++)
+			{
+				System.Windows.Threading.Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
+				PhoneInput.Move(new Point(from.X + (to.X - from.X) * step / 10, from.Y + (to.Y - from.Y) * step / 10));
+			}
+			PhoneInput.Release(to);
+			System.Windows.Threading.Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
 		}
 
 		public static Color At(ImageData image, int x, int y)

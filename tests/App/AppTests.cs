@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Fantasia.Brushes;
+using FantasiaPhone;
+using Microsoft.Phone;
+using Microsoft.Phone.Marketplace;
+using Microsoft.Phone.Shell;
+using Microsoft.Phone.Tasks;
+using Xunit;
+using Dispatcher = System.Windows.Threading.Dispatcher;
+using Program = PhoneHost.Program;
+
+namespace Tests.App
+{
+	/// <summary>
+	/// The app as the start command runs it: launched on MainPage, driven through its pages.
+	/// </summary>
+	public class AppTests : IDisposable
+	{
+		private readonly string _picture = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N") + ".jpg");
+
+		public AppTests()
+		{
+			Pictures.WriteJpeg(_picture, 120, 90, (x, y) => (30, 120, 200));
+			PhoneHostSettings.PictureFile = _picture;
+			new FantasiaPhone.App();
+			PhoneLifetime.Launch();
+			Pump();
+		}
+
+		public void Dispose()
+		{
+			LicenseInformation.SetIsTrialForTests(true);
+			File.Delete(_picture);
+		}
+
+		private static void Pump()
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
+			}
+		}
+
+		private static object Page
+		{
+			get { return PhoneLifetime.RootFrame.Content; }
+		}
+
+		private static void Tap(string path)
+		{
+			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
+			Pump();
+		}
+
+		private static void FileMenu(string entry)
+		{
+			Tap("barFile/rootPanel");
+			Tap(entry);
+		}
+
+		[Fact]
+		public void OpenTakeAndStartPictures()
+		{
+			Assert.IsType<MainPage>(Page);
+
+			FileMenu("btnOpen");
+			Assert.Equal(120, Globals.MainImage.Width);
+			Assert.Equal(Color.FromArgb(255, 30, 120, 200), Painting.Near(Globals.MainImage.CommitSurface.Pixels[10 * 120 + 10]));
+
+			FileMenu("btnNew");
+			Assert.True(Globals.MainImage.CommitSurface.Pixels.All(p => p == unchecked((int)0xFFFFFFFF)));
+
+			FileMenu("btnCamera");
+			Assert.Equal(90, Globals.MainImage.Height);
+			Assert.True(Globals.MainImage.CanUndo());
+		}
+
+		[Fact]
+		public void PaintWithTheBrushAndColourChosenInThePanelThenUndoAndRedo()
+		{
+			FileMenu("btnNew");
+			Tap("barBrush/rootPanel");
+			var panel = (BrushAndColorControl)((ContentControl)Program.Find("dialogHost")).Content;
+			var tiles = (Panel)((FrameworkElement)panel.FindName("listBrush")).FindName("panelRoot");
+			PhoneInput.Tap(tiles.Children[0], new Point(5, 5));
+			PhoneInput.Tap(Program.Find("colorPickerVert/panelTouchTarget"), new Point(30, 300));
+			Color chosen = Globals.CurrentColor.Color;
+			Assert.NotEqual(BrushType.NotSet, Globals.CurrentBrushType);
+			PhoneInput.Back();
+			Pump();
+			Assert.Null(((ContentControl)Program.Find("dialogHost")).Content);
+
+			int[] before = Globals.MainImage.CommitSurface.CloneData();
+			Painting.Drag(Program.Find("frameRoot"), new Point(100, 400), new Point(380, 400));
+			int[] after = Globals.MainImage.CommitSurface.CloneData();
+			int changed = Enumerable.Range(0, after.Length).First(i => after[i] != before[i]);
+			Assert.InRange(Math.Abs(Painting.Hue(after[changed]) - Painting.Hue(ColorHelperInt(chosen))), 0, 20);
+
+			Tap("barUndo/rootPanel");
+			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+			Tap("barRedo/rootPanel");
+			Assert.Equal(after, Globals.MainImage.CommitSurface.Pixels);
+		}
+
+		private static int ColorHelperInt(Color c)
+		{
+			return (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;
+		}
+
+		[Fact]
+		public void EveryFileMenuEntryReachesItsPageOrTask()
+		{
+			foreach (var entry in new[] { ("btnHelp", typeof(HelpPage)), ("btnSettings", typeof(SettingsPage)), ("btnSearch", typeof(SearchPage)),
+				("btnSave", typeof(TrialPage)), ("btnShare", typeof(TrialPage)), ("btnEmail", typeof(TrialPage)) })
+			{
+				FileMenu(entry.Item1);
+				Assert.IsType(entry.Item2, Page);
+				PhoneInput.Back();
+				Pump();
+				Assert.IsType<MainPage>(Page);
+			}
+
+			ShownTasks.Clear();
+			foreach (var entry in new[] { "btnTutorials", "btnVote", "btnFeedback", "btnRate" })
+			{
+				FileMenu(entry);
+				PhoneInput.Back();
+				Pump();
+			}
+			Assert.Equal(new[] { typeof(WebBrowserTask), typeof(WebBrowserTask), typeof(EmailComposeTask), typeof(MarketplaceReviewTask) }, ShownTasks.Tasks.Select(t => t.GetType()));
+
+			FileMenu("btnPartnerApp");
+			var fileOps = (FileOpsControl)((ContentControl)Program.Find("dialogHost")).Content;
+			Assert.IsType<PartnerAppControl>(((Panel)fileOps.FindName("rootPanel")).Children.Last());
+
+			LicenseInformation.SetIsTrialForTests(false);
+			PhoneInput.Back();
+			Pump();
+			FileMenu("btnSave");
+			Assert.IsType<CaptionPage>(Page);
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using FantasiaPhone;
+using Xunit;
+
+namespace Tests.App
+{
+	/// <summary>
+	/// The start command, run as a user runs it, twice, with its own isolated storage.
+	/// </summary>
+	public class StartTests : IDisposable
+	{
+		private readonly string _folder = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+
+		public StartTests()
+		{
+			Directory.CreateDirectory(_folder);
+			Pictures.WriteJpeg(Path.Combine(_folder, "picture.jpg"), 200, 150, (x, y) => (x, y, 128));
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(_folder, true);
+		}
+
+		private string Start(string input)
+		{
+			var start = new ProcessStartInfo("dotnet")
+			{
+				WorkingDirectory = _folder,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+			};
+			start.ArgumentList.Add(typeof(PhoneHost.Program).Assembly.Location);
+			start.ArgumentList.Add("picture.jpg");
+			start.Environment["XDG_DATA_HOME"] = Path.Combine(_folder, "data");
+			using (Process host = Process.Start(start))
+			{
+				host.StandardInput.Write(input);
+				host.StandardInput.Close();
+				string output = host.StandardOutput.ReadToEnd();
+				Assert.True(host.WaitForExit(60000));
+				return output;
+			}
+		}
+
+		[Fact]
+		public void ClosedAndStartedAgainTheAppComesBackAsItWas()
+		{
+			string first = Start("tap barBrush/rootPanel\ntap colorPickerVert/panelTouchTarget 30 300\nback\n" +
+				"tap barFile/rootPanel\ntap btnOpen\nwait 300\ndrag frameRoot 150 340 300 450\nscreen edited.png\nclose\n");
+			Assert.True(File.Exists(Path.Combine(_folder, "edited.png")), first);
+
+			Start("wait 300\nscreen restarted.png\ntap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen painted.png\n");
+
+			Assert.Equal(File.ReadAllBytes(Path.Combine(_folder, "edited.png")), File.ReadAllBytes(Path.Combine(_folder, "restarted.png")));
+			var painted = Pictures.Read(Path.Combine(_folder, "painted.png"));
+			int stroke = Enumerable.Range(100, 280).Select(x => (400 * painted.Width + x) * 4).First(i => painted.Data[i] != 255 || painted.Data[i + 1] != 255);
+			int picked = Globals.Bitmaps.LineColorPicker.Pixels[29 * 364 + 300];
+			int strokePixel = (painted.Data[stroke] << 16) | (painted.Data[stroke + 1] << 8) | painted.Data[stroke + 2];
+			Assert.InRange(Math.Abs(Painting.Hue(strokePixel) - Painting.Hue(picked)), 0, 20);
+		}
+	}
+}

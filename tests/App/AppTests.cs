@@ -34,8 +34,13 @@ namespace Tests.App
 			Pump();
 		}
 
+		/// <summary>
+		/// Leaves the main page, so its picture frame stops following the frames and gestures of the tests after.
+		/// </summary>
 		public void Dispose()
 		{
+			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
+			Pump();
 			LicenseInformation.SetIsTrialForTests(true);
 			File.Delete(_picture);
 		}

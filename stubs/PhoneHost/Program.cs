@@ -1,5 +1,7 @@
 // The start: stands in for the phone's part of running the app. It creates the app, launches it on /MainPage.xaml and
-// pumps the dispatcher until the app closes. Standard input is the touch screen and the keys, one command a line:
+// pumps the dispatcher until the app closes. Its arguments: the picture the photo chooser and the camera hand back, and
+// optionally "--open <file>", a file another app hands over through the app's file association. Standard input is the
+// touch screen and the keys, one command a line:
 //   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
 //                                 such as barFile/rootPanel is the element rootPanel inside the element barFile
 //   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps to (x2, y2), release
@@ -18,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone;
 using Microsoft.Phone.Shell;
+using Windows.Phone.Storage.SharedAccess;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 
 namespace PhoneHost
@@ -33,6 +36,13 @@ namespace PhoneHost
 				PhoneHostSettings.PictureFile = Path.GetFullPath(args[0]);
 			}
 
+			// "--open <file>": another app hands the file to this one, which starts through its file association.
+			Uri startPage = null;
+			if (args.Length > 2 && args[1] == "--open")
+			{
+				startPage = new Uri("/FileTypeAssociation?fileToken=" + SharedStorageAccessManager.ShareFile(Path.GetFullPath(args[2])), UriKind.Relative);
+			}
+
 			var commands = new BlockingCollection<string>();
 			var reader = new Thread(() =>
 			{
@@ -45,7 +55,7 @@ namespace PhoneHost
 			}) { IsBackground = true };
 
 			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
+			PhoneLifetime.Launch(startPage);
 			reader.Start();
 
 			var clock = Stopwatch.StartNew();

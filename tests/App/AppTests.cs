@@ -12,6 +12,7 @@ using Microsoft.Phone;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
+using Windows.Phone.Storage.SharedAccess;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using Program = PhoneHost.Program;
@@ -85,6 +86,19 @@ namespace Tests.App
 			FileMenu("btnCamera");
 			Assert.Equal(90, Globals.MainImage.Height);
 			Assert.True(Globals.MainImage.CanUndo());
+		}
+
+		[Fact]
+		public void AFileHandedOverThroughTheFileAssociationOpensOnTheMainPage()
+		{
+			FileMenu("btnNew");
+			string token = SharedStorageAccessManager.ShareFile(_picture);
+
+			PhoneLifetime.RootFrame.Navigate(new Uri("/FileTypeAssociation?fileToken=" + token, UriKind.Relative));
+			Pump();
+
+			Assert.IsType<MainPage>(Page);
+			Assert.Equal(Color.FromArgb(255, 30, 120, 200), Painting.Near(Globals.MainImage.CommitSurface.Pixels[0]));
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ namespace FantasiaPhone
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.IO;
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
@@ -12,6 +13,8 @@ namespace FantasiaPhone
     using Fantasia.Tools;
     using Microsoft.Phone.Controls;
     using Microsoft.Phone.Tasks;
+    using Windows.Phone.Storage.SharedAccess;
+    using Windows.Storage;
 
     /// <summary>
     /// The home page: the picture being painted, the bar with the file menu, the brush and colour
@@ -86,6 +89,13 @@ namespace FantasiaPhone
                     Globals.MainImage.Invalidate();
                 }
                 Globals.SavePixelsIfAny = null;
+            }
+
+            // Another app hands a picture through the file association (CustomURIMapper).
+            string fileToken;
+            if (e.NavigationMode == NavigationMode.New && NavigationContext.QueryString.TryGetValue("fileToken", out fileToken))
+            {
+                OpenSharedFile(fileToken);
             }
 
             imageFrame.SetImage(Globals.MainImage);
@@ -297,6 +307,16 @@ namespace FantasiaPhone
                 return;
 
             Globals.MainImage.SetNewImage(Globals.DecodeImage(e.ChosenPhoto), "Open");
+        }
+
+        private async void OpenSharedFile(string fileToken)
+        {
+            string name = SharedStorageAccessManager.GetSharedFileName(fileToken);
+            StorageFile file = await SharedStorageAccessManager.CopySharedFileAsync(ApplicationData.Current.LocalFolder, name, NameCollisionOption.ReplaceExisting, fileToken);
+            using (Stream stream = await file.OpenStreamForReadAsync())
+            {
+                Globals.MainImage.SetNewImage(Globals.DecodeImage(stream), "Open");
+            }
         }
 
         private void New_Click()

@@ -48,8 +48,37 @@ namespace FantasiaPhone
         {
             switch (effect)
             {
+                case SelectedEffect.AdjustCieLAB: return new AdjustCieLABFilter();
+                case SelectedEffect.AdjustRGB: return new AdjustRGBFilter();
+                case SelectedEffect.AutoFix: return new AutoFixFilter();
+                case SelectedEffect.BrightContSatGamma: return new BrightContSatGammaFilter();
+                case SelectedEffect.ColorSelect: return new ColorSelectFilter();
+                case SelectedEffect.ColorSwap: return new ColorSwapFilter();
+                case SelectedEffect.Colorize: return new ColorizeFilter();
+                case SelectedEffect.CrossC41: return new CrossC41Filter();
+                case SelectedEffect.Dramatic: return new DramaticFilter();
+                case SelectedEffect.Gradient: return new GradientFilter();
+                case SelectedEffect.GradientLight: return new GradientLightFilter();
+                case SelectedEffect.GradientMap: return new GradientMapFilter();
+                case SelectedEffect.GradientThreshold: return new GradientThresholdFilter();
+                case SelectedEffect.LifelikeColors: return new LifelikeColorsFilter();
+                case SelectedEffect.Lomo: return new LomoFilter();
                 case SelectedEffect.Negative: return new NegativeFilter();
+                case SelectedEffect.OldPhoto: return new OldPhotoFilter();
+                case SelectedEffect.OverlayGrunge: return new OverlayGrungeFilter();
+                case SelectedEffect.OverlayLight: return new OverlayLightFilter();
+                case SelectedEffect.Porta: return new PortaFilter();
+                case SelectedEffect.Recolor: return new RecolorFilter();
+                case SelectedEffect.RemoveTint: return new RemoveTintFilter();
                 case SelectedEffect.Sepia: return new SepiaFilter();
+                case SelectedEffect.SimulatedHdr: return new SimulatedHdrFilter();
+                case SelectedEffect.SoftLight: return new SoftLightFilter();
+                case SelectedEffect.Solarize: return new SolarizeFilter();
+                case SelectedEffect.Spotlight: return new SpotlightFilter();
+                case SelectedEffect.Threshold: return new ThresholdFilter();
+                case SelectedEffect.Vignette: return new VignetteFilter();
+                case SelectedEffect.VignetteOverlay: return new VignetteOverlayFilter();
+                case SelectedEffect.Vintage: return new VintageFilter();
                 default: throw new NotSupportedException("No filter for the effect " + effect);
             }
         }
@@ -58,6 +87,41 @@ namespace FantasiaPhone
         {
             switch (effect)
             {
+                case SelectedEffect.ColorSelect:
+                    var colorSelect = (ColorSelectFilter)filter;
+                    AddPositionControl("colour to keep", colorSelect.Position, value => colorSelect.Position = value);
+                    break;
+                case SelectedEffect.ColorSwap:
+                    var colorSwap = (ColorSwapFilter)filter;
+                    AddHorizontalSwitch("red and blue", "red and green", colorSwap.SwapRedGreen, value => colorSwap.SwapRedGreen = value);
+                    break;
+                case SelectedEffect.Gradient:
+                    var gradient = (GradientFilter)filter;
+                    AddGradientEdit(gradient.Gradients, value => gradient.Gradients = value);
+                    AddOrientationControl(gradient.Orientation, value => gradient.Orientation = value);
+                    break;
+                case SelectedEffect.GradientLight:
+                    var gradientLight = (GradientLightFilter)filter;
+                    AddGradientEdit(gradientLight.Gradients, value => gradientLight.Gradients = value);
+                    AddOrientationControl(gradientLight.Orientation, value => gradientLight.Orientation = value);
+                    break;
+                case SelectedEffect.GradientMap:
+                case SelectedEffect.GradientThreshold:
+                    var gradientEffect = (GradientEffectFilter)filter;
+                    AddGradientEdit(gradientEffect.Gradients, value => gradientEffect.Gradients = value);
+                    break;
+                case SelectedEffect.OverlayLight:
+                    var overlayLight = (OverlayLightFilter)filter;
+                    AddFitSelectControl(value => overlayLight.Fit = value);
+                    break;
+                case SelectedEffect.Spotlight:
+                    var spotlight = (SpotlightFilter)filter;
+                    AddPositionControl("light at", spotlight.Center, value => spotlight.Center = value);
+                    break;
+                case SelectedEffect.Vignette:
+                    var vignette = (VignetteFilter)filter;
+                    AddBooleanControl("white", vignette.White, value => vignette.White = value);
+                    break;
             }
         }
 

@@ -101,5 +101,38 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             double dy = y - cy * Height;
             return System.Math.Sqrt(dx * dx + dy * dy) * 2 / System.Math.Sqrt((double)Width * Width + (double)Height * Height);
         }
+
+        /// <summary>
+        /// The luminance of every pixel averaged over the square of side 2 * radius + 1 around
+        /// it (a box blur through running sums).
+        /// </summary>
+        protected int[] BlurredLuminance(int[] source, int radius)
+        {
+            int width = Width;
+            int height = Height;
+            long[] sums = new long[(width + 1) * (height + 1)];
+            for (int y = 0; y < height; y++)
+            {
+                long row = 0;
+                for (int x = 0; x < width; x++)
+                {
+                    row += PixelLuminance(source[y * width + x]);
+                    sums[(y + 1) * (width + 1) + x + 1] = sums[y * (width + 1) + x + 1] + row;
+                }
+            }
+
+            int[] blurred = new int[width * height];
+            for (int y = 0; y < height; y++)
+            {
+                int y0 = System.Math.Max(0, y - radius), y1 = System.Math.Min(height, y + radius + 1);
+                for (int x = 0; x < width; x++)
+                {
+                    int x0 = System.Math.Max(0, x - radius), x1 = System.Math.Min(width, x + radius + 1);
+                    long sum = sums[y1 * (width + 1) + x1] - sums[y0 * (width + 1) + x1] - sums[y1 * (width + 1) + x0] + sums[y0 * (width + 1) + x0];
+                    blurred[y * width + x] = (int)(sum / ((x1 - x0) * (y1 - y0)));
+                }
+            }
+            return blurred;
+        }
     }
 }

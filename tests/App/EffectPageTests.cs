@@ -3,6 +3,8 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Fantasia.Imaging.Silverlight;
+using Fantasia.Imaging.Silverlight.Filters.Effects.Phone;
 using FantasiaPhone;
 using Microsoft.Phone;
 using Microsoft.Phone.Shell;
@@ -19,7 +21,7 @@ namespace Tests.App
 	{
 		private const int Sepia = 6;
 		private const int Negative = 32;
-		private const int GradientMap = 44;
+		private const int GradientMap = 45;
 
 		private readonly string _picture = Path.Combine(Path.GetTempPath(), "effect-test-" + Guid.NewGuid().ToString("N") + ".jpg");
 
@@ -106,6 +108,55 @@ namespace Tests.App
 			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
 			Tap("barUndo/rootPanel");
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+		}
+		private static void TapPreset(int row, int column)
+		{
+			var rows = ((Panel)Program.Find("reverseSelect/root")).Children;
+			Tap(((Panel)((Panel)rows[row]).Children[column]).Children[0]);
+		}
+
+		[Fact]
+		public void APresetAppliesTheEffectByItsMaskWhichSaveKeepsAsTheLastMask()
+		{
+			int[] before = Globals.MainImage.CommitSurface.CloneData();
+			ChooseEffect(Negative);
+			Tap("btnPresets");
+			TapPreset(2, 0);
+			Tap("btnSave");
+
+			Assert.InRange(R(Pixel(1, 45)) - R(before[45 * 120 + 1]), -12, 12);
+			Assert.InRange(R(Pixel(118, 45)) - (255 - R(before[45 * 120 + 118])), -12, 12);
+			Assert.True(Globals.Bitmaps.LastEffectOpacityMask[45 * 120 + 1] < Globals.Bitmaps.LastEffectOpacityMask[45 * 120 + 118]);
+		}
+
+		[Fact]
+		public void AGradientEffectTakesTheStopsSetInTheGradientEditAndBackLeavesThePictureAsItWas()
+		{
+			int[] before = Globals.MainImage.CommitSurface.CloneData();
+			string undoTitle = Globals.MainImage.GetUndoTitle();
+			ChooseEffect(GradientMap);
+			var editors = ((Panel)Program.Find("panelParameters")).Children;
+			var edit = (GradientEdit)editors[0];
+			Tap(((Panel)edit.FindName("panelMarks")).Children[0]);
+			PhoneInput.Tap((UIElement)((SmallColorPicker)editors[1]).FindName("panelTouchTarget"), new Point(10, 30));
+			Pump();
+			Assert.Equal(((SmallColorPicker)editors[1]).Color, edit.Gradients[0].Color);
+			Tap("btnPresets");
+			TapPreset(1, 0);
+
+			var expected = new GradientMapFilter { Gradients = edit.Gradients }.Apply(new SilverlightBitmap(120, 90, before, true));
+			Assert.Equal(expected.Pixels, Globals.MainImage.CommitSurface.Pixels);
+
+			Back();
+			Back();
+			Assert.IsType<EffectSelectPage>(PhoneLifetime.RootFrame.Content);
+			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+			Assert.Equal(undoTitle, Globals.MainImage.GetUndoTitle());
+		}
+
+		private static int R(int pixel)
+		{
+			return (pixel >> 16) & 0xFF;
 		}
 	}
 }

@@ -510,7 +510,7 @@ namespace FantasiaPhone
             image.Width *= scale;
             image.Height *= scale;
 
-            WriteableBitmap bitmap = new WriteableBitmap((int)targetImageWidth, (int)targetImageHeight);
+            WriteableBitmap bitmap = new WriteableBitmap((int)Math.Round(targetImageWidth), (int)Math.Round(targetImageHeight));
 
             int[] pixels = bitmap.Pixels;
             int len = pixels.Length;

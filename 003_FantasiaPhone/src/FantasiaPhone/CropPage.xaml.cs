@@ -26,10 +26,12 @@ namespace FantasiaPhone
 			
 			_cropDialog = new CropDialog();			
 			_cropDialog.Result += CropDialogResultHandler;
+			_cropDialog.OnDisplaying();
 			// The crop control starts from the committed bitmap of the main image, not from any
 			// uncommitted edits.
 			_cropDialog.SetBitmap(Globals.MainImage.CommitSurface.Bitmap);
 			cropHolder.Content = _cropDialog;
+			_cropDialog.OnDisplayed();
 		}
 
 		///////////////////////////////////////////////////////////////////////
@@ -96,6 +98,7 @@ namespace FantasiaPhone
 			// pinch processing.
 			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnabledGestures = 0;
 			System.Windows.Input.Touch.FrameReported -= Touch_FrameReported;			
+			_cropDialog.OnHiding();
 		}
 		
 		///////////////////////////////////////////////////////////////////////////////

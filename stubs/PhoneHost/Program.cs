@@ -3,8 +3,14 @@
 // optionally "--open <file>", a file another app hands over through the app's file association. Standard input is the
 // touch screen and the keys, one command a line:
 //   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
-//                                 such as barFile/rootPanel is the element rootPanel inside the element barFile
+//                                 such as barFile/rootPanel is the element rootPanel inside the element barFile; a
+//                                 number is the child of that index in the panel before it (listBrush/panelRoot/4)
 //   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps to (x2, y2), release
+//   hold <name> x y <ms>          press at (x, y) in the element, keep the finger still that long, release
+//   pinch <name> x1 y1 x2 y2 x3 y3 x4 y4
+//                                 two fingers down at (x1, y1) and (x2, y2) in the element move in steps to (x3, y3)
+//                                 and (x4, y4), then lift
+//   type <name> <text>            tap the element (a TextBox) for the focus and type the rest of the line into it
 //   back                          the Back key
 //   wait <ms>                     let the app run for a while
 //   screen <file.png>             write what the shown page's pictures show (480 x 800) to a PNG file
@@ -20,6 +26,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone;
 using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.Input.Touch;
 using Windows.Phone.Storage.SharedAccess;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 
@@ -98,6 +105,17 @@ namespace PhoneHost
 					case "drag":
 						Drag(Find(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), new Point(double.Parse(words[4]), double.Parse(words[5])));
 						break;
+					case "hold":
+						Hold(Find(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), double.Parse(words[4]));
+						break;
+					case "pinch":
+						Pinch(Find(words[1]), Points(words, 2), Points(words, 4), Points(words, 6), Points(words, 8));
+						break;
+					case "type":
+						PhoneInput.Tap(Find(words[1]), new Point(1, 1));
+						Dispatcher.Pump(FrameTime);
+						PhoneInput.Type(command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries)[2]);
+						break;
 					case "back":
 						PhoneInput.Back();
 						break;
@@ -132,16 +150,44 @@ namespace PhoneHost
 			PhoneInput.Release(to);
 		}
 
+		private static void Hold(UIElement element, Point at, double milliseconds)
+		{
+			PhoneInput.Press(element, at);
+			for (double held = 0; held < milliseconds; held += FrameTime.TotalMilliseconds)
+			{
+				Dispatcher.Pump(FrameTime);
+			}
+			PhoneInput.Release(at);
+		}
+
+		private static void Pinch(UIElement element, Point from1, Point from2, Point to1, Point to2)
+		{
+			for (int step = 0; step <= 10; step++)
+			{
+				GestureInput.Pinch(element, new Point(from1.X + (to1.X - from1.X) * step / 10, from1.Y + (to1.Y - from1.Y) * step / 10),
+					new Point(from2.X + (to2.X - from2.X) * step / 10, from2.Y + (to2.Y - from2.Y) * step / 10));
+				Dispatcher.Pump(FrameTime);
+			}
+			GestureInput.PinchComplete();
+		}
+
+		private static Point Points(string[] words, int index)
+		{
+			return new Point(double.Parse(words[index]), double.Parse(words[index + 1]));
+		}
+
 		/// <summary>
 		/// The element of that name on the shown page, looked up in the page and in the controls it holds; each part of a
-		/// path "a/b" is looked up inside the element found for the part before it.
+		/// path "a/b" is looked up inside the element found for the part before it; a part that is a number is the child of
+		/// that index in the panel found before it.
 		/// </summary>
 		public static UIElement Find(string path)
 		{
 			UIElement found = PhoneLifetime.RootFrame.Content as UIElement;
 			foreach (string name in path.Split('/'))
 			{
-				found = Find(found as FrameworkElement, name);
+				found = int.TryParse(name, out int index) && found is Panel panel
+					? (index < panel.Children.Count ? panel.Children[index] : null) : Find(found as FrameworkElement, name);
 				if (found == null)
 				{
 					throw new ArgumentException("no element named " + path + " on the shown page");

@@ -3,7 +3,7 @@ using Fantasia.Brushes;
 namespace FantasiaPhone
 {
     /// <summary>
-    /// The face a brush last used and the settings stored for each face. Plain faces are indexed
+    /// The face chosen for a brush and the settings stored for each face. Plain faces are indexed
     /// by their value (0..9), bitmap tip i by 10 + i.
     /// </summary>
     public class BrushSettings
@@ -13,7 +13,10 @@ namespace FantasiaPhone
         /// </summary>
         private const int FACE_SETTINGS_COUNT = 24;
 
-        public BrushFaceType FaceType;
+        /// <summary>
+        /// The face chosen for the brush; null until one is chosen, so the brush keeps its own first face.
+        /// </summary>
+        public BrushFaceType? FaceType;
         public BrushFaceSettings[] FaceSettings = new BrushFaceSettings[FACE_SETTINGS_COUNT];
     }
 }

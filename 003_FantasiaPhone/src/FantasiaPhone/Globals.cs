@@ -85,11 +85,14 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Gives the brush the face it last used and the slider values stored for that face, if any.
+        /// Gives the brush the face chosen for it, if any, and the slider values stored for its face, if any.
         /// </summary>
         public static void RestoreFaceTypeBrushSettings(IFaceTypeBrush brush)
         {
-            brush.FaceType = brush.Settings.FaceType;
+            if (brush.Settings.FaceType.HasValue)
+            {
+                brush.FaceType = brush.Settings.FaceType.Value;
+            }
             BrushFaceSettings settings = brush.Settings.FaceSettings[SettingsIndexFromBrushFace(brush.FaceType)];
             if (settings.Size <= 0)
             {
@@ -595,7 +598,7 @@ namespace FantasiaPhone
             };
             foreach (BrushSettings settings in all)
             {
-                settings.FaceType = default(Fantasia.Brushes.BrushFaceType);
+                settings.FaceType = null;
                 Array.Clear(settings.FaceSettings, 0, settings.FaceSettings.Length);
             }
         }

@@ -15,11 +15,21 @@ namespace Fantasia.Imaging.Silverlight.Filters
         protected abstract void ApplyToPixels(int[] source, int[] target);
 
         /// <summary>
+        /// The size of the picture ApplyToPixels works on, set by Apply and ApplyOnConstant, for
+        /// filters that read a pixel's neighbours.
+        /// </summary>
+        protected int Width { get; private set; }
+
+        protected int Height { get; private set; }
+
+        /// <summary>
         /// The filtered image as a new bitmap of the same size as source.
         /// </summary>
         public SilverlightBitmap Apply(SilverlightBitmap source)
         {
             SilverlightBitmap result = new SilverlightBitmap(source.Width, source.Height);
+            Width = source.Width;
+            Height = source.Height;
             ApplyToPixels(source.Pixels, result.Pixels);
             return result;
         }
@@ -63,6 +73,8 @@ namespace Fantasia.Imaging.Silverlight.Filters
                 pixels[i] = (int)(a << 24 | r << 16 | g << 8 | b);
             }
 
+            Width = constant.Width;
+            Height = constant.Height;
             ApplyToPixels(pixels, pixels);
             return target;
         }

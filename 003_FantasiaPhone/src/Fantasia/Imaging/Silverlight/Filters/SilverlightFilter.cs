@@ -15,11 +15,10 @@ namespace Fantasia.Imaging.Silverlight.Filters
         protected abstract void ApplyToPixels(int[] source, int[] target);
 
         /// <summary>
-        /// The size of the picture ApplyToPixels works on, set by Apply and ApplyOnConstant, for
-        /// filters that read a pixel's neighbours.
+        /// The size of the picture ApplyToPixels works on, for filters that depend on where a
+        /// pixel lies.
         /// </summary>
         protected int Width { get; private set; }
-
         protected int Height { get; private set; }
 
         /// <summary>

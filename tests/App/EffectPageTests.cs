@@ -18,6 +18,7 @@ namespace Tests.App
 	public class EffectPageTests : IDisposable
 	{
 		private const int Sepia = 6;
+		private const int Mirror = 24;
 		private const int Negative = 32;
 		private const int GradientMap = 44;
 
@@ -106,6 +107,14 @@ namespace Tests.App
 			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
 			Tap("barUndo/rootPanel");
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+
+			// A spatial effect over the whole picture: the mirror puts the left half's mirror image on the right.
+			ChooseEffect(Mirror);
+			Tap("btnPresets");
+			Tap("b6");
+			Tap("btnSave");
+			Assert.Equal(before[45 * 120 + 19], Pixel(100, 45));
+			Assert.Equal(before[45 * 120 + 10], Pixel(10, 45));
 		}
 	}
 }

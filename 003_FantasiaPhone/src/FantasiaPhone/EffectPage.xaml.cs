@@ -50,6 +50,29 @@ namespace FantasiaPhone
             {
                 case SelectedEffect.Negative: return new NegativeFilter();
                 case SelectedEffect.Sepia: return new SepiaFilter();
+                case SelectedEffect.Artistry: return new ArtistryFilter();
+                case SelectedEffect.BeautyShot: return new BeautyShotFilter();
+                case SelectedEffect.Bloat: return new BloatFilter();
+                case SelectedEffect.Blur: return new BlurFilter();
+                case SelectedEffect.Comic: return new ComicFilter();
+                case SelectedEffect.Curl: return new CurlFilter();
+                case SelectedEffect.DarkDream: return new DarkDreamFilter();
+                case SelectedEffect.Fuzz: return new FuzzFilter();
+                case SelectedEffect.GentlePainter: return new GentlePainterFilter();
+                case SelectedEffect.Glow: return new GlowFilter();
+                case SelectedEffect.Mirror: return new MirrorFilter();
+                case SelectedEffect.Neon: return new NeonFilter();
+                case SelectedEffect.OilPortrait: return new OilPortraitFilter();
+                case SelectedEffect.PencilSketch: return new PencilSketchFilter();
+                case SelectedEffect.Pinch: return new PinchFilter();
+                case SelectedEffect.Pixelate: return new PixelateFilter();
+                case SelectedEffect.RedEyesFix: return new RedEyesFixFilter();
+                case SelectedEffect.Shadow: return new ShadowFilter();
+                case SelectedEffect.Sharpen: return new SharpenFilter();
+                case SelectedEffect.TiltShift: return new TiltShiftFilter();
+                case SelectedEffect.Watercolor: return new WatercolorFilter();
+                case SelectedEffect.Woven: return new WovenFilter();
+                case SelectedEffect.ZoomBlur: return new ZoomBlurFilter();
                 default: throw new NotSupportedException("No filter for the effect " + effect);
             }
         }
@@ -58,6 +81,22 @@ namespace FantasiaPhone
         {
             switch (effect)
             {
+                case SelectedEffect.Bloat:
+                    AddPositionControl("center", ((BloatFilter)filter).Center, value => ((BloatFilter)filter).Center = value);
+                    break;
+                case SelectedEffect.Mirror:
+                    AddOrientationControl(((MirrorFilter)filter).Orientation, value => ((MirrorFilter)filter).Orientation = value);
+                    break;
+                case SelectedEffect.Pinch:
+                    AddPositionControl("center", ((PinchFilter)filter).Center, value => ((PinchFilter)filter).Center = value);
+                    break;
+                case SelectedEffect.TiltShift:
+                    AddPositionControl("center", ((TiltShiftFilter)filter).Center, value => ((TiltShiftFilter)filter).Center = value);
+                    AddOrientationControl(((TiltShiftFilter)filter).Orientation, value => ((TiltShiftFilter)filter).Orientation = value);
+                    break;
+                case SelectedEffect.ZoomBlur:
+                    AddPositionControl("center", ((ZoomBlurFilter)filter).Center, value => ((ZoomBlurFilter)filter).Center = value);
+                    break;
             }
         }
 

@@ -63,6 +63,15 @@ namespace Adorners
             set { _translate.Y = value; }
         }
 
+        /// <summary>
+        /// Angle in degrees about the adorner's centre.
+        /// </summary>
+        public double Angle
+        {
+            get { return _rotate.Angle; }
+            set { _rotate.Angle = value; }
+        }
+
         public void SetCursor(ICursor cursor)
         {
             _cursor = cursor;

@@ -26,11 +26,20 @@ namespace System.Windows.Media.Imaging
 		}
 
 		/// <summary>
+		/// The element and transform of the last Render call, as tests read them: text is not drawn here.
+		/// </summary>
+		internal static UIElement LastRendered { get; private set; }
+
+		internal static Transform LastRenderTransform { get; private set; }
+
+		/// <summary>
 		/// Composites the Image elements of the element's subtree (their source pixels under their transforms, then the
 		/// given one) over the pixels; text and shapes are not drawn.
 		/// </summary>
 		public void Render(UIElement element, Transform transform)
 		{
+			LastRendered = element;
+			LastRenderTransform = transform;
 			Matrix toBitmap = transform == null ? Matrix.Identity : transform.Value;
 			RenderTree(element, element, toBitmap);
 		}

@@ -4,7 +4,7 @@
 // touch screen and the keys, one command a line:
 //   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
 //                                 such as barFile/rootPanel is the element rootPanel inside the element barFile; a
-//                                 number is the child of that index in the panel before it (listBrush/panelRoot/4)
+//                                 number is the child of that index in the panel or list before it (listBrush/panelRoot/4)
 //   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps to (x2, y2), release
 //   hold <name> x y <ms>          press at (x, y) in the element, keep the finger still that long, release
 //   pinch <name> x1 y1 x2 y2 x3 y3 x4 y4
@@ -179,7 +179,7 @@ namespace PhoneHost
 		/// <summary>
 		/// The element of that name on the shown page, looked up in the page and in the controls it holds; each part of a
 		/// path "a/b" is looked up inside the element found for the part before it; a part that is a number is the child of
-		/// that index in the panel found before it.
+		/// that index in the panel or list found before it.
 		/// </summary>
 		public static UIElement Find(string path)
 		{
@@ -187,7 +187,9 @@ namespace PhoneHost
 			foreach (string name in path.Split('/'))
 			{
 				found = int.TryParse(name, out int index) && found is Panel panel
-					? (index < panel.Children.Count ? panel.Children[index] : null) : Find(found as FrameworkElement, name);
+					? (index < panel.Children.Count ? panel.Children[index] : null)
+					: int.TryParse(name, out index) && found is ItemsControl list
+					? (index < list.Items.Count ? list.Items[index] as UIElement : null) : Find(found as FrameworkElement, name);
 				if (found == null)
 				{
 					throw new ArgumentException("no element named " + path + " on the shown page");

@@ -67,12 +67,6 @@ namespace Tests.App
 			Tap(button);
 		}
 
-		private static void TapItem(string list, int index)
-		{
-			PhoneInput.Tap((UIElement)((ListBox)Program.Find(list)).Items[index], new Point(5, 5));
-			Pump();
-		}
-
 		/// <summary>
 		/// Where the adorner's object puts its point (x, y) in the picture: flipped and turned about its centre, moved,
 		/// then from the screen into the picture.
@@ -102,13 +96,13 @@ namespace Tests.App
 		{
 			int[] before = Globals.MainImage.CommitSurface.CloneData();
 			OpenTool("btnStickers");
-			TapItem("listStickers", 2);
+			Tap("listStickers/2", 5, 5);
 			Tap("adorner/thumbDelete");
 			Tap("btnSave");
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
 
 			Tap("btnStickers");
-			TapItem("listStickers", 2);
+			Tap("listStickers/2", 5, 5);
 			var adorner = (StickerAdornerPhone)Program.Find("adorner");
 			Drag("adorner/thumbMove", -60, 30);
 			Drag("adorner/thumbSize", 40, 20);
@@ -140,7 +134,7 @@ namespace Tests.App
 			Tap("btnAddText");
 			Assert.True(PhoneInput.Type("Hi"));
 			Tap("adorner/thumbEdit");
-			TapItem("fontList/list", 2);
+			Tap("fontList/list/2", 5, 5);
 			Tap("symbolMap/totalRect", 80, 10);
 			Tap("colorPicker/panelTouchTarget", 300, 30);
 			Color color = ((SmallColorPicker)Program.Find("colorPicker")).Color;

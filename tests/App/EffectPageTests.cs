@@ -20,6 +20,7 @@ namespace Tests.App
 	public class EffectPageTests : IDisposable
 	{
 		private const int Sepia = 6;
+		private const int Mirror = 24;
 		private const int Negative = 32;
 		private const int GradientMap = 45;
 
@@ -108,7 +109,16 @@ namespace Tests.App
 			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
 			Tap("barUndo/rootPanel");
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+
+			// A spatial effect over the whole picture: the mirror puts the left half's mirror image on the right.
+			ChooseEffect(Mirror);
+			Tap("btnPresets");
+			Tap("b6");
+			Tap("btnSave");
+			Assert.Equal(before[45 * 120 + 19], Pixel(100, 45));
+			Assert.Equal(before[45 * 120 + 10], Pixel(10, 45));
 		}
+
 		private static void TapPreset(int row, int column)
 		{
 			var rows = ((Panel)Program.Find("reverseSelect/root")).Children;

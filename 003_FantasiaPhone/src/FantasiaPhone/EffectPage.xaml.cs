@@ -50,35 +50,58 @@ namespace FantasiaPhone
             {
                 case SelectedEffect.AdjustCieLAB: return new AdjustCieLABFilter();
                 case SelectedEffect.AdjustRGB: return new AdjustRGBFilter();
+                case SelectedEffect.Artistry: return new ArtistryFilter();
                 case SelectedEffect.AutoFix: return new AutoFixFilter();
+                case SelectedEffect.BeautyShot: return new BeautyShotFilter();
+                case SelectedEffect.Bloat: return new BloatFilter();
+                case SelectedEffect.Blur: return new BlurFilter();
                 case SelectedEffect.BrightContSatGamma: return new BrightContSatGammaFilter();
                 case SelectedEffect.ColorSelect: return new ColorSelectFilter();
                 case SelectedEffect.ColorSwap: return new ColorSwapFilter();
                 case SelectedEffect.Colorize: return new ColorizeFilter();
+                case SelectedEffect.Comic: return new ComicFilter();
                 case SelectedEffect.CrossC41: return new CrossC41Filter();
+                case SelectedEffect.Curl: return new CurlFilter();
+                case SelectedEffect.DarkDream: return new DarkDreamFilter();
                 case SelectedEffect.Dramatic: return new DramaticFilter();
+                case SelectedEffect.Fuzz: return new FuzzFilter();
+                case SelectedEffect.GentlePainter: return new GentlePainterFilter();
+                case SelectedEffect.Glow: return new GlowFilter();
                 case SelectedEffect.Gradient: return new GradientFilter();
                 case SelectedEffect.GradientLight: return new GradientLightFilter();
                 case SelectedEffect.GradientMap: return new GradientMapFilter();
                 case SelectedEffect.GradientThreshold: return new GradientThresholdFilter();
                 case SelectedEffect.LifelikeColors: return new LifelikeColorsFilter();
                 case SelectedEffect.Lomo: return new LomoFilter();
+                case SelectedEffect.Mirror: return new MirrorFilter();
                 case SelectedEffect.Negative: return new NegativeFilter();
+                case SelectedEffect.Neon: return new NeonFilter();
+                case SelectedEffect.OilPortrait: return new OilPortraitFilter();
                 case SelectedEffect.OldPhoto: return new OldPhotoFilter();
                 case SelectedEffect.OverlayGrunge: return new OverlayGrungeFilter();
                 case SelectedEffect.OverlayLight: return new OverlayLightFilter();
+                case SelectedEffect.PencilSketch: return new PencilSketchFilter();
+                case SelectedEffect.Pinch: return new PinchFilter();
+                case SelectedEffect.Pixelate: return new PixelateFilter();
                 case SelectedEffect.Porta: return new PortaFilter();
                 case SelectedEffect.Recolor: return new RecolorFilter();
+                case SelectedEffect.RedEyesFix: return new RedEyesFixFilter();
                 case SelectedEffect.RemoveTint: return new RemoveTintFilter();
                 case SelectedEffect.Sepia: return new SepiaFilter();
+                case SelectedEffect.Shadow: return new ShadowFilter();
+                case SelectedEffect.Sharpen: return new SharpenFilter();
                 case SelectedEffect.SimulatedHdr: return new SimulatedHdrFilter();
                 case SelectedEffect.SoftLight: return new SoftLightFilter();
                 case SelectedEffect.Solarize: return new SolarizeFilter();
                 case SelectedEffect.Spotlight: return new SpotlightFilter();
                 case SelectedEffect.Threshold: return new ThresholdFilter();
+                case SelectedEffect.TiltShift: return new TiltShiftFilter();
                 case SelectedEffect.Vignette: return new VignetteFilter();
                 case SelectedEffect.VignetteOverlay: return new VignetteOverlayFilter();
                 case SelectedEffect.Vintage: return new VintageFilter();
+                case SelectedEffect.Watercolor: return new WatercolorFilter();
+                case SelectedEffect.Woven: return new WovenFilter();
+                case SelectedEffect.ZoomBlur: return new ZoomBlurFilter();
                 default: throw new NotSupportedException("No filter for the effect " + effect);
             }
         }
@@ -121,6 +144,22 @@ namespace FantasiaPhone
                 case SelectedEffect.Vignette:
                     var vignette = (VignetteFilter)filter;
                     AddBooleanControl("white", vignette.White, value => vignette.White = value);
+                    break;
+                case SelectedEffect.Bloat:
+                    AddPositionControl("center", ((BloatFilter)filter).Center, value => ((BloatFilter)filter).Center = value);
+                    break;
+                case SelectedEffect.Mirror:
+                    AddOrientationControl(((MirrorFilter)filter).Orientation, value => ((MirrorFilter)filter).Orientation = value);
+                    break;
+                case SelectedEffect.Pinch:
+                    AddPositionControl("center", ((PinchFilter)filter).Center, value => ((PinchFilter)filter).Center = value);
+                    break;
+                case SelectedEffect.TiltShift:
+                    AddPositionControl("center", ((TiltShiftFilter)filter).Center, value => ((TiltShiftFilter)filter).Center = value);
+                    AddOrientationControl(((TiltShiftFilter)filter).Orientation, value => ((TiltShiftFilter)filter).Orientation = value);
+                    break;
+                case SelectedEffect.ZoomBlur:
+                    AddPositionControl("center", ((ZoomBlurFilter)filter).Center, value => ((ZoomBlurFilter)filter).Center = value);
                     break;
             }
         }

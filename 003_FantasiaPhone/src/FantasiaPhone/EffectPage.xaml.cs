@@ -356,7 +356,6 @@ namespace FantasiaPhone
         {
             _isSaved = true;
             Globals.MainImage.ExtractOpacityLayer(Globals.Bitmaps.LastEffectOpacityMask);
-            Globals.MainImage.MarkDirty();
             Globals.MainImage.StopDisplacementOrOpacityTrackingAndCollapseUndo(false, Globals.SelectedEffect.ToString());
             if (NavigationService.CanGoBack)
                 NavigationService.GoBack();

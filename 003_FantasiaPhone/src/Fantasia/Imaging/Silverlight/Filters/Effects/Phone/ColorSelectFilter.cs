@@ -28,13 +28,13 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             int y = Math.Min(Height - 1, Math.Max(0, (int)(Position.Y * Height)));
             int p = source[y * Width + x];
             float s, v;
-            ColorHelper.ConvertRgbToHsv((p >> 16) & 0xff, (p >> 8) & 0xff, p & 0xff, out _hue, out s, out v);
+            ColorHelper.ConvertRgbToHsv(((p >> 16) & 0xff) / 255f, ((p >> 8) & 0xff) / 255f, (p & 0xff) / 255f, out _hue, out s, out v);
         }
 
         protected override int MapColor(int r, int g, int b, int x, int y)
         {
             float h, s, v;
-            ColorHelper.ConvertRgbToHsv(r, g, b, out h, out s, out v);
+            ColorHelper.ConvertRgbToHsv(r / 255f, g / 255f, b / 255f, out h, out s, out v);
             double distance = Math.Abs(h - _hue);
             distance = Math.Min(distance, 360 - distance);
             double keep = s < 0.08 ? 0 : Math.Min(1, Math.Max(0, 2 - distance / HueRange));

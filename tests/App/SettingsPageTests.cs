@@ -5,8 +5,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 using FantasiaPhone;
 using Microsoft.Phone;
+using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
@@ -19,11 +21,11 @@ namespace Tests.App
 	/// </summary>
 	public class SettingsPageTests : IDisposable
 	{
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "settings-test-" + Guid.NewGuid().ToString("N"));
+		private readonly StartTests _start = new StartTests();
+		private readonly string _library = PhoneHostSettings.MediaLibraryFolder;
 
 		public SettingsPageTests()
 		{
-			Directory.CreateDirectory(_folder);
 			new FantasiaPhone.App();
 			PhoneLifetime.Launch();
 			Pump();
@@ -33,7 +35,9 @@ namespace Tests.App
 		{
 			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
 			Pump();
-			Directory.Delete(_folder, true);
+			LicenseInformation.SetIsTrialForTests(true);
+			PhoneHostSettings.MediaLibraryFolder = _library;
+			_start.Dispose();
 		}
 
 		private static void Pump()
@@ -107,6 +111,66 @@ namespace Tests.App
 			Pump();
 			Assert.Equal("Abstract", ((MainPage)Page).NavigationContext.QueryString["FanIconId"]);
 			tile.Delete();
+		}
+
+		private string File(string name)
+		{
+			return Directory.GetFiles(_start._folder, name, SearchOption.AllDirectories).Single();
+		}
+
+		[Fact]
+		public void EverySettingComesBackAfterARestartAndTakesEffectAndTheResetsBringBackTheDefaults()
+		{
+			Pictures.WriteJpeg(Path.Combine(_start._folder, "picture.jpg"), 2000, 1500, (x, y) => (x % 256, y % 256, 128));
+			_start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen default.png\n" +
+				"tap barBrush/rootPanel\ntap panelRight/2\ntap sliderSize/LayoutRoot 400 10\nback\ntap barFile/rootPanel\ntap btnSettings\n" +
+				"tap chkShowPreviewWhenPainting\ntap chkShowFullscreenNotification\ntap chkConfirmExit\ntap chkRunWhenLocked\n" +
+				"tap sliderQualityPhone 240 5\ntap sliderQualityOnline 120 5\ntap radioMediumFidelity\ntap unlock1\ntap unlock2\ntap chkSaveNonSquare\n" +
+				"tap btnResetSettings\ntap btnResetHelpTips\nback\nclose\n");
+			string second = _start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen reset.png\n" +
+				"tap barBrush/rootPanel\ntap panelRight/2\nback\ntap barFile/rootPanel\ntap btnOpen\nwait 300\n" +
+				"tap barFile/rootPanel\ntap btnSettings\ntap chkAutoResolution\nback\nback\n");
+
+			Assert.Contains("one-time tip", second);
+			Assert.DoesNotContain("Exit the app?", second);
+			double size = (double)_start.Stroke("reset.png", null, 100, 300, 380, 500) / _start.Stroke("default.png", null, 100, 300, 380, 500);
+			Assert.InRange(size, 0.8, 1.25);
+			using (var image = new BinaryReader(System.IO.File.OpenRead(File("MainImage.dat"))))
+			{
+				Assert.Equal((1366, 1024), (image.ReadInt32(), image.ReadInt32()));
+			}
+			string settings = System.IO.File.ReadAllText(File("__ApplicationSettings"));
+			foreach (string setting in new[] { "ShowPreviewWhenPainting false", "ShowExitFullscreenNotification false", "ConfirmExit false", "RunWhenLocked true",
+				"SaveToPhoneJpegQuality 50", "ShareOnlineJpegQuality 25", "IsResolutionAutoManaged true", "SamplingQuality 1024", "HiddenStuffUnlocked true",
+				"ApplySquareImageWorkaround true" })
+			{
+				Assert.Matches("<Key>" + setting.Split(' ')[0] + "</Key><Value[^>]*>" + setting.Split(' ')[1] + "<", settings);
+			}
+		}
+
+		private static byte[] QuantizationTables(byte[] jpeg)
+		{
+			int at = Enumerable.Range(0, jpeg.Length - 1).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xDB);
+			return jpeg.Skip(at).Take(2 + (jpeg[at + 2] << 8 | jpeg[at + 3])).ToArray();
+		}
+
+		[Fact]
+		public void CaptionPageSavesWithThePhoneQualitySetOnThePage()
+		{
+			PhoneHostSettings.MediaLibraryFolder = _start._folder;
+			Tap("barFile/rootPanel");
+			Tap("btnSettings");
+			PhoneInput.Tap(Program.Find("sliderQualityPhone"), new Point(240, 5));
+			Back();
+			LicenseInformation.SetIsTrialForTests(false);
+			Tap("barFile/rootPanel");
+			Tap("btnSave");
+			Tap("btnSave");
+			Globals.SaveToPhoneJpegQuality = 95;
+
+			var expected = new MemoryStream();
+			new WriteableBitmap(8, 8).SaveJpeg(expected, 8, 8, 0, 50);
+			Assert.Equal(QuantizationTables(expected.ToArray()), QuantizationTables(System.IO.File.ReadAllBytes(Directory.GetFiles(_start._folder, "*.jpg").Single(f => !f.EndsWith("picture.jpg")))));
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Tests.App
 	/// </summary>
 	public class StartTests : IDisposable
 	{
-		private readonly string _folder = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+		internal readonly string _folder = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
 
 		public StartTests()
 		{
@@ -25,7 +25,7 @@ namespace Tests.App
 			Directory.Delete(_folder, true);
 		}
 
-		private string Start(string input)
+		internal string Start(string input)
 		{
 			var start = new ProcessStartInfo("dotnet")
 			{
@@ -50,7 +50,7 @@ namespace Tests.App
 		/// How much a stroke changed a part of a screen: the sum of the channel differences from the screen before it (or
 		/// from white).
 		/// </summary>
-		private int Stroke(string screen, string before, int left, int top, int right, int bottom)
+		internal int Stroke(string screen, string before, int left, int top, int right, int bottom)
 		{
 			var painted = Pictures.Read(Path.Combine(_folder, screen));
 			byte[] under = before == null ? null : Pictures.Read(Path.Combine(_folder, before)).Data;

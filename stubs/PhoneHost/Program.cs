@@ -1,6 +1,7 @@
 // The start: stands in for the phone's part of running the app. It creates the app, launches it on /MainPage.xaml and
 // pumps the dispatcher until the app closes. Its arguments: the picture the photo chooser and the camera hand back, and
-// optionally "--open <file>", a file another app hands over through the app's file association. Standard input is the
+// optionally "--open <file>", a file another app hands over through the app's file association, or "--tile <n>", the
+// tile on Start the app starts from. Standard input is the
 // touch screen and the keys, one command a line:
 //   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
 //                                 such as barFile/rootPanel is the element rootPanel inside the element barFile; a
@@ -19,6 +20,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -48,6 +50,11 @@ namespace PhoneHost
 			if (args.Length > 2 && args[1] == "--open")
 			{
 				startPage = new Uri("/FileTypeAssociation?fileToken=" + SharedStorageAccessManager.ShareFile(Path.GetFullPath(args[2])), UriKind.Relative);
+			}
+			// "--tile <n>": the user starts the app from its tile n on Start (0 is its own tile, then the ones it pinned).
+			else if (args.Length > 2 && args[1] == "--tile")
+			{
+				startPage = ShellTile.ActiveTiles.ElementAt(int.Parse(args[2])).NavigationUri;
 			}
 
 			var commands = new BlockingCollection<string>();

@@ -89,10 +89,17 @@ namespace Tests.App
 			Tap("chatHelp");
 			Assert.IsType<MainPage>(Page);
 
-			Tap("barEffects/rootPanel");
-			Tap("btnOverlay");
-			Assert.IsType<OverlayPage>(Page);
-			Back();
+			// Out to the overlay and back twice, a frame apart, before the effect icons have all loaded.
+			PhoneInput.Tap(Program.Find("barEffects/rootPanel"), new Point(1, 1));
+			for (int i = 0; i < 2; i++)
+			{
+				Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
+				PhoneInput.Tap(Program.Find("btnOverlay"), new Point(1, 1));
+				Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
+				Assert.IsType<OverlayPage>(Page);
+				PhoneInput.Back();
+			}
+			Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
 			Assert.IsType<EffectSelectPage>(Page);
 			Back();
 			Assert.IsType<MainPage>(Page);

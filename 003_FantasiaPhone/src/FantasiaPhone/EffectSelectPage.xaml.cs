@@ -121,7 +121,7 @@ namespace FantasiaPhone
                         }
                         else
                         {
-                            Globals.ImagesToRelease.Add(image, false);
+                            Globals.ImagesToRelease[image] = false;
                         }
                     }
                 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -74,7 +73,7 @@ namespace Tests.App
 		}
 
 		[Fact]
-		public void HelpShowsItsBubbleSearchAndOverlayOpenAndBackReturns()
+		public void HelpShowsItsBubbleAndOverlayOpensAndBackReturns()
 		{
 			Tap("barFile/rootPanel");
 			Tap("btnHelp");

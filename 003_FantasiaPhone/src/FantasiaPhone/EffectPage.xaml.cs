@@ -184,6 +184,7 @@ namespace FantasiaPhone
             imageFrame.SetImage(Globals.MainImage);
             imageFrame.CanPickColor = false;
             imageFrame.CurrentTool = AvailableTools.OpacityLayerBrush;
+            Globals.AlwaysShowBrushOutlineInEffects = true;
             imageFrame.Fit();
             imageFrame.InitTrackingResources();
             imageFrame.StartPaint += imageFrame_StartPaint;
@@ -201,6 +202,7 @@ namespace FantasiaPhone
             imageFrame.TargetsSelected -= imageFrame_TargetsSelected;
             imageFrame.ReleaseTrackingResources();
             imageFrame.SetImage(null);
+            Globals.AlwaysShowBrushOutlineInEffects = false;
             if (!_isSaved)
             {
                 Array.Copy(_original.Pixels, Globals.MainImage.CommitSurface.Pixels, _original.Pixels.Length);

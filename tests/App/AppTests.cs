@@ -20,49 +20,12 @@ using Program = PhoneHost.Program;
 namespace Tests.App
 {
 	/// <summary>
-	/// The app as the start command runs it: launched on MainPage, driven through its pages.
+	/// MainPage's file menu, brush panel and bar on a 120 x 90 picture.
 	/// </summary>
-	public class AppTests : IDisposable
+	public class AppTests : AppSession
 	{
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N") + ".jpg");
-
-		public AppTests()
+		public AppTests() : base(120, 90, (x, y) => (30, 120, 200))
 		{
-			Pictures.WriteJpeg(_picture, 120, 90, (x, y) => (30, 120, 200));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-		}
-
-		/// <summary>
-		/// Leaves the main page, so its picture frame stops following the frames and gestures of the tests after.
-		/// </summary>
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
-			File.Delete(_picture);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static object Page
-		{
-			get { return PhoneLifetime.RootFrame.Content; }
-		}
-
-		private static void Tap(string path)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
-			Pump();
 		}
 
 		private static void FileMenu(string entry)

@@ -23,19 +23,17 @@ namespace Tests.App
 	/// CaptionPage reached from the file menu of a paid app, on a 200 x 150 picture, with the Facebook and S3 stand-in
 	/// server as the app's server.
 	/// </summary>
-	public class CaptionPageTests : IDisposable
+	public class CaptionPageTests : AppSession
 	{
 		private readonly string _folder = Path.Combine(Path.GetTempPath(), "caption-test-" + Guid.NewGuid().ToString("N"));
 		private readonly string _mediaLibrary = PhoneHostSettings.MediaLibraryFolder;
 		private readonly GraphServer _server;
 		private readonly HttpClient _http = new HttpClient();
 
-		public CaptionPageTests()
+		public CaptionPageTests() : base(200, 150, (x, y) => (x, y, 128))
 		{
 			Directory.CreateDirectory(_folder);
-			PhoneHostSettings.PictureFile = Path.Combine(_folder, "picture.jpg");
 			PhoneHostSettings.MediaLibraryFolder = Path.Combine(_folder, "library");
-			Pictures.WriteJpeg(PhoneHostSettings.PictureFile, 200, 150, (x, y) => (x, y, 128));
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -49,30 +47,16 @@ namespace Tests.App
 			Api.AmazonS3BucketUri = new Uri(_server.BaseUrl + "/s3/example-bucket");
 			Api.LoginRedirectUrl = _server.BaseUrl + "/connect/login_success.html";
 
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
+			OpenPicture();
 			LicenseInformation.SetIsTrialForTests(false);
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
+			base.Dispose();
 			PhoneHostSettings.MediaLibraryFolder = _mediaLibrary;
 			_server.Stop();
 			Directory.Delete(_folder, true);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
 		}
 
 		private static void PumpUntil(Func<bool> done)
@@ -83,12 +67,6 @@ namespace Tests.App
 				System.Threading.Thread.Sleep(50);
 			}
 			Assert.True(done());
-		}
-
-		private static void Tap(string path)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
-			Pump();
 		}
 
 		private static string Saved

@@ -15,50 +15,17 @@ namespace Tests.App
 	/// <summary>
 	/// CropPage as the user reaches it: effects, crop, on a 200 x 150 picture shown 428 wide.
 	/// </summary>
-	public class CropPageTests : IDisposable
+	public class CropPageTests : AppSession
 	{
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "crop-test-" + Guid.NewGuid().ToString("N") + ".jpg");
 		private readonly int[] _original;
 
-		public CropPageTests()
+		public CropPageTests() : base(200, 150, (x, y) => (x, y, 128))
 		{
-			Pictures.WriteJpeg(_picture, 200, 150, (x, y) => (x, y, 128));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
+			OpenPicture();
 			_original = Globals.MainImage.CommitSurface.CloneData();
 			Tap("barEffects/rootPanel");
 			Tap("btnCrop");
 			Assert.IsType<CropPage>(PhoneLifetime.RootFrame.Content);
-		}
-
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			File.Delete(_picture);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(UIElement element)
-		{
-			PhoneInput.Tap(element, new Point(1, 1));
-			Pump();
-		}
-
-		private static void Tap(string path)
-		{
-			Tap(Program.Find(path));
 		}
 
 		private static void Drag(string path, double dx, double dy)

@@ -17,56 +17,16 @@ namespace Tests.App
 	/// <summary>
 	/// Effects chosen on the effect selection page and painted into the picture on the effect page.
 	/// </summary>
-	public class EffectPageTests : IDisposable
+	public class EffectPageTests : AppSession
 	{
 		private const int Sepia = 6;
 		private const int Mirror = 24;
 		private const int Negative = 32;
 		private const int GradientMap = 45;
 
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "effect-test-" + Guid.NewGuid().ToString("N") + ".jpg");
-
-		public EffectPageTests()
+		public EffectPageTests() : base(120, 90, (x, y) => (30 + x, 120, 200 - x))
 		{
-			Pictures.WriteJpeg(_picture, 120, 90, (x, y) => (30 + x, 120, 200 - x));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
-		}
-
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			File.Delete(_picture);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(string path)
-		{
-			Tap(Program.Find(path));
-		}
-
-		private static void Tap(UIElement element)
-		{
-			PhoneInput.Tap(element, new Point(1, 1));
-			Pump();
-		}
-
-		private static void Back()
-		{
-			PhoneInput.Back();
-			Pump();
+			OpenPicture();
 		}
 
 		private static void ChooseEffect(int button)

@@ -18,46 +18,17 @@ namespace Tests.App
 	/// MoldPage as the start command reaches it: MainPage, effects, Mold, on a 200 x 200 picture whose red grows with x
 	/// and green with y.
 	/// </summary>
-	public class MoldPageTests : IDisposable
+	public class MoldPageTests : AppSession
 	{
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "mold-test-" + Guid.NewGuid().ToString("N") + ".jpg");
 		private readonly int[] _start;
 
-		public MoldPageTests()
+		public MoldPageTests() : base(200, 200, (x, y) => (x, y, 128))
 		{
-			Pictures.WriteJpeg(_picture, 200, 200, (x, y) => (x, y, 128));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
+			OpenPicture();
 			_start = Globals.MainImage.CommitSurface.CloneData();
 			Tap("barEffects/rootPanel");
 			Tap("btnMold");
 			Assert.IsType<MoldPage>(PhoneLifetime.RootFrame.Content);
-		}
-
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
-			File.Delete(_picture);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(string path)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
-			Pump();
 		}
 
 		private static Point OnScreen(int x, int y)

@@ -18,40 +18,11 @@ namespace Tests.App
 	/// <summary>
 	/// Text and stickers placed on a 120 x 90 picture, which the pages show 4 times as large, 100 down.
 	/// </summary>
-	public class ObjectPageTests : IDisposable
+	public class ObjectPageTests : AppSession
 	{
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "object-test-" + Guid.NewGuid().ToString("N") + ".jpg");
-
-		public ObjectPageTests()
+		public ObjectPageTests() : base(120, 90, (x, y) => (30, 120, 200))
 		{
-			Pictures.WriteJpeg(_picture, 120, 90, (x, y) => (30, 120, 200));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
-		}
-
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			File.Delete(_picture);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(string path, double x = 1, double y = 1)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(x, y));
-			Pump();
+			OpenPicture();
 		}
 
 		private static void Drag(string path, double dx, double dy)

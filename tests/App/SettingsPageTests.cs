@@ -18,50 +18,20 @@ namespace Tests.App
 	/// <summary>
 	/// SettingsPage, HelpPage, SearchPage and OverlayPage, reached as a user reaches them.
 	/// </summary>
-	public class SettingsPageTests : IDisposable
+	public class SettingsPageTests : AppSession
 	{
 		private readonly StartTests _start = new StartTests();
 		private readonly string _library = PhoneHostSettings.MediaLibraryFolder;
 
-		public SettingsPageTests()
+		public SettingsPageTests() : base(120, 90, (x, y) => (30, 120, 200))
 		{
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
+			base.Dispose();
 			PhoneHostSettings.MediaLibraryFolder = _library;
 			_start.Dispose();
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static object Page
-		{
-			get { return PhoneLifetime.RootFrame.Content; }
-		}
-
-		private static void Tap(string path)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
-			Pump();
-		}
-
-		private static void Back()
-		{
-			PhoneInput.Back();
-			Pump();
 		}
 
 		/// <summary>

@@ -193,10 +193,18 @@ namespace PhoneHost
 			UIElement found = PhoneLifetime.RootFrame.Content as UIElement;
 			foreach (string name in path.Split('/'))
 			{
-				found = int.TryParse(name, out int index) && found is Panel panel
-					? (index < panel.Children.Count ? panel.Children[index] : null)
-					: int.TryParse(name, out index) && found is ItemsControl list
-					? (index < list.Items.Count ? list.Items[index] as UIElement : null) : Find(found as FrameworkElement, name);
+				if (!int.TryParse(name, out int index))
+				{
+					found = Find(found as FrameworkElement, name);
+				}
+				else if (found is Panel panel)
+				{
+					found = index < panel.Children.Count ? panel.Children[index] : null;
+				}
+				else
+				{
+					found = found is ItemsControl list && index < list.Items.Count ? list.Items[index] as UIElement : null;
+				}
 				if (found == null)
 				{
 					throw new ArgumentException("no element named " + path + " on the shown page");

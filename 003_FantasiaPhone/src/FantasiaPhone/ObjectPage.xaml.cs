@@ -44,6 +44,8 @@ namespace FantasiaPhone
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
+            if (Globals.GetIsFastAppSwitchingAndReset())
+                return;
             base.OnNavigatedTo(e);
             _scale = ShowPicture(imgPicture, panelPicture);
         }
@@ -157,7 +159,10 @@ namespace FantasiaPhone
             {
                 Globals.MainImage.RenderControl(textObject, "Text", ToPicture(transText, imgPicture, _scale));
             }
-            NavigationService.GoBack();
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
+            else
+                Globals.NavigateSafe(NavigationService, Globals.MainPageUri);
         }
     }
 }

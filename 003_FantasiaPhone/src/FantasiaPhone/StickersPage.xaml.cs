@@ -37,6 +37,8 @@ namespace FantasiaPhone
 
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
+            if (Globals.GetIsFastAppSwitchingAndReset())
+                return;
             base.OnNavigatedTo(e);
             _scale = ObjectPage.ShowPicture(imgPicture, panelPicture);
         }
@@ -92,7 +94,10 @@ namespace FantasiaPhone
             {
                 Globals.MainImage.RenderControl(imgSticker, "Sticker", ObjectPage.ToPicture(transSticker, imgPicture, _scale));
             }
-            NavigationService.GoBack();
+            if (NavigationService.CanGoBack)
+                NavigationService.GoBack();
+            else
+                Globals.NavigateSafe(NavigationService, Globals.MainPageUri);
         }
     }
 }

@@ -87,6 +87,7 @@ namespace FantasiaPhone
                 {
                     Array.Copy(Globals.SavePixelsIfAny, Globals.MainImage.CommitSurface.Pixels, Globals.SavePixelsIfAny.Length);
                     Globals.MainImage.Invalidate();
+                    Globals.MainImage.MarkClean();
                 }
                 Globals.SavePixelsIfAny = null;
             }

@@ -28,7 +28,7 @@ namespace FantasiaPhone
         {
             var panel = new StackPanel { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(24) };
             _text = new TextBlock { TextWrapping = TextWrapping.Wrap, Foreground = new SolidColorBrush(Colors.White) };
-            _btnNext = new Button();
+            _btnNext = new Button { Name = "btnTutorialNext" };
             _btnNext.Click += btnNext_Click;
             panel.Children.Add(_text);
             panel.Children.Add(_btnNext);

@@ -1,4 +1,7 @@
-// Stand-in for the phone platform: System.Windows.Controls.Grid (rows, columns and cells kept; nothing is laid out).
+// Stand-in for the phone platform: System.Windows.Controls.Grid (rows, columns and cells kept; a child sits at the top of its
+// row, columns are not laid out).
+using System.Linq;
+
 namespace System.Windows.Controls
 {
 	public class Grid : Panel
@@ -59,6 +62,25 @@ namespace System.Windows.Controls
 		public static void SetColumnSpan(FrameworkElement element, int value)
 		{
 			element.SetValue(ColumnSpanProperty, value);
+		}
+
+		/// <summary>
+		/// The top of the child's row: rows above it take their fixed heights, star rows share what the fixed rows leave of
+		/// the grid's height, auto rows take nothing (nothing is measured).
+		/// </summary>
+		internal override Point GetChildOffset(UIElement child)
+		{
+			int row = child is FrameworkElement element ? Math.Min(GetRow(element), _rowDefinitions.Count) : 0;
+			double fixedHeight = _rowDefinitions.Where(r => r.Height.GridUnitType == GridUnitType.Pixel).Sum(r => r.Height.Value);
+			double stars = _rowDefinitions.Where(r => r.Height.GridUnitType == GridUnitType.Star).Sum(r => r.Height.Value);
+			double top = 0;
+			foreach (RowDefinition above in _rowDefinitions.Take(row))
+			{
+				GridLength height = above.Height;
+				top += height.GridUnitType == GridUnitType.Pixel ? height.Value
+					: height.GridUnitType == GridUnitType.Star && ActualHeight > fixedHeight ? (ActualHeight - fixedHeight) * height.Value / stars : 0;
+			}
+			return new Point(0, top);
 		}
 	}
 }

@@ -1,4 +1,6 @@
 // Stand-in for the phone platform: System.Windows.Media.Imaging.WriteableBitmap, premultiplied ARGB32 pixels in an int[].
+using System.Collections.Generic;
+
 namespace System.Windows.Media.Imaging
 {
 	public sealed class WriteableBitmap : BitmapSource
@@ -27,19 +29,27 @@ namespace System.Windows.Media.Imaging
 
 		/// <summary>
 		/// Composites the Image elements of the element's subtree (their source pixels under their transforms, then the
-		/// given one) over the pixels; text and shapes are not drawn.
+		/// given one, inside the clips of the image and the elements holding it) over the pixels; text and shapes are not
+		/// drawn.
 		/// </summary>
 		public void Render(UIElement element, Transform transform)
 		{
 			Matrix toBitmap = transform == null ? Matrix.Identity : transform.Value;
-			RenderTree(element, element, toBitmap);
+			RenderTree(element, element, toBitmap, new List<(Geometry, Matrix)>());
 		}
 
-		private void RenderTree(UIElement root, UIElement element, Matrix toBitmap)
+		private void RenderTree(UIElement root, UIElement element, Matrix toBitmap, List<(Geometry Clip, Matrix FromBitmap)> clips)
 		{
 			if (element.Visibility == Visibility.Collapsed)
 			{
 				return;
+			}
+
+			Geometry clip = element.Clip;
+			if (clip != null)
+			{
+				Matrix clipToBitmap = Matrix.Multiply(Matrix.Multiply(element.GetRootMatrix(), root.GetRootMatrix().Invert()), toBitmap);
+				clips = new List<(Geometry, Matrix)>(clips) { (clip, Matrix.Multiply(clip.Transform == null ? Matrix.Identity : clip.Transform.Value, clipToBitmap).Invert()) };
 			}
 
 			var image = element as Controls.Image;
@@ -49,16 +59,16 @@ namespace System.Windows.Media.Imaging
 				// An image given no size shows its picture at the picture's own size.
 				double width = double.IsNaN(image.Width) ? source.PixelWidth : image.ActualWidth;
 				double height = double.IsNaN(image.Height) ? source.PixelHeight : image.ActualHeight;
-				Draw(source, width / source.PixelWidth, height / source.PixelHeight, Matrix.Multiply(toRoot, toBitmap), image.Opacity);
+				Draw(source, width / source.PixelWidth, height / source.PixelHeight, Matrix.Multiply(toRoot, toBitmap), image.Opacity, clips);
 			}
 
 			foreach (UIElement child in element.LogicalChildren)
 			{
-				RenderTree(root, child, toBitmap);
+				RenderTree(root, child, toBitmap, clips);
 			}
 		}
 
-		private void Draw(BitmapSource source, double scaleX, double scaleY, Matrix toBitmap, double opacity)
+		private void Draw(BitmapSource source, double scaleX, double scaleY, Matrix toBitmap, double opacity, List<(Geometry Clip, Matrix FromBitmap)> clips)
 		{
 			Matrix fromSource = Matrix.Multiply(Matrix.CreateScale(scaleX, scaleY, 0, 0), toBitmap);
 			Matrix toSource = fromSource.Invert();
@@ -73,7 +83,8 @@ namespace System.Windows.Media.Imaging
 					Point at = toSource.Transform(new Point(x + 0.5, y + 0.5));
 					int sx = (int)Math.Floor(at.X);
 					int sy = (int)Math.Floor(at.Y);
-					if (sx < 0 || sy < 0 || sx >= source.PixelWidth || sy >= source.PixelHeight)
+					if (sx < 0 || sy < 0 || sx >= source.PixelWidth || sy >= source.PixelHeight
+						|| clips.Exists(c => !c.Clip.LocalContains(c.FromBitmap.Transform(new Point(x + 0.5, y + 0.5)))))
 					{
 						continue;
 					}

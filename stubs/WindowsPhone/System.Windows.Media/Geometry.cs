@@ -1,4 +1,5 @@
-// Stand-in for the phone platform: System.Windows.Media.Geometry (kept, never drawn); Bounds include its Transform.
+// Stand-in for the phone platform: System.Windows.Media.Geometry (kept, never drawn); Bounds include its Transform, and a
+// clip tells which points it holds.
 namespace System.Windows.Media
 {
 	public abstract class Geometry : DependencyObject
@@ -28,5 +29,13 @@ namespace System.Windows.Media
 		/// The box around the geometry before its Transform.
 		/// </summary>
 		internal abstract Rect LocalBounds { get; }
+
+		/// <summary>
+		/// Whether the point, before the Transform, is inside; a geometry that can't tell holds every point.
+		/// </summary>
+		internal virtual bool LocalContains(Point point)
+		{
+			return true;
+		}
 	}
 }

@@ -15,5 +15,11 @@ namespace System.Windows.Media
 		{
 			get { return Rect; }
 		}
+
+		internal override bool LocalContains(Point point)
+		{
+			Rect rect = Rect;
+			return point.X >= rect.X && point.Y >= rect.Y && point.X < rect.X + rect.Width && point.Y < rect.Y + rect.Height;
+		}
 	}
 }

@@ -8,6 +8,7 @@ using FantasiaPhone;
 using Microsoft.Phone;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using Program = PhoneHost.Program;
@@ -136,6 +137,34 @@ namespace Tests.App
 					Assert.Equal(Visibility.Collapsed, ((UIElement)page.FindName("panelView")).Visibility);
 				}
 			}
+		}
+
+		[Fact]
+		public void PinchZoomsTheSlotPhotoAboutTheFingers()
+		{
+			Tap("barEffects/rootPanel");
+			Tap("btnCollage");
+			Tap("panelFrames/1");
+			Tap("panelViewSelection/1", 240, 311);
+			Tap("btnChoose");
+			Tap("commandBarGetPhoto/0/0");
+			var photo = (Image)((Panel)((Panel)Program.Find("panelView")).Children[1]).Children[0];
+			double width = photo.Width;
+
+			// Fingers spread three times wider about the middle of the slot, where the photo's middle is.
+			var path = Program.Find("panelViewSelection/1");
+			for (int step = 0; step <= 10; step++)
+			{
+				GestureInput.Pinch(path, new Point(200 - 8 * step, 311), new Point(280 + 8 * step, 311));
+				Dispatcher.Pump(TimeSpan.FromMilliseconds(33));
+			}
+			GestureInput.PinchComplete();
+			Pump();
+
+			var transform = (CompositeTransform)photo.RenderTransform;
+			Assert.InRange(photo.Width / width, 2.9, 3.1);
+			Assert.InRange(transform.TranslateX + photo.Width / 2, 238, 242);
+			Assert.InRange(transform.TranslateY + photo.Height / 2, 309, 313);
 		}
 	}
 }

@@ -956,10 +956,10 @@ namespace FantasiaPhone
             _frameTransform.TranslateY = _frameYOrigin;
             _frameTransform.ScaleX = scale;
             _frameTransform.ScaleY = scale;
-            // The controller needs the same origin to turn touch positions into frame-relative
-            // translations.
-            _controller.FrameXOrigin = (float)_frameXOrigin;
-            _controller.FrameYOrigin = (float)_frameYOrigin;
+            // The controller turns touch positions on the screen into the photos' translations,
+            // which are relative to Row 1 (94 below the top, see btnSave_Click), not to the frame.
+            _controller.FrameXOrigin = 0;
+            _controller.FrameYOrigin = 94;
             if (info.Frame != null)
             {
                 var trans = info.Frame.GetControl();

@@ -1,5 +1,5 @@
-// Stand-in for the phone platform: System.Windows.Controls.Grid (rows, columns and cells kept; a child sits at the top of its
-// row, columns are not laid out).
+// Stand-in for the phone platform: System.Windows.Controls.Grid (rows, columns and cells kept; a child sits at the top
+// of its row, columns are not laid out).
 using System.Linq;
 
 namespace System.Windows.Controls

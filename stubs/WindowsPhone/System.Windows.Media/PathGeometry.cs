@@ -1,5 +1,5 @@
-// Stand-in for the phone platform: System.Windows.Media.PathGeometry (kept, never drawn; its bounds come from its points, and as a
-// clip it holds the points inside the polygons through them, even-odd).
+// Stand-in for the phone platform: System.Windows.Media.PathGeometry (kept, never drawn; its bounds come from its points,
+// and as a clip it holds the points inside the polygons through them, even-odd).
 using System.Linq;
 using System.Windows.Markup;
 

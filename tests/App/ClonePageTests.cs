@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using FantasiaPhone;
 using Microsoft.Phone;
-using Microsoft.Phone.Marketplace;
-using Microsoft.Phone.Shell;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using Program = PhoneHost.Program;
@@ -16,45 +14,22 @@ namespace Tests.App
 	/// <summary>
 	/// CopyPastePage: a part of one picture cloned onto the current one, kept or discarded.
 	/// </summary>
-	public class ClonePageTests : IDisposable
+	public class ClonePageTests : AppSession
 	{
-		private readonly string _picture = Path.Combine(Path.GetTempPath(), "clone-test-" + Guid.NewGuid().ToString("N") + ".jpg");
 		private readonly string _other = Path.Combine(Path.GetTempPath(), "clone-other-" + Guid.NewGuid().ToString("N") + ".jpg");
 
+		// Left half red, right half blue; the other picture is green.
 		public ClonePageTests()
+			: base(120, 90, (x, y) => x < 60 ? (220, 20, 20) : (20, 20, 220))
 		{
-			// Left half red, right half blue; the other picture is green.
-			Pictures.WriteJpeg(_picture, 120, 90, (x, y) => x < 60 ? (220, 20, 20) : (20, 20, 220));
 			Pictures.WriteJpeg(_other, 100, 100, (x, y) => (20, 200, 20));
-			PhoneHostSettings.PictureFile = _picture;
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-			Tap("barFile/rootPanel");
-			Tap("btnOpen");
+			OpenPicture();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
-			File.Delete(_picture);
+			base.Dispose();
 			File.Delete(_other);
-		}
-
-		private static void Pump()
-		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(string path)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(1, 1));
-			Pump();
 		}
 
 		/// <summary>
@@ -76,7 +51,7 @@ namespace Tests.App
 		{
 			Tap("barEffects/rootPanel");
 			Tap("btnCopyClone");
-			var page = Assert.IsType<CopyPastePage>(PhoneLifetime.RootFrame.Content);
+			var page = Assert.IsType<CopyPastePage>(Page);
 			Tap("ctlInitialScreen/LayoutRoot/0/" + source);
 			while (finishTutorial && !Globals.CopyTipsShown)
 			{
@@ -113,12 +88,10 @@ namespace Tests.App
 			Painting.Drag(Program.Find("frameTo/frameRoot"), new Point(370, 240), new Point(390, 240));
 			Assert.True(IsRed(At(destX, destY)));
 
-			PhoneInput.Back();
-			Pump();
+			Back();
 			Tap("btnSave");
-			PhoneInput.Back();
-			Pump();
-			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
+			Back();
+			Assert.IsType<MainPage>(Page);
 			Assert.True(IsRed(At(destX, destY)));
 
 			Tap("barUndo/rootPanel");
@@ -149,12 +122,10 @@ namespace Tests.App
 			Painting.Drag(Program.Find("frameTo/frameRoot"), new Point(330, 240), new Point(400, 240));
 			Assert.InRange(GreenPixels(), 1, cloned - 1);
 
-			PhoneInput.Back();
-			Pump();
+			Back();
 			Tap("btnDiscard");
-			PhoneInput.Back();
-			Pump();
-			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
+			Back();
+			Assert.IsType<MainPage>(Page);
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
 		}
 
@@ -172,11 +143,9 @@ namespace Tests.App
 			Assert.NotEqual(before, Globals.MainImage.CommitSurface.Pixels);
 
 			// Back on the guide's first tip leaves the page, and Back again goes home.
-			PhoneInput.Back();
-			Pump();
-			PhoneInput.Back();
-			Pump();
-			Assert.IsType<MainPage>(PhoneLifetime.RootFrame.Content);
+			Back();
+			Back();
+			Assert.IsType<MainPage>(Page);
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
 			Tap("barEffects/rootPanel");
 			Assert.Equal(undoTitle, Globals.MainImage.GetUndoTitle());

@@ -6,8 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using FantasiaPhone;
 using Microsoft.Phone;
-using Microsoft.Phone.Marketplace;
-using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
@@ -18,48 +16,27 @@ namespace Tests.App
 	/// <summary>
 	/// CollagePage: photos put into a frame's slots and the frame applied to the picture.
 	/// </summary>
-	public class CollagePageTests : IDisposable
+	public class CollagePageTests : AppSession
 	{
 		private readonly string[] _pictures = new string[3];
 
+		// Red; green; left half blue, right half yellow.
 		public CollagePageTests()
+			: base(100, 100, (x, y) => (220, 20, 20))
 		{
-			// Red; green; left half blue, right half yellow.
-			var colors = new Func<int, int, (int, int, int)>[] { (x, y) => (220, 20, 20), (x, y) => (20, 200, 20), (x, y) => x < 50 ? (20, 20, 220) : (220, 220, 20) };
-			for (int i = 0; i < 3; i++)
+			_pictures[0] = _picture;
+			for (int i = 1; i < 3; i++)
 			{
 				_pictures[i] = Path.Combine(Path.GetTempPath(), "collage-test-" + i + "-" + Guid.NewGuid().ToString("N") + ".jpg");
-				Pictures.WriteJpeg(_pictures[i], 100, 100, colors[i]);
-			}
-			PhoneHostSettings.PictureFile = _pictures[0];
-			new FantasiaPhone.App();
-			PhoneLifetime.Launch();
-			Pump();
-		}
-
-		public void Dispose()
-		{
-			PhoneLifetime.RootFrame.Navigate(Globals.HelpPageUri);
-			Pump();
-			LicenseInformation.SetIsTrialForTests(true);
-			foreach (string picture in _pictures)
-			{
-				File.Delete(picture);
+				Pictures.WriteJpeg(_pictures[i], 100, 100, i == 1 ? (x, y) => (20, 200, 20) : (x, y) => x < 50 ? (20, 20, 220) : (220, 220, 20));
 			}
 		}
 
-		private static void Pump()
+		public override void Dispose()
 		{
-			for (int i = 0; i < 10; i++)
-			{
-				Dispatcher.Pump(TimeSpan.FromMilliseconds(100));
-			}
-		}
-
-		private static void Tap(string path, double x = 1, double y = 1)
-		{
-			PhoneInput.Tap(Program.Find(path), new Point(x, y));
-			Pump();
+			base.Dispose();
+			File.Delete(_pictures[1]);
+			File.Delete(_pictures[2]);
 		}
 
 		private static int At(int x, int y)
@@ -73,7 +50,7 @@ namespace Tests.App
 			int[] before = Globals.MainImage.CommitSurface.CloneData();
 			Tap("barEffects/rootPanel");
 			Tap("btnCollage");
-			Assert.IsType<CollagePage>(PhoneLifetime.RootFrame.Content);
+			Assert.IsType<CollagePage>(Page);
 			Tap("panelFrames/1");
 
 			// The frame is 720 x 960 on a 622 high view: each slot shows 207 high, one under the other.
@@ -87,12 +64,10 @@ namespace Tests.App
 			// The two-colour photo fills its slot with its halves meeting at x 360; moved right by 50 on the screen.
 			Painting.Drag(Program.Find("panelViewSelection/2"), new Point(240, 514), new Point(290, 514));
 
-			PhoneInput.Back();
-			Pump();
-			PhoneInput.Back();
-			Pump();
+			Back();
+			Back();
 			Tap("btnSave");
-			Assert.IsType<EffectSelectPage>(PhoneLifetime.RootFrame.Content);
+			Assert.IsType<EffectSelectPage>(Page);
 			Assert.Equal((720, 960), (Globals.MainImage.Width, Globals.MainImage.Height));
 			// Each photo stays inside its slot: the next slot's photo, larger than its slot, does not cover the one above.
 			Assert.Equal(Color.FromArgb(255, 220, 20, 20), Painting.Near(At(360, 300)));
@@ -100,8 +75,7 @@ namespace Tests.App
 			Assert.Equal(Color.FromArgb(255, 20, 20, 220), Painting.Near(At(400, 800)));
 			Assert.Equal(Color.FromArgb(255, 220, 220, 20), Painting.Near(At(480, 800)));
 
-			PhoneInput.Back();
-			Pump();
+			Back();
 			Tap("barUndo/rootPanel");
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
 		}
@@ -111,7 +85,7 @@ namespace Tests.App
 		{
 			Tap("barEffects/rootPanel");
 			Tap("btnCollage");
-			var page = (CollagePage)PhoneLifetime.RootFrame.Content;
+			var page = (CollagePage)Page;
 			foreach (var frame in new[] { (1, typeof(Frame3Vertical)), (2, typeof(FrameVersus)), (3, typeof(FrameBeforeAfter)) })
 			{
 				// Twice: after Discard the same frame opens again.

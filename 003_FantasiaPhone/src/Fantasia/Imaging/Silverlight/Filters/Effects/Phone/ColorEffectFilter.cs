@@ -35,25 +35,9 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
                     continue;
                 }
 
-                int r = (p >> 16) & 0xff;
-                int g = (p >> 8) & 0xff;
-                int b = p & 0xff;
-                if (a != 255)
-                {
-                    r = Clamp(r * 255 / a);
-                    g = Clamp(g * 255 / a);
-                    b = Clamp(b * 255 / a);
-                }
-
-                int c = MapColor(r, g, b, i % width, i / width);
-                if (a != 255)
-                {
-                    r = ((c >> 16) & 0xff) * a * 32897 >> 23;
-                    g = ((c >> 8) & 0xff) * a * 32897 >> 23;
-                    b = (c & 0xff) * a * 32897 >> 23;
-                    c = r << 16 | g << 8 | b;
-                }
-                target[i] = a << 24 | (c & 0xffffff);
+                p = SpatialFilterHelper.Unpremultiply(p);
+                int c = MapColor((p >> 16) & 0xff, (p >> 8) & 0xff, p & 0xff, i % width, i / width);
+                target[i] = SpatialFilterHelper.Premultiply(a << 24 | (c & 0xffffff));
             }
         }
 
@@ -67,9 +51,7 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
 
         protected static int Clamp(int v)
         {
-            if (v < 0) return 0;
-            if (v > 255) return 255;
-            return v;
+            return SpatialFilterHelper.Clamp(v, 255);
         }
 
         /// <summary>
@@ -77,7 +59,7 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
         /// </summary>
         protected static int Luminance(int r, int g, int b)
         {
-            return (77 * r + 151 * g + 28 * b) >> 8;
+            return SpatialFilterHelper.Luminance(r << 16 | g << 8 | b);
         }
 
         /// <summary>
@@ -103,36 +85,18 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
         }
 
         /// <summary>
-        /// The luminance of every pixel averaged over the square of side 2 * radius + 1 around
-        /// it (a box blur through running sums).
+        /// The luminance of every pixel blurred (SpatialFilterHelper.Blur) with about the spread
+        /// of an average over the square of side 2 * radius + 1 around it.
         /// </summary>
         protected int[] BlurredLuminance(int[] source, int radius)
         {
-            int width = Width;
-            int height = Height;
-            long[] sums = new long[(width + 1) * (height + 1)];
-            for (int y = 0; y < height; y++)
+            int[] lum = new int[source.Length];
+            for (int i = 0; i < lum.Length; i++)
             {
-                long row = 0;
-                for (int x = 0; x < width; x++)
-                {
-                    row += PixelLuminance(source[y * width + x]);
-                    sums[(y + 1) * (width + 1) + x + 1] = sums[y * (width + 1) + x + 1] + row;
-                }
+                lum[i] = PixelLuminance(source[i]);
             }
-
-            int[] blurred = new int[width * height];
-            for (int y = 0; y < height; y++)
-            {
-                int y0 = System.Math.Max(0, y - radius), y1 = System.Math.Min(height, y + radius + 1);
-                for (int x = 0; x < width; x++)
-                {
-                    int x0 = System.Math.Max(0, x - radius), x1 = System.Math.Min(width, x + radius + 1);
-                    long sum = sums[y1 * (width + 1) + x1] - sums[y0 * (width + 1) + x1] - sums[y1 * (width + 1) + x0] + sums[y0 * (width + 1) + x0];
-                    blurred[y * width + x] = (int)(sum / ((x1 - x0) * (y1 - y0)));
-                }
-            }
-            return blurred;
+            SpatialFilterHelper.Blur(lum, lum, Width, Height, (radius + 1) / 2);
+            return lum;
         }
     }
 }

@@ -24,14 +24,14 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             int[] edges = SpatialFilterHelper.Edges(source, Width, Height);
             for (int i = 0; i < source.Length; i++)
             {
-                int p = smooth[i];
+                int p = SpatialFilterHelper.Unpremultiply(smooth[i]);
                 int a = (source[i] >> 24) & 0xff;
                 if (edges[i] > EdgeThreshold)
                 {
                     target[i] = a << 24;
                     continue;
                 }
-                target[i] = SpatialFilterHelper.Pack(a, Posterize((p >> 16) & 0xff), Posterize((p >> 8) & 0xff), Posterize(p & 0xff));
+                target[i] = SpatialFilterHelper.Premultiply(a << 24 | Posterize((p >> 16) & 0xff) << 16 | Posterize((p >> 8) & 0xff) << 8 | Posterize(p & 0xff));
             }
         }
 

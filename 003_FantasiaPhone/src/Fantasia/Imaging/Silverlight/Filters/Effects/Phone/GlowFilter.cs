@@ -31,10 +31,11 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
                 int r = (p >> 16) & 0xff;
                 int g = (p >> 8) & 0xff;
                 int b = p & 0xff;
-                r += (((q >> 16) & 0xff) * strength >> 8) * (255 - r) / 255;
-                g += (((q >> 8) & 0xff) * strength >> 8) * (255 - g) / 255;
-                b += ((q & 0xff) * strength >> 8) * (255 - b) / 255;
-                target[i] = SpatialFilterHelper.Pack((p >> 24) & 0xff, r, g, b);
+                int a = (p >> 24) & 0xff;
+                r += (((q >> 16) & 0xff) * strength >> 8) * (a - r) / 255;
+                g += (((q >> 8) & 0xff) * strength >> 8) * (a - g) / 255;
+                b += ((q & 0xff) * strength >> 8) * (a - b) / 255;
+                target[i] = SpatialFilterHelper.Pack(a, r, g, b);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
@@ -62,6 +63,15 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             float t = (offset - from.Offset) / (to.Offset - from.Offset);
             return Rgb(from.Color.R + (to.Color.R - from.Color.R) * t, from.Color.G + (to.Color.G - from.Color.G) * t,
                 from.Color.B + (to.Color.B - from.Color.B) * t);
+        }
+
+        /// <summary>
+        /// The table's colour at x, y, the gradient laid left to right (Horizontal) or top to
+        /// bottom (Vertical) across the picture.
+        /// </summary>
+        protected int TableAt(Orientation orientation, int x, int y)
+        {
+            return Table[orientation == Orientation.Horizontal ? x * 255 / System.Math.Max(1, Width - 1) : y * 255 / System.Math.Max(1, Height - 1)];
         }
 
         protected static GradientInfo Stop(float offset, byte r, byte g, byte b)

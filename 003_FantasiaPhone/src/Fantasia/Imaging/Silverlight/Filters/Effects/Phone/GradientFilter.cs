@@ -20,7 +20,7 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
 
         protected override int MapColor(int r, int g, int b, int x, int y)
         {
-            int c = Table[Orientation == Orientation.Horizontal ? x * 255 / System.Math.Max(1, Width - 1) : y * 255 / System.Math.Max(1, Height - 1)];
+            int c = TableAt(Orientation, x, y);
             return Rgb(r + (((c >> 16) & 0xff) - r) * Opacity, g + (((c >> 8) & 0xff) - g) * Opacity, b + ((c & 0xff) - b) * Opacity);
         }
     }

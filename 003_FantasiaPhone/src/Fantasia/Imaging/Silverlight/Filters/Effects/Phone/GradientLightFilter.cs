@@ -18,13 +18,8 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
 
         protected override int MapColor(int r, int g, int b, int x, int y)
         {
-            int c = Table[Orientation == Orientation.Horizontal ? x * 255 / System.Math.Max(1, Width - 1) : y * 255 / System.Math.Max(1, Height - 1)];
-            return Screen(r, (c >> 16) & 0xff) << 16 | Screen(g, (c >> 8) & 0xff) << 8 | Screen(b, c & 0xff);
-        }
-
-        private static int Screen(int a, int b)
-        {
-            return 255 - (255 - a) * (255 - b) / 255;
+            int c = TableAt(Orientation, x, y);
+            return Rgb(SpatialFilterHelper.Screen(r, (c >> 16) & 0xff), SpatialFilterHelper.Screen(g, (c >> 8) & 0xff), SpatialFilterHelper.Screen(b, c & 0xff));
         }
     }
 }

@@ -22,12 +22,8 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
         {
             int texture = Clamp((int)(128 + 170 * _noise.GetValue(x * _scale, y * _scale)));
             int lum = Luminance(r, g, b);
-            return Overlay(lum + (r - lum) / 2, texture) << 16 | Overlay(lum + (g - lum) / 2, texture) << 8 | Overlay(lum + (b - lum) / 2, texture);
-        }
-
-        private static int Overlay(int p, int c)
-        {
-            return p < 128 ? 2 * p * c / 255 : 255 - 2 * (255 - p) * (255 - c) / 255;
+            return SpatialFilterHelper.Overlay(lum + (r - lum) / 2, texture) << 16 | SpatialFilterHelper.Overlay(lum + (g - lum) / 2, texture) << 8
+                | SpatialFilterHelper.Overlay(lum + (b - lum) / 2, texture);
         }
     }
 }

@@ -26,12 +26,7 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             double across = (vertical ? x - Width / 2.0 : y - Height / 2.0) / reach;
             double light = Math.Max(0, 1 - along / reach) * Math.Max(0, 1 - across * across * 2);
             light *= light;
-            return Rgb(Screen(r, 255 * light), Screen(g, 150 * light), Screen(b, 40 * light));
-        }
-
-        private static double Screen(int a, double b)
-        {
-            return 255 - (255 - a) * (255 - b) / 255;
+            return Rgb(SpatialFilterHelper.Screen(r, 255 * light), SpatialFilterHelper.Screen(g, 150 * light), SpatialFilterHelper.Screen(b, 40 * light));
         }
     }
 }

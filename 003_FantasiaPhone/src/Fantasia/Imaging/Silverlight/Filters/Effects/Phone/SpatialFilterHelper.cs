@@ -30,6 +30,42 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
         }
 
         /// <summary>
+        /// The straight colour of a premultiplied pixel, alpha kept.
+        /// </summary>
+        public static int Unpremultiply(int p)
+        {
+            int a = (p >> 24) & 0xff;
+            if (a == 0 || a == 255) return p;
+            return a << 24 | Clamp(((p >> 16) & 0xff) * 255 / a, 255) << 16 | Clamp(((p >> 8) & 0xff) * 255 / a, 255) << 8 | Clamp((p & 0xff) * 255 / a, 255);
+        }
+
+        /// <summary>
+        /// The premultiplied pixel of a straight colour, alpha kept.
+        /// </summary>
+        public static int Premultiply(int p)
+        {
+            int a = (p >> 24) & 0xff;
+            if (a == 255) return p;
+            return a << 24 | ((p >> 16) & 0xff) * a * 32897 >> 23 << 16 | ((p >> 8) & 0xff) * a * 32897 >> 23 << 8 | (p & 0xff) * a * 32897 >> 23;
+        }
+
+        /// <summary>
+        /// Overlay blend of a channel p with c, both 0..255.
+        /// </summary>
+        public static int Overlay(int p, int c)
+        {
+            return p < 128 ? 2 * p * c / 255 : 255 - 2 * (255 - p) * (255 - c) / 255;
+        }
+
+        /// <summary>
+        /// Screen blend of a channel a with b, both 0..255.
+        /// </summary>
+        public static double Screen(double a, double b)
+        {
+            return 255 - (255 - a) * (255 - b) / 255;
+        }
+
+        /// <summary>
         /// A pixel of alpha a with each channel clamped to 0..a.
         /// </summary>
         public static int Pack(int a, int r, int g, int b)

@@ -11,12 +11,7 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
         {
             double d = DistanceFrom(x, y, 0.5, 0.5);
             int shade = Clamp((int)(128 - 128 * d * d));
-            return Overlay(r, shade) << 16 | Overlay(g, shade) << 8 | Overlay(b, shade);
-        }
-
-        private static int Overlay(int p, int c)
-        {
-            return p < 128 ? 2 * p * c / 255 : 255 - 2 * (255 - p) * (255 - c) / 255;
+            return SpatialFilterHelper.Overlay(r, shade) << 16 | SpatialFilterHelper.Overlay(g, shade) << 8 | SpatialFilterHelper.Overlay(b, shade);
         }
     }
 }

@@ -21,12 +21,12 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
             SpatialFilterHelper.Blur(source, washes, Width, Height, 2);
             for (int i = 0; i < washes.Length; i++)
             {
-                int p = washes[i];
+                int p = SpatialFilterHelper.Unpremultiply(washes[i]);
                 int a = (p >> 24) & 0xff;
                 int r = (((p >> 16) & 0xff) * steps + 127) / 255 * 255 / steps;
                 int g = (((p >> 8) & 0xff) * steps + 127) / 255 * 255 / steps;
                 int b = ((p & 0xff) * steps + 127) / 255 * 255 / steps;
-                washes[i] = SpatialFilterHelper.Pack(a, r + (a - r) / 5, g + (a - g) / 5, b + (a - b) / 5);
+                washes[i] = SpatialFilterHelper.Premultiply(a << 24 | r + (255 - r) / 5 << 16 | g + (255 - g) / 5 << 8 | b + (255 - b) / 5);
             }
 
             int[] borders = SpatialFilterHelper.Edges(washes, Width, Height);

@@ -135,7 +135,7 @@ namespace FantasiaPhone
                     break;
                 case SelectedEffect.OverlayLight:
                     var overlayLight = (OverlayLightFilter)filter;
-                    AddFitSelectControl(value => overlayLight.Fit = value);
+                    AddFitSelectControl(overlayLight.Fit, value => overlayLight.Fit = value);
                     break;
                 case SelectedEffect.Spotlight:
                     var spotlight = (SpotlightFilter)filter;
@@ -146,20 +146,25 @@ namespace FantasiaPhone
                     AddBooleanControl("white", vignette.White, value => vignette.White = value);
                     break;
                 case SelectedEffect.Bloat:
-                    AddPositionControl("center", ((BloatFilter)filter).Center, value => ((BloatFilter)filter).Center = value);
+                    var bloat = (BloatFilter)filter;
+                    AddPositionControl("center", bloat.Center, value => bloat.Center = value);
                     break;
                 case SelectedEffect.Mirror:
-                    AddOrientationControl(((MirrorFilter)filter).Orientation, value => ((MirrorFilter)filter).Orientation = value);
+                    var mirror = (MirrorFilter)filter;
+                    AddOrientationControl(mirror.Orientation, value => mirror.Orientation = value);
                     break;
                 case SelectedEffect.Pinch:
-                    AddPositionControl("center", ((PinchFilter)filter).Center, value => ((PinchFilter)filter).Center = value);
+                    var pinch = (PinchFilter)filter;
+                    AddPositionControl("center", pinch.Center, value => pinch.Center = value);
                     break;
                 case SelectedEffect.TiltShift:
-                    AddPositionControl("center", ((TiltShiftFilter)filter).Center, value => ((TiltShiftFilter)filter).Center = value);
-                    AddOrientationControl(((TiltShiftFilter)filter).Orientation, value => ((TiltShiftFilter)filter).Orientation = value);
+                    var tiltShift = (TiltShiftFilter)filter;
+                    AddPositionControl("center", tiltShift.Center, value => tiltShift.Center = value);
+                    AddOrientationControl(tiltShift.Orientation, value => tiltShift.Orientation = value);
                     break;
                 case SelectedEffect.ZoomBlur:
-                    AddPositionControl("center", ((ZoomBlurFilter)filter).Center, value => ((ZoomBlurFilter)filter).Center = value);
+                    var zoomBlur = (ZoomBlurFilter)filter;
+                    AddPositionControl("center", zoomBlur.Center, value => zoomBlur.Center = value);
                     break;
             }
         }
@@ -273,9 +278,10 @@ namespace FantasiaPhone
             panelParameters.Children.Add(control);
         }
 
-        private void AddFitSelectControl(Action<FitOp> setValue)
+        private void AddFitSelectControl(FitOp value, Action<FitOp> setValue)
         {
             var control = new FitSelectControl();
+            control.FitOp = value;
             control.FitSelected = () => { setValue(control.FitOp); UpdateEffect(); };
             panelParameters.Children.Add(control);
         }

@@ -17,6 +17,7 @@ namespace FantasiaPhone
         public FitOp FitOp
         {
             get { return _fitOp; }
+            set { _fitOp = value; }
         }
 
 		public FitSelectControl()

@@ -6,7 +6,7 @@
 //   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
 //                                 such as barFile/rootPanel is the element rootPanel inside the element barFile; a
 //                                 number is the child of that index in the panel or list before it (listBrush/panelRoot/4)
-//   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps to (x2, y2), release
+//   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps (a frame each) to (x2, y2), release
 //   hold <name> x y <ms>          press at (x, y) in the element, keep the finger still that long, release
 //   pinch <name> x1 y1 x2 y2 x3 y3 x4 y4
 //                                 two fingers down at (x1, y1) and (x2, y2) in the element move in steps to (x3, y3)
@@ -54,7 +54,13 @@ namespace PhoneHost
 			// "--tile <n>": the user starts the app from its tile n on Start (0 is its own tile, then the ones it pinned).
 			else if (args.Length > 2 && args[1] == "--tile")
 			{
-				startPage = ShellTile.ActiveTiles.ElementAt(int.Parse(args[2])).NavigationUri;
+				ShellTile tile = ShellTile.ActiveTiles.ElementAtOrDefault(int.Parse(args[2]));
+				if (tile == null)
+				{
+					Console.WriteLine("[phone] no tile " + args[2] + " on Start");
+					return 1;
+				}
+				startPage = tile.NavigationUri;
 			}
 
 			var commands = new BlockingCollection<string>();
@@ -151,6 +157,8 @@ namespace PhoneHost
 			PhoneInput.Press(element, from);
 			for (int step = 1; step <= 10; step++)
 			{
+				// A finger takes time to move: the app's tools update only when real time has passed.
+				Thread.Sleep(FrameTime);
 				Dispatcher.Pump(FrameTime);
 				PhoneInput.Move(new Point(from.X + (to.X - from.X) * step / 10, from.Y + (to.Y - from.Y) * step / 10));
 			}

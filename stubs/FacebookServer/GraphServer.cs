@@ -26,6 +26,8 @@ namespace FacebookServer
 			_appId = appId;
 			BaseUrl = "http://127.0.0.1:" + port;
 			_listener.Prefixes.Add(BaseUrl + "/");
+			// The one user every token stands for, answered as /me and under its id.
+			_objects["me"] = _objects["100"] = new Dictionary<string, string> { { "id", "100" }, { "name", "Stand-in User" } };
 		}
 
 		public void Start()

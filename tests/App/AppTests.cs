@@ -91,6 +91,35 @@ namespace Tests.App
 			Assert.Equal(after, Globals.MainImage.CommitSurface.Pixels);
 		}
 
+		[Fact]
+		public void OpeningAPictureKeepsTheStrokeBeforeAsAStepAndIsTheEraserOriginal()
+		{
+			FileMenu("btnOpen");
+			Tap("barBrush/rootPanel");
+			Tap("listBrush/panelRoot/3", 5, 5);
+			Back();
+			Painting.Drag(Program.Find("frameRoot"), new Point(100, 400), new Point(380, 400));
+			int[] stroked = Globals.MainImage.CommitSurface.CloneData();
+
+			string other = Path.Combine(Path.GetTempPath(), "app-test-other-" + Guid.NewGuid().ToString("N") + ".jpg");
+			Pictures.WriteJpeg(other, 120, 90, (x, y) => (200, 60, 60));
+			PhoneHostSettings.PictureFile = other;
+			FileMenu("btnOpen");
+			File.Delete(other);
+			int[] opened = Globals.MainImage.CommitSurface.CloneData();
+			Tap("barUndo/rootPanel");
+			Assert.Equal(stroked, Globals.MainImage.CommitSurface.Pixels);
+			Tap("barRedo/rootPanel");
+			Assert.Equal(opened, Globals.MainImage.CommitSurface.Pixels);
+
+			// The eraser brings back the picture just opened at the same size, not the one before.
+			Tap("barBrush/rootPanel");
+			Tap("listBrush/panelRoot/4", 5, 5);
+			Back();
+			Painting.Drag(Program.Find("frameRoot"), new Point(240, 300), new Point(240, 500));
+			Assert.Equal(opened, Globals.MainImage.CommitSurface.Pixels);
+		}
+
 		private static int ColorHelperInt(Color c)
 		{
 			return (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;

@@ -10,6 +10,7 @@ namespace FantasiaPhone
     using System.Windows.Navigation;
     using Fantasia;
     using Fantasia.Imaging;
+    using Fantasia.Imaging.Silverlight;
     using Fantasia.Tools;
     using Microsoft.Phone.Controls;
     using Microsoft.Phone.Tasks;
@@ -307,7 +308,7 @@ namespace FantasiaPhone
             if (e.TaskResult != TaskResult.OK || e.ChosenPhoto == null)
                 return;
 
-            Globals.MainImage.SetNewImage(Globals.DecodeImage(e.ChosenPhoto), "Open");
+            ReplacePicture(Globals.DecodeImage(e.ChosenPhoto), "Open");
         }
 
         private async void OpenSharedFile(string fileToken)
@@ -316,14 +317,30 @@ namespace FantasiaPhone
             StorageFile file = await SharedStorageAccessManager.CopySharedFileAsync(ApplicationData.Current.LocalFolder, name, NameCollisionOption.ReplaceExisting, fileToken);
             using (Stream stream = await file.OpenStreamForReadAsync())
             {
-                Globals.MainImage.SetNewImage(Globals.DecodeImage(stream), "Open");
+                ReplacePicture(Globals.DecodeImage(stream), "Open");
             }
         }
 
         private void New_Click()
         {
             HideDialog();
-            Globals.MainImage.SetNewImage(NewBlankPicture(), "New");
+            ReplacePicture(NewBlankPicture(), "New");
+        }
+
+        /// <summary>
+        /// A picture the user opens, takes or starts is a new original: the stroke pending on the old one is kept as
+        /// its own undo step (and, with no history yet, the old picture as "Original", so the undo of this step gives
+        /// it and its eraser original back), then the new picture is the eraser's original.
+        /// </summary>
+        private static void ReplacePicture(WriteableBitmap picture, string undoStackOperationName)
+        {
+            Globals.MainImage.CommitIfNeeded();
+            if (!Globals.MainImage.CanUndo())
+            {
+                Globals.MainImage.AddUndoEntry("Original");
+            }
+            Globals.MainImage.EraserOriginal = new SilverlightBitmap(picture).CloneDataOnly();
+            Globals.MainImage.SetNewImage(picture, undoStackOperationName);
         }
 
         #endregion

@@ -72,7 +72,8 @@ namespace Tests.App
 		[Fact]
 		public void ClosedAndStartedAgainTheAppComesBackAsItWas()
 		{
-			string first = Start("tap barBrush/rootPanel\ntap colorPickerVert/panelTouchTarget 30 300\nback\n" +
+			// A colour picked and only the size slider moved: the untouched sliders must come back as they were too.
+			string first = Start("tap barBrush/rootPanel\ntap colorPickerVert/panelTouchTarget 30 300\ntap sliderSize/LayoutRoot 400 10\nback\n" +
 				"tap barFile/rootPanel\ntap btnOpen\nwait 300\nscreen opened.png\ndrag frameRoot 150 340 300 450\nscreen edited.png\nclose\n");
 			Assert.True(File.Exists(Path.Combine(_folder, "edited.png")), first);
 

@@ -387,7 +387,7 @@ namespace FantasiaPhone
 				faceTypeIndex = faceTypeIndex - 0x2000 + 10;
 			BrushFaceSettings[] set = faceTypeBrush.Settings.FaceSettings;
 			// A stored size of zero means this face has no saved settings yet, so the sliders keep
-			// their current values.
+			// their current values, and these are stored for it.
 			if( set[faceTypeIndex].Size > 0 )
 			{
 				// update UI
@@ -402,6 +402,8 @@ namespace FantasiaPhone
 				if( pr is ISpacingBrush )
 					sliderSpacing.Value = set[faceTypeIndex].Spacing;
 			}
+			else
+				Globals.StoreFaceTypeBrushSettings( faceTypeBrush );
 
 			// move these settings
 			((IFaceTypeBrush)AvailableTools.Brush.GetCurrentBrush()).FaceType = ctlBrushFaces.FaceType;

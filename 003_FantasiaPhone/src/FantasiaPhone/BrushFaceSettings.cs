@@ -1,7 +1,8 @@
 namespace FantasiaPhone
 {
     /// <summary>
-    /// Slider values remembered for one brush face. A Size of 0 means nothing was stored yet.
+    /// Slider values remembered for one brush face. A Size of 0 means nothing was stored yet; an entry is stored
+    /// whole, every slider's value in it.
     /// </summary>
     public struct BrushFaceSettings
     {

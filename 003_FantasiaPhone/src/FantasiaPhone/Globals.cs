@@ -85,7 +85,8 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Gives the brush the face chosen for it, if any, and the slider values stored for its face, if any.
+        /// Gives the brush the face chosen for it, if any, and the slider values stored for its face, or else stores its
+        /// own values for its face.
         /// </summary>
         public static void RestoreFaceTypeBrushSettings(IFaceTypeBrush brush)
         {
@@ -96,6 +97,7 @@ namespace FantasiaPhone
             BrushFaceSettings settings = brush.Settings.FaceSettings[SettingsIndexFromBrushFace(brush.FaceType)];
             if (settings.Size <= 0)
             {
+                StoreFaceTypeBrushSettings(brush);
                 return;
             }
 
@@ -109,6 +111,26 @@ namespace FantasiaPhone
                 ((IOpacityBrush)brush).Opacity = settings.Opacity;
             if (brush is ISpacingBrush)
                 ((ISpacingBrush)brush).Spacing = settings.Spacing;
+        }
+
+        /// <summary>
+        /// Stores all the brush's slider values for its face, so that a slider moved later changes one value of a whole
+        /// entry and a restore gives back what the sliders showed, not zeros for the ones left untouched.
+        /// </summary>
+        public static void StoreFaceTypeBrushSettings(IFaceTypeBrush brush)
+        {
+            BrushFaceSettings settings = new BrushFaceSettings();
+            if (brush is ISizeBrush)
+                settings.Size = ((ISizeBrush)brush).Size;
+            if (brush is IJitterBrush)
+                settings.Jitter = ((IJitterBrush)brush).Jitter;
+            if (brush is IHardnessBrush)
+                settings.Hardness = ((IHardnessBrush)brush).Hardness;
+            if (brush is IOpacityBrush)
+                settings.Opacity = ((IOpacityBrush)brush).Opacity;
+            if (brush is ISpacingBrush)
+                settings.Spacing = ((ISpacingBrush)brush).Spacing;
+            brush.Settings.FaceSettings[SettingsIndexFromBrushFace(brush.FaceType)] = settings;
         }
 
         #endregion
@@ -659,9 +681,9 @@ namespace FantasiaPhone
                     current[i].FaceType = brushSettings[i].FaceType;
                     Array.Copy(brushSettings[i].FaceSettings, current[i].FaceSettings, Math.Min(brushSettings[i].FaceSettings.Length, current[i].FaceSettings.Length));
                 }
-                Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
-                Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
             }
+            Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
+            Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
             CurrentBrushType = (Fantasia.Brushes.BrushType)Read(settings, "BrushType", (int)Fantasia.Brushes.BrushType.Paint);
 
             MainImage = LoadImage();

@@ -154,6 +154,7 @@ namespace Fantasia.Tools
             Globals.RestoreFaceTypeBrushSettings(_highlightBrush);
             Globals.RestoreFaceTypeBrushSettings(_lightBrush);
             Globals.RestoreFaceTypeBrushSettings(_hdrBrush);
+            Globals.RestoreFaceTypeBrushSettings(_smudgeBrush);
         }
 
         public void ResetNonFaceTypeBrushSettings()

@@ -3,9 +3,10 @@
 // optionally "--open <file>", a file another app hands over through the app's file association, or "--tile <n>", the
 // tile on Start the app starts from. Standard input is the
 // touch screen and the keys, one command a line:
-//   tap <name> [x y]              tap the element of that name on the shown page (x y inside it, default 1 1); a name
-//                                 such as barFile/rootPanel is the element rootPanel inside the element barFile; a
-//                                 number is the child of that index in the panel or list before it (listBrush/panelRoot/4)
+//   tap <name> [x y]              tap the element of that name on the shown page, unless it is collapsed (x y inside
+//                                 it, default 1 1); a name such as barFile/rootPanel is the element rootPanel inside
+//                                 the element barFile; a number is the child of that index in the panel or list
+//                                 before it (listBrush/panelRoot/4)
 //   drag <name> x1 y1 x2 y2       press at (x1, y1) in the element, move in steps (a frame each) to (x2, y2), release
 //   hold <name> x y <ms>          press at (x, y) in the element, keep the finger still that long, release
 //   pinch <name> x1 y1 x2 y2 x3 y3 x4 y4
@@ -113,19 +114,19 @@ namespace PhoneHost
 				switch (words[0])
 				{
 					case "tap":
-						PhoneInput.Tap(Find(words[1]), words.Length > 3 ? new Point(double.Parse(words[2]), double.Parse(words[3])) : new Point(1, 1));
+						PhoneInput.Tap(Shown(words[1]), words.Length > 3 ? new Point(double.Parse(words[2]), double.Parse(words[3])) : new Point(1, 1));
 						break;
 					case "drag":
-						Drag(Find(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), new Point(double.Parse(words[4]), double.Parse(words[5])));
+						Drag(Shown(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), new Point(double.Parse(words[4]), double.Parse(words[5])));
 						break;
 					case "hold":
-						Hold(Find(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), double.Parse(words[4]));
+						Hold(Shown(words[1]), new Point(double.Parse(words[2]), double.Parse(words[3])), double.Parse(words[4]));
 						break;
 					case "pinch":
-						Pinch(Find(words[1]), Points(words, 2), Points(words, 4), Points(words, 6), Points(words, 8));
+						Pinch(Shown(words[1]), Points(words, 2), Points(words, 4), Points(words, 6), Points(words, 8));
 						break;
 					case "type":
-						PhoneInput.Tap(Find(words[1]), new Point(1, 1));
+						PhoneInput.Tap(Shown(words[1]), new Point(1, 1));
 						Dispatcher.Pump(FrameTime);
 						PhoneInput.Type(command.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries)[2]);
 						break;
@@ -216,6 +217,22 @@ namespace PhoneHost
 				if (found == null)
 				{
 					throw new ArgumentException("no element named " + path + " on the shown page");
+				}
+			}
+			return found;
+		}
+
+		/// <summary>
+		/// The element of that name, when it is shown: a finger can't touch what is collapsed on the screen.
+		/// </summary>
+		private static UIElement Shown(string path)
+		{
+			UIElement found = Find(path);
+			for (UIElement element = found; element != null; element = (element as FrameworkElement)?.Parent as UIElement)
+			{
+				if (element.Visibility == Visibility.Collapsed)
+				{
+					throw new ArgumentException(path + " is not shown on the page");
 				}
 			}
 			return found;

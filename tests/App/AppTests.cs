@@ -34,6 +34,13 @@ namespace Tests.App
 			Tap(entry);
 		}
 
+		private static void ChooseBrush(int tile)
+		{
+			Tap("barBrush/rootPanel");
+			Tap("listBrush/panelRoot/" + tile, 5, 5);
+			Back();
+		}
+
 		[Fact]
 		public void OpenTakeAndStartPictures()
 		{
@@ -95,9 +102,7 @@ namespace Tests.App
 		public void OpeningAPictureKeepsTheStrokeBeforeAsAStepAndIsTheEraserOriginal()
 		{
 			FileMenu("btnOpen");
-			Tap("barBrush/rootPanel");
-			Tap("listBrush/panelRoot/3", 5, 5);
-			Back();
+			ChooseBrush(3);
 			Painting.Drag(Program.Find("frameRoot"), new Point(100, 400), new Point(380, 400));
 			int[] stroked = Globals.MainImage.CommitSurface.CloneData();
 
@@ -113,11 +118,34 @@ namespace Tests.App
 			Assert.Equal(opened, Globals.MainImage.CommitSurface.Pixels);
 
 			// The eraser brings back the picture just opened at the same size, not the one before.
-			Tap("barBrush/rootPanel");
-			Tap("listBrush/panelRoot/4", 5, 5);
-			Back();
+			ChooseBrush(4);
 			Painting.Drag(Program.Find("frameRoot"), new Point(240, 300), new Point(240, 500));
 			Assert.Equal(opened, Globals.MainImage.CommitSurface.Pixels);
+		}
+
+		[Fact]
+		public void FullScreenHidesTheBarWithTheTipTheSettingAsksForUntilBack()
+		{
+			FileMenu("btnOpen");
+			ChooseBrush(0);
+			var tip = (UIElement)Program.Find("tipControl");
+			foreach (bool notification in new[] { true, false })
+			{
+				Globals.ShowExitFullscreenNotification = notification;
+				PhoneInput.Tap(Program.Find("barFullscreen/rootPanel"), new Point(1, 1));
+				Assert.Equal(notification ? Visibility.Visible : Visibility.Collapsed, tip.Visibility);
+				Pump();
+				Assert.Equal(Visibility.Collapsed, Program.Find("appBar").Visibility);
+
+				int[] before = Globals.MainImage.CommitSurface.CloneData();
+				Painting.Drag(Program.Find("frameRoot"), new Point(100, 300), new Point(380, 500));
+				Assert.NotEqual(before, Globals.MainImage.CommitSurface.Pixels);
+				Assert.Equal(FullscreenState.Fullscreen, Globals.FullscreenState);
+
+				Assert.True(PhoneInput.Back());
+				Assert.Equal(Visibility.Visible, Program.Find("appBar").Visibility);
+			}
+			Globals.ShowExitFullscreenNotification = true;
 		}
 
 		private static int ColorHelperInt(Color c)

@@ -56,6 +56,7 @@ namespace FantasiaPhone
                 _btnUndo,
                 _btnRedo,
                 _btnNewStroke,
+                NewBarItem("barFullscreen", "full screen", AppBarItemType.Button, Fullscreen_Click),
             });
 
             // While the licence is a trial, the page carries an ad with its buy button.
@@ -132,6 +133,13 @@ namespace FantasiaPhone
             {
                 if (!_dialog.BackKeyPressed())
                     HideDialog();
+                e.Cancel = true;
+                return;
+            }
+
+            if (Globals.FullscreenState == FullscreenState.Fullscreen)
+            {
+                Globals.FullscreenState = FullscreenState.MainBarShowing;
                 e.Cancel = true;
                 return;
             }
@@ -238,6 +246,16 @@ namespace FantasiaPhone
             Globals.MainImage.Redo();
             tipControl.ShowTip("redo " + title);
             UpdateUndoRedoButtons();
+        }
+
+        /// <summary>
+        /// The bar hides and the picture takes the whole screen until Back.
+        /// </summary>
+        private void Fullscreen_Click()
+        {
+            Globals.FullscreenState = FullscreenState.Fullscreen;
+            if (Globals.ShowExitFullscreenNotification)
+                tipControl.ShowTip("press back to leave full screen");
         }
 
         /// <summary>

@@ -124,6 +124,20 @@ namespace Tests.App
 			}
 		}
 
+		[Fact]
+		public void ResetBrushSettingsGivesTheFirstStartBrushAfterASwitchAndASliderMovedAfterItComesBackWhole()
+		{
+			_start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen default.png\n" +
+				"tap barBrush/rootPanel\ntap sliderSize/LayoutRoot 400 10\nback\ntap barFile/rootPanel\ntap btnSettings\ntap btnResetSettings\nback\n" +
+				"tap barBrush/rootPanel\ntap listBrush/panelRoot/0\ntap listBrush/panelRoot/3\nback\ntap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen reset.png\n" +
+				"tap barBrush/rootPanel\ntap sliderSize/LayoutRoot 400 10\nback\nclose\n");
+			_start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen restarted.png\n");
+
+			int stroke = _start.Stroke("default.png", null, 100, 200, 380, 600);
+			Assert.InRange((double)_start.Stroke("reset.png", null, 100, 200, 380, 600) / stroke, 0.8, 1.25);
+			Assert.True(_start.Stroke("restarted.png", null, 100, 200, 380, 600) > 2 * stroke);
+		}
+
 		private static byte[] QuantizationTables(byte[] jpeg)
 		{
 			int at = Enumerable.Range(0, jpeg.Length - 1).First(i => jpeg[i] == 0xFF && jpeg[i + 1] == 0xDB);

@@ -114,11 +114,12 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Stores all the brush's slider values for its face, so that a slider moved later changes one value of a whole
-        /// entry and a restore gives back what the sliders showed, not zeros for the ones left untouched.
+        /// Stores the brush's face and all its slider values for it, so that a slider moved later changes one value of a
+        /// whole entry and a restore gives back what the sliders showed, not zeros for the ones left untouched.
         /// </summary>
         public static void StoreFaceTypeBrushSettings(IFaceTypeBrush brush)
         {
+            brush.Settings.FaceType = brush.FaceType;
             BrushFaceSettings settings = new BrushFaceSettings();
             if (brush is ISizeBrush)
                 settings.Size = ((ISizeBrush)brush).Size;
@@ -608,8 +609,8 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Forgets the face and slider values stored for every brush. The brushes hold these
-        /// objects, so they are cleared in place.
+        /// Forgets the face and slider values stored for every brush and gives the app's brushes those of a first start,
+        /// stored from a new BrushTool's brushes. The brushes hold these objects, so they are cleared in place.
         /// </summary>
         public static void ResetBrushSettings()
         {
@@ -623,6 +624,9 @@ namespace FantasiaPhone
                 settings.FaceType = null;
                 Array.Clear(settings.FaceSettings, 0, settings.FaceSettings.Length);
             }
+            new Fantasia.Tools.BrushTool().RestoreFaceTypeBrushSettings();
+            Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
+            Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace Tests.App
 		public void ResetBrushSettingsGivesTheFirstStartBrushAfterASwitchAndASliderMovedAfterItComesBackWhole()
 		{
 			_start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen default.png\n" +
-				"tap barBrush/rootPanel\ntap sliderSize/LayoutRoot 400 10\nback\ntap barFile/rootPanel\ntap btnSettings\ntap btnResetSettings\nback\n" +
+				"tap barBrush/rootPanel\ntap sliderSize/LayoutRoot 400 10\ntap ctlBrushFaces/panel/2\nback\ntap barFile/rootPanel\ntap btnSettings\ntap btnResetSettings\nback\n" +
 				"tap barBrush/rootPanel\ntap listBrush/panelRoot/0\ntap listBrush/panelRoot/3\nback\ntap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen reset.png\n" +
 				"tap barBrush/rootPanel\ntap sliderSize/LayoutRoot 400 10\nback\nclose\n");
 			_start.Start("tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 100 400 380 400\nscreen restarted.png\n");
@@ -136,6 +136,21 @@ namespace Tests.App
 			int stroke = _start.Stroke("default.png", null, 100, 200, 380, 600);
 			Assert.InRange((double)_start.Stroke("reset.png", null, 100, 200, 380, 600) / stroke, 0.8, 1.25);
 			Assert.True(_start.Stroke("restarted.png", null, 100, 200, 380, 600) > 2 * stroke);
+		}
+
+		[Fact]
+		public void ResetBrushSettingsGivesTheFirstStartSizeToABrushWhoseInstancesShareIt()
+		{
+			string makeup = "tap barBrush/rootPanel\ntap listBrush/panelRoot/16\n", open = "tap barFile/rootPanel\ntap btnOpen\nwait 300\nscreen opened.png\n";
+			using (var first = new StartTests())
+			{
+				first.Start(makeup + "back\n" + open + "drag frameRoot 100 400 380 400\nscreen default.png\n");
+				_start.Start(makeup + "tap sliderSize/LayoutRoot 20 10\nback\ntap barFile/rootPanel\ntap btnSettings\ntap btnResetSettings\nback\n" +
+					"tap barBrush/rootPanel\ntap listBrush/panelRoot/0\ntap listBrush/panelRoot/16\nback\n" + open + "drag frameRoot 100 400 380 400\nscreen reset.png\n");
+
+				double size = (double)_start.Stroke("reset.png", "opened.png", 100, 200, 380, 600) / first.Stroke("default.png", "opened.png", 100, 200, 380, 600);
+				Assert.InRange(size, 0.8, 1.25);
+			}
 		}
 
 		private static byte[] QuantizationTables(byte[] jpeg)

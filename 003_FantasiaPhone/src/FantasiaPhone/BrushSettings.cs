@@ -14,7 +14,8 @@ namespace FantasiaPhone
         private const int FACE_SETTINGS_COUNT = 24;
 
         /// <summary>
-        /// The face chosen for the brush; null until one is chosen, so the brush keeps its own first face.
+        /// The face chosen for the brush; null until one is chosen or the brush's own first face is stored with its
+        /// settings, so the brush keeps that face.
         /// </summary>
         public BrushFaceType? FaceType;
         public BrushFaceSettings[] FaceSettings = new BrushFaceSettings[FACE_SETTINGS_COUNT];

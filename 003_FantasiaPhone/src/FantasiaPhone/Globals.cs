@@ -609,22 +609,12 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Forgets the face and slider values stored for every brush and gives the app's brushes those of a first start,
-        /// stored from a new BrushTool's brushes. The brushes hold these objects, so they are cleared in place.
+        /// Gives every brush the face and slider values of a first start, stored as the only ones. The brushes hold these
+        /// objects, so they are set in place.
         /// </summary>
         public static void ResetBrushSettings()
         {
-            BrushSettings[] all =
-            {
-                BrushSettingsPaint, BrushSettingsHighlight, BrushSettingsLight, BrushSettingsHdr, BrushSettingsSmudge,
-                BrushSettingsDirtyPaint, BrushSettingsDarkMakeup, BrushSettingsLightMakeup, BrushSettingsTint
-            };
-            foreach (BrushSettings settings in all)
-            {
-                settings.FaceType = null;
-                Array.Clear(settings.FaceSettings, 0, settings.FaceSettings.Length);
-            }
-            new Fantasia.Tools.BrushTool().RestoreFaceTypeBrushSettings();
+            CopyBrushSettings(_firstStartBrushSettings, AllBrushSettings());
             Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
             Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
         }
@@ -634,6 +624,11 @@ namespace FantasiaPhone
         #region State
 
         private static bool _stateLoaded;
+
+        /// <summary>
+        /// Every brush's face and slider values on a first start.
+        /// </summary>
+        private static BrushSettings[] _firstStartBrushSettings;
 
         /// <summary>
         /// Reads the settings saved by SaveState, once.
@@ -676,15 +671,14 @@ namespace FantasiaPhone
                 }
             }
 
+            // The brushes still hold the values BrushTool gave them: these are stored for a reset.
+            Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
+            _firstStartBrushSettings = Array.ConvertAll(AllBrushSettings(), s => new BrushSettings());
+            CopyBrushSettings(AllBrushSettings(), _firstStartBrushSettings);
             BrushSettings[] brushSettings = Read<BrushSettings[]>(settings, "BrushSettings", null);
             if (brushSettings != null)
             {
-                BrushSettings[] current = AllBrushSettings();
-                for (int i = 0; i < current.Length && i < brushSettings.Length; i++)
-                {
-                    current[i].FaceType = brushSettings[i].FaceType;
-                    Array.Copy(brushSettings[i].FaceSettings, current[i].FaceSettings, Math.Min(brushSettings[i].FaceSettings.Length, current[i].FaceSettings.Length));
-                }
+                CopyBrushSettings(brushSettings, AllBrushSettings());
             }
             Fantasia.Tools.AvailableTools.Brush.RestoreFaceTypeBrushSettings();
             Fantasia.Tools.AvailableTools.PreviewBrush.RestoreFaceTypeBrushSettings();
@@ -760,6 +754,15 @@ namespace FantasiaPhone
         {
             return new[] { BrushSettingsPaint, BrushSettingsHighlight, BrushSettingsLight, BrushSettingsHdr, BrushSettingsSmudge,
                 BrushSettingsDirtyPaint, BrushSettingsDarkMakeup, BrushSettingsLightMakeup, BrushSettingsTint };
+        }
+
+        private static void CopyBrushSettings(BrushSettings[] from, BrushSettings[] to)
+        {
+            for (int i = 0; i < to.Length && i < from.Length; i++)
+            {
+                to[i].FaceType = from[i].FaceType;
+                Array.Copy(from[i].FaceSettings, to[i].FaceSettings, Math.Min(from[i].FaceSettings.Length, to[i].FaceSettings.Length));
+            }
         }
 
         private static void WriteColor(int[] to, int index, ColorInfo color)

@@ -171,10 +171,8 @@ namespace Fantasia.Brushes
 			}
 			set
 			{
-				if (EffectBrush<T>._size == (int)value)
-					return;
-				// Static size: changing it here changes it for every brush of this T, but only
-				// this instance drops its cached face.
+				// Static size: changing it here changes it for every brush of this T. The face is
+				// dropped even at an equal size, which another instance may have set already.
 				EffectBrush<T>._size = (int)value;
 				_brushFace = null;
 				_previewBrushFace = null;

@@ -165,10 +165,8 @@ namespace Fantasia.Brushes
 			}
 			set
 			{
-				if (EffectBrushDirect<T>._size == (int)value)
-					return;
-				// Static per T, so this also resizes other brushes of the same effect type, but
-				// only this instance drops its face.
+				// Static per T, so this also resizes other brushes of the same effect type. The face
+				// is dropped even at an equal size, which another instance may have set already.
 				EffectBrushDirect<T>._size = (int)value;
 				_brushFace = null;
 				_previewBrushFace = null;

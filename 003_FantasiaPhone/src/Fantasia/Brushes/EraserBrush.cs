@@ -112,8 +112,6 @@ namespace Fantasia.Brushes
 			}
 			set
 			{
-				if (_size == (int)value)
-					return;
 				_size = (int)value;
 				_brushFace = null;
 			}
@@ -127,7 +125,7 @@ namespace Fantasia.Brushes
 			}
 			set
 			{
-				// No equality check here, unlike Opacity and Size, so every assignment rebuilds
+				// No equality check here, unlike Opacity, so every assignment rebuilds
 				// the face.
 				_hardness = value;
 				_brushFace = null;

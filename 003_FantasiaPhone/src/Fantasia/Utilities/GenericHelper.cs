@@ -1537,7 +1537,7 @@ namespace Fantasia.Utilities
         
         /// <summary>
         /// This adds the brush colour to the destination per channel, clamped at 255, and sets
-        /// alpha to 255. Source alpha only selects the copy path.
+        /// alpha to 255.
         /// </summary>
         public static void ClipAndBlitHighlight(PaintBrushFace source, SilverlightBitmap dest, int x, int y)
         {
@@ -1619,7 +1619,6 @@ namespace Fantasia.Utilities
             UInt32 Gsrc = 0;
             UInt32 Bsrc = 0;
             UInt32 temp = 0;         
-            UInt32 As = 0;
             UInt32 Rd = 0;
             UInt32 Gd = 0;
             UInt32 Bd = 0;
@@ -1634,13 +1633,6 @@ namespace Fantasia.Utilities
 
                     if (temp == 0)
                     {
-                        ++srcind;
-                        continue;
-                    }
-                    As = (temp >> 24);
-                    if (As == 255)
-                    {
-                        paintFace[yind * xd + xind] = (int)temp;
                         ++srcind;
                         continue;
                     }
@@ -1753,7 +1745,6 @@ namespace Fantasia.Utilities
             UInt32 Rsrc = 0;
             UInt32 Gsrc = 0;
             UInt32 Bsrc = 0;
-            UInt32 As = 0;
             UInt32 Rd = 0;
             UInt32 Gd = 0;
             UInt32 Bd = 0;
@@ -1768,13 +1759,6 @@ namespace Fantasia.Utilities
 
                     if (temp == 0)
                     {
-                        ++srcind;
-                        continue;
-                    }
-                    As = temp >> 24;
-                    if (As == 255)
-                    {
-                        paintFace[yind * xd + xind] = (int)temp;
                         ++srcind;
                         continue;
                     }

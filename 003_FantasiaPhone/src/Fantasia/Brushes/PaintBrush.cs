@@ -390,9 +390,8 @@ namespace Fantasia.Brushes
                             v = 1.0f;
                         }
 
-                        // This recolour path shifts the hue by 20 degrees, whereas a freshly built
-                        // face uses 40. For example, 350 + 20 = 370 becomes 10.
-                        h += 20.0f;
+                        // Shifts the hue 40 degrees, as a freshly built face does.
+                        h += 40.0f;
                         if (h > 360.0f)
                         {
                             h -= 360;

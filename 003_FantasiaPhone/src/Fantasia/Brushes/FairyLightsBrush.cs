@@ -42,6 +42,8 @@ namespace Fantasia.Brushes
         private Color _color = Color.FromArgb(255, 25, 87, 100);
         private Color _secondaryColor = Color.FromArgb(255, 254, 100, 100);
         private float _zStart = 10f;
+        private float _primarySpeedRatio = 8500f;
+        private float _secondarySpeedRatio = 2000f;
 
         #endregion Private Variables
 
@@ -166,9 +168,8 @@ namespace Fantasia.Brushes
                 {
                     return _gen1.SpeedRatio;
                 }
-                // Fallback matching the speed Init passes to the primary ParticleSystem. Setting
-                // the speed before Init is not kept.
-                return 8500f;
+                // Before Init: the speed Init passes to the primary ParticleSystem.
+                return _primarySpeedRatio;
             }
             set
             {
@@ -176,6 +177,7 @@ namespace Fantasia.Brushes
                 {
                     _linkedBrush.PrimarySpeedRatio = value;
                 }
+                _primarySpeedRatio = value;
                 if (_gen1 != null)
                 {
                     _gen1.SpeedRatio = value;
@@ -191,8 +193,8 @@ namespace Fantasia.Brushes
                 {
                     return _gen2.SpeedRatio;
                 }
-                // Fallback matching the speed Init passes to the secondary ParticleSystem.
-                return 2000f;
+                // Before Init: the speed Init passes to the secondary ParticleSystem.
+                return _secondarySpeedRatio;
             }
             set
             {
@@ -200,6 +202,7 @@ namespace Fantasia.Brushes
                 {
                     _linkedBrush.SecondarySpeedRatio = value;
                 }
+                _secondarySpeedRatio = value;
                 if (_gen2 != null)
                 {
                     _gen2.SpeedRatio = value;
@@ -323,7 +326,7 @@ namespace Fantasia.Brushes
                 // value computed for one pixel is reused by all particles.
                 particles[i] = new NoiseParticle(_noise1, _width,  _height, _noiseGen1, 0);
             }
-            _gen1 = new ParticleSystem(particles, 8500f);
+            _gen1 = new ParticleSystem(particles, _primarySpeedRatio);
 
             ComputeGen1Colors(_color);
 
@@ -334,7 +337,7 @@ namespace Fantasia.Brushes
                 particles[i] = new NoiseParticle(_noise2, _width, _height, _noiseGen2, 0);
             }
 
-            _gen2 = new ParticleSystem(particles, 2000f);
+            _gen2 = new ParticleSystem(particles, _secondarySpeedRatio);
 
             ComputeGen2Colors(_secondaryColor);
         }

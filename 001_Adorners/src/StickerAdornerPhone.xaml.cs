@@ -17,10 +17,10 @@ namespace Adorners
 
             Dictionary<Thumb, DragData> dragData = new Dictionary<Thumb, DragData>();
 
-            // Size drag on the top-right corner: width and height both grow, and the vertical sign
-            // is inverted because upward means larger.
-            dragData.Add(thumbSize, new DragData { CursorAngle = 45, DragType = DragType.Size, WidthChange = +1, HeightChange = +1, HSignInverse = +1, VSign = -1 });
-            dragData.Add(thumbRotate, new DragData { CursorAngle = 0, DragType = DragType.Rotate, RotateIsLeft = 0, RotateIsTop = -1});
+            // Size drag on the top-right corner: width and height both grow, the right and top sides
+            // follow the finger, so upward means larger and the bottom-left corner stays.
+            dragData.Add(thumbSize, new DragData { CursorAngle = 135, DragType = DragType.Size, WidthChange = +1, HeightChange = -1, HSignInverse = +1, VSign = +1 });
+            dragData.Add(thumbRotate, new DragData { CursorAngle = 0, DragType = DragType.Rotate, RotateIsLeft = +1, RotateIsTop = +1});
             dragData.Add(thumbMove, new DragData { CursorAngle = 0, DragType = DragType.Move});
             Init(trTranslate, trRotate, dragData);
         }

@@ -25,8 +25,8 @@ namespace Adorners
 
             // Same drag setup as the sticker adorner: the size thumb on the top-right corner grows
             // both dimensions.
-            dragData.Add(thumbSize, new DragData { CursorAngle = 45, DragType = DragType.Size, WidthChange = +1, HeightChange = +1, HSignInverse = +1, VSign = -1 });
-            dragData.Add(thumbRotate, new DragData { CursorAngle = 0, DragType = DragType.Rotate, RotateIsLeft = 0, RotateIsTop = -1 });
+            dragData.Add(thumbSize, new DragData { CursorAngle = 135, DragType = DragType.Size, WidthChange = +1, HeightChange = -1, HSignInverse = +1, VSign = +1 });
+            dragData.Add(thumbRotate, new DragData { CursorAngle = 0, DragType = DragType.Rotate, RotateIsLeft = +1, RotateIsTop = +1 });
             dragData.Add(thumbMove, new DragData { CursorAngle = 0, DragType = DragType.Move });
             Init(trTranslate, trRotate, dragData);
         }

@@ -55,10 +55,9 @@ namespace FantasiaPhone
         public void SetItems(List<string> items)
         {
             _virtualItems = items;
-            // One cell per symbol; 100 symbols give a scroll range of 7400.
+            // One cell per symbol; 100 symbols give a strip of 7400.
             _virtualWidth = _virtualItems.Count * ItemWidth;
             totalRect.Width = _virtualWidth;
-            scrollBar.Maximum = _virtualWidth;
             RecreateControls();
         }
 
@@ -71,6 +70,8 @@ namespace FantasiaPhone
             // Enough cells to cover the width plus two, so a partly scrolled first and last cell
             // are both filled; a width of 480 gives 6 + 2 = 8.
             _itemsPerPage = (int)ActualWidth / ItemWidth + 2;
+            // The scroll range ends with the last cell shown: 7400 - 480 = 6920 for 100 symbols.
+            scrollBar.Maximum = _virtualWidth - ActualWidth;
 
             Thickness margin = new Thickness(HalfMargin, 0, HalfMargin, 0);
             for (int i = 0; i < _itemsPerPage; i++)
@@ -148,9 +149,9 @@ namespace FantasiaPhone
         {
             _scolledWhileMouseDown = false;
 
-            // Position is measured on the full virtual strip, so dividing by the cell width gives
-            // the item index directly.
-            int itemIndex = (int)e.GetPosition(totalRect).X / ItemWidth;
+            // Position is measured on the shown part of the strip, so the scroll offset is added
+            // before dividing by the cell width.
+            int itemIndex = (int)(e.GetPosition(totalRect).X + _offset) / ItemWidth;
             popupText.Text = _virtualItems[itemIndex];
             // Popup is placed in view coordinates by subtracting the scroll offset.
             Canvas.SetLeft(popup, itemIndex * ItemWidth - _offset);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -141,6 +142,47 @@ namespace Tests.App
 			Assert.Same(text, WriteableBitmap.LastRendered);
 			Assert.Equal(entries + 1, Globals.MainImage.HistoryGetCount());
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
+		}
+
+		/// <summary>
+		/// The size handle (top-right) drawn up 40 makes the object 40 taller with its bottom-left corner where it was, and
+		/// the turn handle (top-left) turns it with the finger, for a sticker and a text; a symbol tapped after the strip is
+		/// scrolled is the one shown under the finger, and the end of the scroll range shows the last symbol.
+		/// </summary>
+		[Fact]
+		public void TheHandlesFollowTheFingerAndATappedSymbolIsTheOneShown()
+		{
+			Tap("barEffects/rootPanel");
+			foreach (string tool in new[] { "btnStickers", "btnText" })
+			{
+				Tap(tool);
+				Tap(tool == "btnText" ? "btnAddText" : "listStickers/2", 5, 5);
+				var adorner = (AdornerBase)Program.Find("adorner");
+				double x = adorner.X, bottom = adorner.Y + adorner.Height, width = adorner.Width, height = adorner.Height;
+				Drag("adorner/thumbSize", 0, -40);
+				Assert.Equal((x, bottom, width, height + 40), (adorner.X, adorner.Y + adorner.Height, adorner.Width, adorner.Height));
+				Drag("adorner/thumbRotate", 30, 0);
+				double top = -(height + 40) / 2, left = -width / 2;
+				Assert.Equal((Math.Atan2(top, left + 30) - Math.Atan2(top, left)) * 180 / Math.PI, adorner.Angle, 6);
+				Back();
+			}
+
+			Tap("btnText");
+			Tap("btnAddText");
+			Tap("adorner/thumbEdit");
+			var input = (TextBox)Program.Find("textInput");
+			var scrollBar = (ScrollBar)Program.Find("symbolMap/scrollBar");
+			var cells = (StackPanel)Program.Find("symbolMap/textPanel");
+			Assert.Equal(27 * 74 - 480, scrollBar.Maximum);
+			foreach (double offset in new[] { 370, 740, scrollBar.Maximum })
+			{
+				scrollBar.Value = offset;
+				input.Text = "";
+				Tap("symbolMap/totalRect", 440, 10);
+				double shift = ((TranslateTransform)cells.RenderTransform).X;
+				Assert.Equal(((TextBlock)cells.Children[(int)(440 - shift) / 74]).Text, input.Text);
+			}
+			Assert.Equal("¥", input.Text);
 		}
 	}
 }

@@ -205,13 +205,16 @@ namespace FantasiaPhone
             x -= CX;
             y -= CY;
 
-            // Atan2 is skipped when x is 0; on that line only y above the radius is capped, and
-            // values below -139 are left to the 0 clamp further down.
+            // Atan2 is skipped when x is 0; on that line y is capped to the radius either way.
             if (x == 0)
             {
                 if (y > WHEEL_RADIUS)
                 {
                     y = WHEEL_RADIUS;
+                }
+                else if (y < -WHEEL_RADIUS)
+                {
+                    y = -WHEEL_RADIUS;
                 }
             }
             else

@@ -174,8 +174,10 @@ namespace FantasiaPhone
             else if (_moveOffset < 0) _moveOffset++;
 
             float fx = (float)p.X + _moveOffset;
+            if (fx < 0) fx = 0;
+            else if (fx > TotalWidth) fx = TotalWidth;
             // Offset is the mark's left edge over the 387 pixel width, so x = 193.5 gives 0.5. The
-            // drag is not clamped, so the offset can fall outside 0 to 1.
+            // drag is clamped to the bar, so the offset stays within 0 to 1.
             Gradients[idx].Offset = fx / TotalWidth;
             gradBrush.GradientStops[idx].Offset = Gradients[idx].Offset;
             Canvas.SetLeft(mark, fx);

@@ -35,8 +35,8 @@ namespace FantasiaPhone
         }
 
         /// <summary>
-        /// Only the top and left edges move in: size drops by inset as the origin moves by it, so
-        /// width 480, height 600 gives a first clip from 2,2 to 480,200.
+        /// Every edge moves in by inset: size drops by twice the inset as the origin moves by it, so
+        /// width 480, height 600 gives a first clip from 2,2 to 478,198.
         /// </summary>
         public Geometry[] CreateSelectionClips(double width, double height)
         {
@@ -45,9 +45,9 @@ namespace FantasiaPhone
 
             return new Geometry[]
             {
-                new RectangleGeometry() { Rect = new Rect(0+inset, 0+inset, width-inset, subHeight-inset) },
-                new RectangleGeometry() { Rect = new Rect(0+inset, subHeight+inset, width-inset, subHeight-inset) },
-                new RectangleGeometry() { Rect = new Rect(0+inset, subHeight+subHeight+inset, width-inset, subHeight-inset) }
+                new RectangleGeometry() { Rect = new Rect(0+inset, 0+inset, width-2*inset, subHeight-2*inset) },
+                new RectangleGeometry() { Rect = new Rect(0+inset, subHeight+inset, width-2*inset, subHeight-2*inset) },
+                new RectangleGeometry() { Rect = new Rect(0+inset, subHeight+subHeight+inset, width-2*inset, subHeight-2*inset) }
             };
         }
 

@@ -77,9 +77,7 @@ namespace FantasiaPhone
 			double bottom = height - BORDER_SIZE - Z;
 			double left1 = BORDER_SIZE + Z;
 			double right1 = BORDER_SIZE + PERCENT_OFFSET * width - Z - LINE_THICKNESS_2;
-			// The second clip's top-left starts twice LINE_THICKNESS_2 right of the first clip's
-			// top-right, leaving the gap for the dividing line.
-			double left2 = right1 +2* LINE_THICKNESS_2;
+			double left2 = width - BORDER_SIZE - PERCENT_OFFSET * width - Z - LINE_THICKNESS_2;
 			double right2 = left1;
 
 			PathGeometry pg = new PathGeometry();
@@ -93,7 +91,9 @@ namespace FantasiaPhone
 			pg.Figures.Add(pf);
 			geoms[0] = pg;
 			
-			left1 = left2;
+			// The second clip's top-left starts twice LINE_THICKNESS_2 right of the first clip's
+			// top-right, leaving the gap for the dividing line.
+			left1 = right1 +2* LINE_THICKNESS_2;
 			right1 = width - BORDER_SIZE- Z;
 			left2 = right1;
 			right2 = width - BORDER_SIZE - PERCENT_OFFSET * width + Z + LINE_THICKNESS_2;

@@ -77,9 +77,9 @@ namespace FantasiaPhone
             _controller = new TransformController();
             _controller.Transform = transform;
             _controller.FrameXOrigin = 0;
-            // Places the controller's origin so that the viewport's height ends at the bottom of
-            // the screen.
-            _controller.FrameYOrigin = (float)(Globals.SCREEN_HEIGHT - _viewport.Height);
+            // Places the controller's origin at the top of the frame area, whose height ends at the
+            // bottom of the screen.
+            _controller.FrameYOrigin = (float)(Globals.SCREEN_HEIGHT - _frameViewport.Height);
 
             _controller.RotateTo0 = NoOp;
             _controller.RotateTo90 = NoOp;

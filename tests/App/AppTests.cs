@@ -12,6 +12,7 @@ using Microsoft.Phone;
 using Microsoft.Phone.Marketplace;
 using Microsoft.Phone.Shell;
 using Microsoft.Phone.Tasks;
+using Microsoft.Xna.Framework.Input.Touch;
 using Windows.Phone.Storage.SharedAccess;
 using Xunit;
 using Dispatcher = System.Windows.Threading.Dispatcher;
@@ -184,6 +185,64 @@ namespace Tests.App
 			Pump();
 			FileMenu("btnSave");
 			Assert.IsType<CaptionPage>(Page);
+		}
+
+		/// <summary>
+		/// Issue 35: the top of the big colour wheel picks its rim, a gradient stop dragged past the bar's end stays at
+		/// the end, the code frames' selection outlines lie inside their slots and the caption page zooms about the fingers.
+		/// </summary>
+		[Fact]
+		public void WheelTopGradientEndFrameOutlinesAndCaptionPinchKeepToTheFingers()
+		{
+			Tap("barBrush/rootPanel");
+			Tap("btnColor");
+			Tap("contentPicker/panelTouchTarget", 146, 2);
+			Color rim = Globals.CurrentColor.Color;
+			Tap("contentPicker/panelTouchTarget", 145, 2);
+			Color top = Globals.CurrentColor.Color;
+			Assert.InRange(Math.Abs(top.A - rim.A) + Math.Abs(top.R - rim.R) + Math.Abs(top.G - rim.G) + Math.Abs(top.B - rim.B), 0, 6);
+			Back();
+
+			// Gradient Map's end stop dragged 60 past the bar's end: white still takes the end stop's colour.
+			FileMenu("btnNew");
+			Tap("barEffects/rootPanel");
+			Tap("panel1/45");
+			Painting.Drag(Program.Find("panelParameters/0/panelMarks/2"), new Point(0, 10), new Point(60, 10));
+			Tap("btnPresets");
+			Tap("reverseSelect/root/1/0/0");
+			Assert.Equal(Color.FromArgb(255, 255, 230, 120), Painting.At(Globals.MainImage, 0, 0));
+
+			Back();
+			Back();
+			Tap("btnCollage");
+			foreach (int frame in new[] { 1, 2 })
+			{
+				Tap("panelFrames/" + frame);
+				var slots = ((Panel)Program.Find("panelView")).Children;
+				var outlines = ((Panel)Program.Find("panelViewSelection")).Children;
+				for (int slot = 0; slot < outlines.Count; slot++)
+				{
+					Rect inside = slots[slot].Clip.Bounds, outline = ((System.Windows.Shapes.Path)outlines[slot]).Data.Bounds;
+					Assert.True(outline.Left > inside.Left && outline.Top > inside.Top && outline.Right < inside.Right && outline.Bottom < inside.Bottom,
+						"frame " + frame + " slot " + slot);
+				}
+				Back();
+				Back();
+				Tap("btnDiscard");
+			}
+			Back();
+			Back();
+
+			// A 3x pinch about the middle of the caption page's picture (240, 213 in its 426 high area at the bottom).
+			LicenseInformation.SetIsTrialForTests(false);
+			FileMenu("btnSave");
+			var picture = (FrameworkElement)Program.Find("imagePainting");
+			var transform = (CompositeTransform)picture.RenderTransform;
+			double height = picture.Height, middle = transform.TranslateY + height / 2;
+			GestureInput.Pinch(new Point(200, 587), new Point(280, 587), new Point(120, 587), new Point(360, 587), 10);
+			Pump();
+			Assert.InRange(picture.Height / height, 2.9, 3.1);
+			Assert.InRange(transform.TranslateY + picture.Height / 2, middle - 2, middle + 2);
 		}
 	}
 }

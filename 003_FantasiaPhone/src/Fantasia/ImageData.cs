@@ -1043,11 +1043,13 @@ namespace Fantasia
         }
 
         /// <summary>
-        /// Redo does not commit pending edits; the dirty flag is simply dropped, so uncommitted
-        /// drawing is overwritten by the redone state.
+        /// Pending edits are committed first, as Undo does; the commit drops the entries ahead, so
+        /// a new stroke is kept and not overwritten by a redone state.
         /// </summary>
         public void Redo()
         {
+            CommitIfNeeded();
+
             if (CanRedo())
             {
                 _commitNeeded = false;

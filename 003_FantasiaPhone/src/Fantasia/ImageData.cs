@@ -257,11 +257,15 @@ namespace Fantasia
             this.CommitSurface = new SilverlightBitmap(newImage);
 
             // The mask and eraser original must match the new pixel count. At the same size they
-            // are kept, so the mask survives a same-size replace.
+            // are kept; the brush recalculation below clears the mask for the new picture.
             if (dimensionsChanged)
             {
                 this.OpacityMask = new int[CommitSurface.Width * CommitSurface.Height];
                 EraserOriginal = CommitSurface.CloneDataOnly();
+            }
+            if (_paintMode == PaintMode.OpacityLayer || _paintMode == PaintMode.Mold)
+            {
+                _recalcBrush(this);
             }
 
             HistoryCreateEntry(undoStackOperationName);

@@ -1806,6 +1806,13 @@ namespace Fantasia
             _undoRedoTrackingMode = mode.TrackingMode;
             _dispX = mode.DispX;
             _dispY = mode.DispY;
+
+            // The picture may have changed since the mode was saved, so the brush recalculates its
+            // layers from it.
+            if (_paintMode == PaintMode.OpacityLayer || _paintMode == PaintMode.Mold)
+            {
+                _recalcBrush(this);
+            }
         }
 
         #endregion

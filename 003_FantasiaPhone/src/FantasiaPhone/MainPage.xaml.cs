@@ -236,6 +236,7 @@ namespace FantasiaPhone
         {
             string title = Globals.MainImage.GetUndoTitle();
             Globals.MainImage.Undo();
+            AvailableTools.Brush.SetImage(Globals.MainImage);
             tipControl.ShowTip("undo " + title);
             UpdateUndoRedoButtons();
         }
@@ -244,6 +245,7 @@ namespace FantasiaPhone
         {
             string title = Globals.MainImage.GetRedoTitle();
             Globals.MainImage.Redo();
+            AvailableTools.Brush.SetImage(Globals.MainImage);
             tipControl.ShowTip("redo " + title);
             UpdateUndoRedoButtons();
         }
@@ -348,7 +350,7 @@ namespace FantasiaPhone
         /// <summary>
         /// A picture the user opens, takes or starts is a new original: the stroke pending on the old one is kept as
         /// its own undo step (and, with no history yet, the old picture as "Original", so the undo of this step gives
-        /// it and its eraser original back), then the new picture is the eraser's original.
+        /// it and its eraser original back), then the new picture is the eraser's original and the brush's.
         /// </summary>
         private static void ReplacePicture(WriteableBitmap picture, string undoStackOperationName)
         {
@@ -359,6 +361,7 @@ namespace FantasiaPhone
             }
             Globals.MainImage.EraserOriginal = new SilverlightBitmap(picture).CloneDataOnly();
             Globals.MainImage.SetNewImage(picture, undoStackOperationName);
+            AvailableTools.Brush.SetImage(Globals.MainImage);
         }
 
         #endregion

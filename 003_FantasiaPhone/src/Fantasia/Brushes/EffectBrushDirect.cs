@@ -124,7 +124,7 @@ namespace Fantasia.Brushes
 				_brushFace = BrushStore.CreateNewBrush(_faceType, size, size, false, _color, _opacity, (byte) (_opacity / 2), 0.2f, 0f, 0f); //We're a mix of simple opaque brush and opaque selection brush - use same hardness as selection brush
 			}
 			// Computed lazily from the commit surface as it is at that moment, so later strokes do
-			// not change it until the color or image changes.
+			// not change it until the color changes or the image is set again (new picture, undo, redo).
 			if (_effectBitmap == null)
 			{
 				SetEffectParameters();

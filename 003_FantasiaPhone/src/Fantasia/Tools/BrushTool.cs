@@ -139,7 +139,8 @@ namespace Fantasia.Tools
             }
 
             // Only the current brush gets a new image; others receive it when they become current
-            // through BrushType.
+            // through BrushType. As there, its source surface is reset first.
+            _currentBrush.ResetSourceSurface();
             _currentBrush.SetImage(image);
         }
 

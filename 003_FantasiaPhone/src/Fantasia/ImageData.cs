@@ -257,11 +257,15 @@ namespace Fantasia
             this.CommitSurface = new SilverlightBitmap(newImage);
 
             // The mask and eraser original must match the new pixel count. At the same size they
-            // are kept, so the mask survives a same-size replace.
+            // are kept; the brush recalculation below clears the mask for the new picture.
             if (dimensionsChanged)
             {
                 this.OpacityMask = new int[CommitSurface.Width * CommitSurface.Height];
                 EraserOriginal = CommitSurface.CloneDataOnly();
+            }
+            if (_paintMode == PaintMode.OpacityLayer || _paintMode == PaintMode.Mold)
+            {
+                _recalcBrush(this);
             }
 
             HistoryCreateEntry(undoStackOperationName);
@@ -1043,11 +1047,13 @@ namespace Fantasia
         }
 
         /// <summary>
-        /// Redo does not commit pending edits; the dirty flag is simply dropped, so uncommitted
-        /// drawing is overwritten by the redone state.
+        /// Pending edits are committed first, as Undo does; the commit drops the entries ahead, so
+        /// a new stroke is kept and not overwritten by a redone state.
         /// </summary>
         public void Redo()
         {
+            CommitIfNeeded();
+
             if (CanRedo())
             {
                 _commitNeeded = false;
@@ -1800,6 +1806,13 @@ namespace Fantasia
             _undoRedoTrackingMode = mode.TrackingMode;
             _dispX = mode.DispX;
             _dispY = mode.DispY;
+
+            // The picture may have changed since the mode was saved, so the brush recalculates its
+            // layers from it.
+            if (_paintMode == PaintMode.OpacityLayer || _paintMode == PaintMode.Mold)
+            {
+                _recalcBrush(this);
+            }
         }
 
         #endregion

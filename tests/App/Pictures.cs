@@ -26,6 +26,12 @@ namespace Tests.App
 			}
 		}
 
+		public static (int R, int G, int B) At(ImageResult picture, int x, int y)
+		{
+			int i = (y * picture.Width + x) * 4;
+			return (picture.Data[i], picture.Data[i + 1], picture.Data[i + 2]);
+		}
+
 		public static ImageResult Read(string file)
 		{
 			using (Stream stream = File.OpenRead(file))

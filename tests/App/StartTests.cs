@@ -12,6 +12,7 @@ namespace Tests.App
 	/// </summary>
 	public class StartTests : IDisposable
 	{
+		internal const string Open = "tap barFile/rootPanel\ntap btnOpen\nwait 300\n";
 		internal readonly string _folder = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
 
 		public StartTests()
@@ -44,6 +45,19 @@ namespace Tests.App
 				Assert.True(host.WaitForExit(60000));
 				return output;
 			}
+		}
+
+		/// <summary>
+		/// The brush panel's input that chooses a brush, with the panel's other taps before Back.
+		/// </summary>
+		internal static string Brush(int index, string panel = "")
+		{
+			return "tap barBrush/rootPanel\ntap listBrush/panelRoot/" + index + "\n" + panel + "back\n";
+		}
+
+		internal StbImageSharp.ImageResult Screen(string screen)
+		{
+			return Pictures.Read(Path.Combine(_folder, screen));
 		}
 
 		/// <summary>
@@ -100,27 +114,25 @@ namespace Tests.App
 		{
 			// A blue picture of the size New makes; the red paint brush at first.
 			Pictures.WriteJpeg(Path.Combine(_folder, "picture.jpg"), 480, 800, (x, y) => (40, 60, 200));
-			string open = "tap barFile/rootPanel\ntap btnOpen\nwait 300\n";
-			string brush = "tap barBrush/rootPanel\ntap listBrush/panelRoot/{0}\nback\n";
-			Start(open + "drag frameRoot 60 150 420 150\ntap barUndo/rootPanel\ndrag frameRoot 60 250 420 250\ntap barRedo/rootPanel\nscreen redo.png\n" +
+			Start(Open + "drag frameRoot 60 150 420 150\ntap barUndo/rootPanel\ndrag frameRoot 60 250 420 250\ntap barRedo/rootPanel\nscreen redo.png\n" +
 				"drag frameRoot 60 350 420 350\ntap barEffects/rootPanel\ntap panel1/32\ndrag frameRoot 0 500 480 500\ndrag frameRoot 0 520 480 520\ntap btnSave\nback\ndrag frameRoot 60 510 420 510\nscreen negative.png\n" +
 				"tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 60 400 420 400\nscreen new.png\n" +
-				string.Format(brush, 4) + "drag frameRoot 60 600 420 600\n" + open + "screen opened.png\ndrag frameRoot 60 600 420 600\nscreen erased.png\n" +
-				string.Format(brush, 3) + open + "drag frameRoot 60 200 420 200\ndrag frameRoot 60 200 420 200\n" + string.Format(brush, 15) +
+				Brush(4) + "drag frameRoot 60 600 420 600\n" + Open + "screen opened.png\ndrag frameRoot 60 600 420 600\nscreen erased.png\n" +
+				Brush(3) + Open + "drag frameRoot 60 200 420 200\ndrag frameRoot 60 200 420 200\n" + Brush(15) +
 				"drag frameRoot 60 700 420 700\ntap barUndo/rootPanel\ndrag frameRoot 60 200 420 200\ndrag frameRoot 60 400 420 400\nscreen eye.png\n" +
 				"tap barBrush/rootPanel\ntap listBrush/panelRoot/0\ntap ctlPaintMode/radioSmear\nback\ndrag frameRoot 60 300 420 300\ndrag frameRoot 60 340 420 340\n" +
 				"tap barFile/rootPanel\ntap btnNew\ndrag frameRoot 60 300 420 300\ndrag frameRoot 60 340 420 340\nscreen smear.png\n");
-			Func<string, int, int, int[]> at = (screen, x, y) => Pictures.Read(Path.Combine(_folder, screen)).Data.Skip((y * 480 + x) * 4).Take(3).Select(c => (int)c).ToArray();
+			Func<string, int, int, (int R, int G, int B)> at = (screen, x, y) => Pictures.At(Screen(screen), x, y);
 
 			// Redo after Undo and a new stroke keeps the new stroke; the undone one stays undone.
-			Assert.InRange(at("redo.png", 240, 150)[0], 30, 50);
-			Assert.InRange(at("redo.png", 240, 250)[0], 150, 255);
+			Assert.InRange(at("redo.png", 240, 150).R, 30, 50);
+			Assert.InRange(at("redo.png", 240, 250).R, 150, 255);
 			// A stroke after a saved Negative blends with the negated picture, (207, 189, 61), not the one before.
-			Assert.InRange(at("negative.png", 240, 510)[1], 20, 180);
+			Assert.InRange(at("negative.png", 240, 510).G, 20, 180);
 			// On the white picture of New the red paint is a tint of white, and the eraser used before Open brings back
 			// the picture opened, not the one it was used on.
-			int[] painted = at("new.png", 240, 400);
-			Assert.True(painted[0] > 240 && painted[1] < 200 && Math.Abs(painted[1] - painted[2]) < 10, string.Join(",", painted));
+			var painted = at("new.png", 240, 400);
+			Assert.True(painted.R > 240 && painted.G < 200 && Math.Abs(painted.G - painted.B) < 10, painted.ToString());
 			Assert.Equal(0, Stroke("erased.png", "opened.png", 60, 580, 420, 620));
 			// Eye colour over the undone stroke is the eye colour anywhere else.
 			Assert.Equal(at("eye.png", 240, 400), at("eye.png", 240, 200));

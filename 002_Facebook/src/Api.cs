@@ -32,6 +32,7 @@ namespace Facebook
         private static readonly WebClient _webClient = new WebClient();
         private static readonly System.Collections.Generic.List<WebWorkItem> _queue = new System.Collections.Generic.List<WebWorkItem>();
         private static bool _isProcessingRequest = false;
+        private static WebWorkItem _currentItem = null;
 
         #endregion Private Static Variables
 
@@ -107,8 +108,11 @@ namespace Facebook
                 item.Completed(item);
             }
 
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock(_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         private static void _webClient_UploadStringCompleted(object sender, UploadStringCompletedEventArgs e)
@@ -131,8 +135,11 @@ namespace Facebook
                 item.Completed(item);
             }
 
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock(_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         #endregion Event Handlers
@@ -268,26 +275,32 @@ namespace Facebook
 
         public static void Cancel(WebWorkItem item)
         {
-            for(int i = 0; i < _queue.Count; i++)
+            lock(_queue)
             {
-                WebWorkItem current = _queue[i];
-
-                if(current == item)
+                for(int i = 0; i < _queue.Count; i++)
                 {
-                    _queue.RemoveAt(i);
+                    WebWorkItem current = _queue[i];
 
-                    if(item.Completed != null)
+                    if(current == item)
                     {
-                        current.Result = null;
-                        ProcessErrorResponse(item);
-                        item.Completed(item);
-                    }
+                        _queue.RemoveAt(i);
 
-                    return;
+                        if(item.Completed != null)
+                        {
+                            current.Result = null;
+                            ProcessErrorResponse(item);
+                            item.Completed(item);
+                        }
+
+                        return;
+                    }
+                }
+
+                if(item == _currentItem)
+                {
+                    _webClient.CancelAsync();
                 }
             }
-
-            _webClient.CancelAsync();
         }
 
         #endregion Public Static Methods
@@ -326,6 +339,7 @@ namespace Facebook
             // Get work item and remove it from the queue
             WebWorkItem current = _queue[0];
             _queue.RemoveAt(0);
+            _currentItem = current;
 
             HttpWebRequest webRequest;
 
@@ -372,8 +386,11 @@ namespace Facebook
         /// <param name="item">work item to queue</param>
         private static void Add(WebWorkItem item)
         {
-            _queue.Add(item);
-            ProcessRequestIfPossible();
+            lock(_queue)
+            {
+                _queue.Add(item);
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -389,10 +406,18 @@ namespace Facebook
             byte[] postdata = CreatePostData(item.PostData, item.MimeFileType, item.AccessToken, item.Parameters);
 
             // end the stream request operation and add post data to request
-            using(Stream postStream = requestdata.Request.EndGetRequestStream(ar))
+            try
             {
-                postStream.Write(postdata, 0, postdata.Length);
-                postStream.Close();
+                using(Stream postStream = requestdata.Request.EndGetRequestStream(ar))
+                {
+                    postStream.Write(postdata, 0, postdata.Length);
+                    postStream.Close();
+                }
+            }
+            catch(WebException ex)
+            {
+                CompleteFailedRequest(item, ex);
+                return;
             }
 
             // start the web request
@@ -412,14 +437,43 @@ namespace Facebook
             byte[] postdata = CreateAmazonS3PostData(item.PostData, item.MimeFileType, item.AccessToken, item.Parameters);
 
             // end the stream request operation and add post data to request
-            using(Stream postStream = requestdata.Request.EndGetRequestStream(ar))
+            try
             {
-                postStream.Write(postdata, 0, postdata.Length);
-                postStream.Close();
+                using(Stream postStream = requestdata.Request.EndGetRequestStream(ar))
+                {
+                    postStream.Write(postdata, 0, postdata.Length);
+                    postStream.Close();
+                }
+            }
+            catch(WebException ex)
+            {
+                CompleteFailedRequest(item, ex);
+                return;
             }
 
             // start the web request
             requestdata.Request.BeginGetResponse(BeginResponse, requestdata);
+        }
+
+        /// <summary>
+        /// Called when the request stream of an upload could not be obtained: the item completes with the error and the
+        /// next request starts.
+        /// </summary>
+        /// <param name="item">The failed work item.</param>
+        /// <param name="ex">The exception of the request stream.</param>
+        private static void CompleteFailedRequest(WebWorkItem item, WebException ex)
+        {
+            if(item.Completed != null)
+            {
+                item.Error = new FacebookException("Server", "An unknown exception occured. Look at innerexception for details", ex);
+                item.Completed(item);
+            }
+
+            lock(_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>
@@ -469,8 +523,11 @@ namespace Facebook
                 item.Completed(item);
             }
 
-            _isProcessingRequest = false;
-            ProcessRequestIfPossible();
+            lock(_queue)
+            {
+                _isProcessingRequest = false;
+                ProcessRequestIfPossible();
+            }
         }
 
         /// <summary>

@@ -90,5 +90,31 @@ namespace Tests.Fantasia
 			image.Redo();
 			Assert.Equal(afterThird, image.CommitSurface.Pixels);
 		}
+
+		[Fact]
+		public void LoweringTheLimitAfterAnUndoKeepsTheEntryShown()
+		{
+			// The 600 x 600 original takes 2.9 MB, the 100 x 100 picture and its strokes far less.
+			var image = NewImage(600);
+			var picture = NewImage(100);
+			image.SetNewImage(picture.CommitSurface.Bitmap, "Open");
+			Painting.Select(AvailableTools.Brush, image);
+			Painting.Stroke(AvailableTools.Brush, Across);
+			image.CommitIfNeeded();
+			int[] afterFirst = image.CommitSurface.CloneData();
+			Painting.Stroke(AvailableTools.Brush, Down);
+			int[] afterSecond = image.CommitSurface.CloneData();
+			image.Undo();
+
+			image.SetUndoSizeMb(1);
+			Assert.Equal(3, image.HistoryGetCount());
+			Assert.True(image.CanRedo());
+			image.Redo();
+			Assert.Equal(afterSecond, image.CommitSurface.Pixels);
+			image.Undo();
+			Assert.Equal(afterFirst, image.CommitSurface.Pixels);
+			image.Undo();
+			Assert.Equal("Open", image.GetUndoTitle());
+		}
 	}
 }

@@ -1615,13 +1615,9 @@ namespace Fantasia
                     _history.RemoveRange(0, i);
                 }
 
-                // Keeps the index inside the shortened list. Earlier indices are not shifted by
-                // the number of removed entries; the only caller that runs right after an add sets
-                // the index to the last entry itself.
-                if (_historyIndex >= _history.Count)
-                {
-                    _historyIndex = _history.Count - 1;
-                }
+                // The index moves down by the number of removed entries, so it keeps pointing at
+                // the entry shown; an index that was among them goes to −1.
+                _historyIndex = Math.Max(_historyIndex - i, -1);
             }
         }
 

@@ -123,6 +123,7 @@ namespace Fantasia
 
             OpacityMask = new SilverlightBitmap(width, height);
             DrawingHelper.Fill(OpacityMask, BrushStore.SELECTION_COLOR_ZERO_ALPHA); // initialise to all transparent
+            _opacityMaskBounds = null; // the new mask is empty
             // The brush must point at the new bitmap, or it would keep showing the old mask.
             OpacityMaskBrush.ImageSource = OpacityMask.Bitmap;
             Type = SelectionType.OpacityMask;

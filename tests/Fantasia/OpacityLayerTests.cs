@@ -71,5 +71,18 @@ namespace Tests.Fantasia
 			Assert.True(all255 && !all0);
 			Assert.Equal(Updated, image.CommitSurface.Pixels[0]);
 		}
+
+		[Fact]
+		public void TheSelectionBoundsFollowTheMask()
+		{
+			var selection = new Selection();
+			selection.SwitchToOpacityMaskSelection(100, 100);
+			selection.AddRectToOpacityMaskBounds(new Rect(10, 10, 20, 20));
+			selection.SwitchToOpacityMaskSelection(50, 50);
+			Assert.Null(selection.GetBoundingRect());
+
+			selection.InvertOpacityMask();
+			Assert.Equal(new Rect(0, 0, 50, 50), selection.GetBoundingRect());
+		}
 	}
 }

@@ -98,8 +98,9 @@ namespace Fantasia
                 return;
 
             // Only the alpha channel is flipped, so cleared areas become selected and painted ones
-            // unselected; the bounds are left unchanged.
+            // unselected; as the cleared areas can lie anywhere, the bounds become the whole mask.
             Utilities.GenericHelper.InvertAlpha(OpacityMask);
+            _opacityMaskBounds = _opacityMaskTotalRect;
             InvokeSelectionChanged();
         }
 

@@ -98,8 +98,9 @@ namespace Fantasia
                 return;
 
             // Only the alpha channel is flipped, so cleared areas become selected and painted ones
-            // unselected; the bounds are left unchanged.
+            // unselected; as the cleared areas can lie anywhere, the bounds become the whole mask.
             Utilities.GenericHelper.InvertAlpha(OpacityMask);
+            _opacityMaskBounds = _opacityMaskTotalRect;
             InvokeSelectionChanged();
         }
 
@@ -123,6 +124,7 @@ namespace Fantasia
 
             OpacityMask = new SilverlightBitmap(width, height);
             DrawingHelper.Fill(OpacityMask, BrushStore.SELECTION_COLOR_ZERO_ALPHA); // initialise to all transparent
+            _opacityMaskBounds = null; // the new mask is empty
             // The brush must point at the new bitmap, or it would keep showing the old mask.
             OpacityMaskBrush.ImageSource = OpacityMask.Bitmap;
             Type = SelectionType.OpacityMask;

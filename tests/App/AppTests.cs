@@ -97,6 +97,11 @@ namespace Tests.App
 			Assert.Equal(before, Globals.MainImage.CommitSurface.Pixels);
 			Tap("barRedo/rootPanel");
 			Assert.Equal(after, Globals.MainImage.CommitSurface.Pixels);
+			// Nothing is left to redo: the dimmed item does nothing, so the tip still names the step redone.
+			var tip = (TextBlock)Program.Find("tipControl/textTip");
+			string shown = tip.Text;
+			Tap("barRedo/rootPanel");
+			Assert.Equal(shown, tip.Text);
 		}
 
 		[Fact]

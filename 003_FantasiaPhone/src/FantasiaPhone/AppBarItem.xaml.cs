@@ -98,6 +98,13 @@ namespace FantasiaPhone
 
         private void rootPanel_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // A disabled item takes the press, so the bar does not toggle, but neither lights up
+            // nor acts on the release.
+            if (!_isEnabled)
+            {
+                e.Handled = true;
+                return;
+            }
             circle.Fill = _activeBrush;
             _isActive = true;
             // Capture makes the release reach this item even if the finger slides off it.

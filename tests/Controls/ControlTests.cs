@@ -277,6 +277,12 @@ namespace Tests.Controls
 			PhoneInput.Release(new Point(0, 200));
 			Assert.Single(edit.Gradients);
 			edit.CurrentColor = Colors.Black;
+
+			// a new list drops the selection, so no stop of it takes the colour
+			edit.Gradients = new List<GradientInfo> { new GradientInfo(0, Colors.White) };
+			edit.RecreateGradients();
+			edit.CurrentColor = Color.FromArgb(255, 255, 0, 0);
+			Assert.Equal(Colors.White, edit.Gradients[0].Color);
 		}
 
 		private static CropDialog NewCrop(out AdornerPhone adorner)

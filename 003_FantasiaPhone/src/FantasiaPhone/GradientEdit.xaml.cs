@@ -68,9 +68,10 @@ namespace FantasiaPhone
             var stops = gradBrush.GradientStops;
             var marks = panelMarks.Children;
             // Stops and marks are rebuilt from Gradients, with each mark's Tag set to its list
-            // index.
+            // index; the old marks go, and the selection with them.
             stops.Clear();
             marks.Clear();
+            _selectedMark = null;
             int num = Gradients.Count;
             for (int i = 0; i < num; ++i) {
                 var gi = Gradients[i];

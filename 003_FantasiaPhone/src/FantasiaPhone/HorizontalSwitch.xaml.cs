@@ -49,7 +49,10 @@ namespace FantasiaPhone {
 				}
 				this._state = value;
 				// A programmatic set jumps the indicator straight to its end position (80 or 0)
-				// without running either storyboard.
+				// without running either storyboard; both are stopped first, since a storyboard a
+				// tap began holds its end value over the one set here.
+				this.animToOption1.Stop();
+				this.animToOption2.Stop();
 				if (this._state) {
 					this.rect1Trans.X = 80;
 				}

@@ -129,6 +129,19 @@ namespace Tests.Controls
 			Assert.Equal(6, changed);
 		}
 
+		private sealed class ProgressBar : EasingProgressBar
+		{
+			public Rectangle Fore { get { return (Rectangle)GetTemplateChild("rectFore"); } }
+		}
+
+		[Fact]
+		public void EasingProgressBarShowsAPercentSetAsTheDependencyProperty()
+		{
+			var bar = Host(new ProgressBar { Width = 200 });
+			bar.SetValue(EasingProgressBar.PercentProperty, 50d);
+			Assert.Equal(175, bar.Fore.Width, 3);
+		}
+
 		private static Color LinePixel(int x, int y)
 		{
 			int p = Globals.Bitmaps.LineColorPicker.Pixels[y * 364 + x];

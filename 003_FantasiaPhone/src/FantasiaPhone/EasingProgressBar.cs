@@ -11,7 +11,7 @@ namespace FantasiaPhone
         public static readonly DependencyProperty PercentProperty = DependencyProperty.Register("Percent", typeof(double), typeof(EasingProgressBar), new PropertyMetadata(OnPercentChanged));
         /// <summary>
         /// The setter mirrors the value into _percent for UpdatePercent; a value set through
-        /// binding or a style skips this setter, so _percent keeps its old value.
+        /// binding, a style or an animation skips this setter and is mirrored by OnPercentChanged.
         /// </summary>
         public double Percent 
         {
@@ -56,6 +56,7 @@ namespace FantasiaPhone
             var ep = d as EasingProgressBar;
             if (ep == null) return;
 
+            ep._percent = (double)e.NewValue;
             ep.UpdatePercent();
         }
 

@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Adorners;
+using Fantasia.Brushes;
 using Fantasia.Imaging;
 using FantasiaPhone;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -127,6 +128,21 @@ namespace Tests.Controls
 			Pump();
 			Assert.Equal(0, trans.X);
 			Assert.Equal(6, changed);
+		}
+
+		[Fact]
+		public void BrushListSetInCodeAfterAScroll()
+		{
+			var list = Host(new BrushSelectControl());
+			int changed = 0;
+			list.SelectedBrushChanged += () => changed++;
+			var tiles = Find<Panel>(list, "panelRoot");
+			PhoneInput.Press(tiles.Children[0], new Point(5, 5));
+			PhoneInput.Move(new Point(5, 60));
+			PhoneInput.Release(new Point(5, 60));
+			Assert.Equal(0, changed);
+			list.CurrentBrush = BrushType.Eraser;
+			Assert.Equal(1, changed);
 		}
 
 		private sealed class ProgressBar : EasingProgressBar

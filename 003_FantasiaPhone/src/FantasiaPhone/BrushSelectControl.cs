@@ -94,8 +94,8 @@ namespace FantasiaPhone {
 		/// </summary>
 		void Element_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
 			// A drag that moved after starting is a scroll, not a selection, so the release is
-			// ignored.
-			if (_manipulationDeltaStarted)
+			// ignored; a call from the CurrentBrush setter is no release and always selects.
+			if (e != null && _manipulationDeltaStarted)
 				return;
 			if (_lastPanel != null) {
 				_lastPanel.Background = _transparent;

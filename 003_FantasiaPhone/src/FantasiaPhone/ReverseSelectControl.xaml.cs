@@ -94,7 +94,7 @@ namespace FantasiaPhone
 
         public void StopOperating()
         {
-            TiltEffect.SetIsTiltEnabled(this, true);
+            TiltEffect.SetIsTiltEnabled(this, false);
         }
 
         /// <summary>

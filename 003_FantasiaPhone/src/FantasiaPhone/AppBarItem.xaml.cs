@@ -126,6 +126,12 @@ namespace FantasiaPhone
                 if (Click != null)
                     Click();
             }
+            else if (ItemType == AppBarItemType.RadioButton && _isChecked)
+            {
+                // A checked radio item stays checked, so its group keeps one option; only the
+                // press fill goes.
+                circle.Fill = _checkedBrush;
+            }
             else
             {
                 // Checkable items toggle through IsChecked so fills, radio grouping and events all

@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Adorners;
+using Fantasia.Brushes;
 using Fantasia.Imaging;
 using FantasiaPhone;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -127,6 +128,34 @@ namespace Tests.Controls
 			Pump();
 			Assert.Equal(0, trans.X);
 			Assert.Equal(6, changed);
+		}
+
+		[Fact]
+		public void BrushListSetInCodeAfterAScroll()
+		{
+			var list = Host(new BrushSelectControl());
+			int changed = 0;
+			list.SelectedBrushChanged += () => changed++;
+			var tiles = Find<Panel>(list, "panelRoot");
+			PhoneInput.Press(tiles.Children[0], new Point(5, 5));
+			PhoneInput.Move(new Point(5, 60));
+			PhoneInput.Release(new Point(5, 60));
+			Assert.Equal(0, changed);
+			list.CurrentBrush = BrushType.Eraser;
+			Assert.Equal(1, changed);
+		}
+
+		private sealed class ProgressBar : EasingProgressBar
+		{
+			public Rectangle Fore { get { return (Rectangle)GetTemplateChild("rectFore"); } }
+		}
+
+		[Fact]
+		public void EasingProgressBarShowsAPercentSetAsTheDependencyProperty()
+		{
+			var bar = Host(new ProgressBar { Width = 200 });
+			bar.SetValue(EasingProgressBar.PercentProperty, 50d);
+			Assert.Equal(175, bar.Fore.Width, 3);
 		}
 
 		private static Color LinePixel(int x, int y)
@@ -277,6 +306,12 @@ namespace Tests.Controls
 			PhoneInput.Release(new Point(0, 200));
 			Assert.Single(edit.Gradients);
 			edit.CurrentColor = Colors.Black;
+
+			// a new list drops the selection, so no stop of it takes the colour
+			edit.Gradients = new List<GradientInfo> { new GradientInfo(0, Colors.White) };
+			edit.RecreateGradients();
+			edit.CurrentColor = Color.FromArgb(255, 255, 0, 0);
+			Assert.Equal(Colors.White, edit.Gradients[0].Color);
 		}
 
 		private static CropDialog NewCrop(out AdornerPhone adorner)

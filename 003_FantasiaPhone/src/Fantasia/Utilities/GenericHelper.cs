@@ -2037,6 +2037,13 @@ namespace Fantasia.Utilities
                     Gd = (temp >> 8) & 0xff;
                     Bd = temp & 0xff;
 
+                    // A transparent destination pixel has no colour to remap and is left as it is.
+                    if (Ad == 0)
+                    {
+                        ++sourceLoop;
+                        continue;
+                    }
+
                     // This un-premultiplies by the destination alpha before lookup. For example,
                     // Ad = 128 and Rd = 64 give index 127.
                     Ard = Rd * 255 / Ad;

@@ -60,6 +60,7 @@ namespace Fantasia.Brushes
             }
             set
             {
+                _brush.GradientStops[0].Color = value;
                 _r = value.R;
                 _g = value.G;
                 _b = value.B;

@@ -41,12 +41,12 @@ namespace Fantasia.Brushes
         {
             get
             {
-                // The getter reads the gradient's first stop, and the setter never updates it, so
-                // a colour that was set is not read back.
+                // The setter keeps the colour in the gradient's first stop, so it is read back here.
                 return _brush.GradientStops[0].Color;
             }
             set
             {
+                _brush.GradientStops[0].Color = value;
                 _r = value.R;
                 _g = value.G;
                 _b = value.B;

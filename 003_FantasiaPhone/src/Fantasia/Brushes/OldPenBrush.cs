@@ -38,10 +38,9 @@ namespace Fantasia.Brushes
             {
                 return _color;
             }
-            // Only the packed line colour is updated. _color is not assigned, so the getter keeps
-            // returning its initial value.
             set
             {
+                _color = value;
                 _r = value.R;
                 _g = value.G;
                 _b = value.B;

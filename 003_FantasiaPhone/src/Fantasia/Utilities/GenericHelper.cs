@@ -840,7 +840,7 @@ namespace Fantasia.Utilities
                     // again.
                     if (opacity >= 255)
                     {
-                        opacityMask[currentPixel] = 255;
+                        opacityMask[currentPixel] = opacity = 255;
                         // A fully opaque pen at full opacity is copied straight through. A partly
                         // transparent pen falls through to the blend with opacity 255.
                         if (nonTransparency == 255)

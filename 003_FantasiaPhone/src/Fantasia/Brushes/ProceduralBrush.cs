@@ -287,12 +287,13 @@ namespace Fantasia.Brushes
 
 			// Loads synchronously on first use and is never released afterwards.
 			var res = Application.GetResourceStream(new Uri("/Fantasia.Secondary;component/Images/preview." + ScaleSuffix + ".jpg", UriKind.Relative));
-			var stream = res.Stream;
-
-			//Create small 1x1 image and expand it to the jpg size - otherwise syncronous call will take forever
-			WriteableBitmap twiddle = new WriteableBitmap(1, 1);
-			twiddle.SetSource(stream);
-			PreviewPixels360x100 = twiddle.Pixels;
+			using (var stream = res.Stream)
+			{
+				//Create small 1x1 image and expand it to the jpg size - otherwise syncronous call will take forever
+				WriteableBitmap twiddle = new WriteableBitmap(1, 1);
+				twiddle.SetSource(stream);
+				PreviewPixels360x100 = twiddle.Pixels;
+			}
 		}
 
 		protected virtual void Preview(SilverlightBitmap bitmap, bool useOpacityMask, int[] updated, int updatedColor, int[] updatedColorMap)

@@ -63,6 +63,14 @@ namespace Tests.App
 			Assert.NotEmpty(matched);
 			Assert.All(matched, p => Assert.Contains(first, f => f.G == p.G && f.B == p.B && Math.Abs(f.R - p.R) <= 2));
 
+			// The brush panel's sample of the squares, twisted squares and old pen brushes is on black for a light colour
+			// and half on grey for a dark one.
+			after = Run(480, 800, (x, y) => y < 400 ? (255, 255, 255) : (0, 0, 0), "hold frameRoot 240 200 1000\ntap barBrush/rootPanel\ntap listBrush/panelRoot/12\nwait 300\nscreen squares.png\n" +
+				"tap listBrush/panelRoot/13\nwait 300\nscreen twisted.png\nback\nhold frameRoot 240 600 1000\ntap barBrush/rootPanel\ntap listBrush/panelRoot/18\nwait 300\n");
+			Assert.Equal((0, 0, 0), Pictures.At(_start.Screen("squares.png"), 80, 90));
+			Assert.Equal((0, 0, 0), Pictures.At(_start.Screen("twisted.png"), 80, 90));
+			Assert.Equal((0x88, 0x88, 0x88), Pictures.At(after, 80, 90));
+
 			// Fairy lights with both speed sliders at their right end before the first stroke stay near it.
 			after = Run(480, 800, (x, y) => (0, 0, 0), StartTests.Brush(11, "tap sliderPrimary/LayoutRoot 479 10\ntap sliderSecondary/LayoutRoot 479 10\n") + "drag frameRoot 60 400 420 400\nwait 1300\n");
 			Assert.Equal(0, Enumerable.Range(0, 800).Where(y => Math.Abs(y - 400) > 40).Sum(y => Enumerable.Range(0, 480).Count(x => Pictures.At(after, x, y) != (0, 0, 0))));

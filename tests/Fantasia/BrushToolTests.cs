@@ -54,7 +54,8 @@ namespace Tests.Fantasia
 		[InlineData(BrushType.Burn, -1)]
 		public void ExposureBrushesLightenOrDarken(BrushType type, int direction)
 		{
-			Color c = Painting.At(Paint(type, (x, y) => Grey, Zigzag), 50, 50);
+			// The stroke starts over a transparent strip of the picture.
+			Color c = Painting.At(Paint(type, (x, y) => x < 25 ? 0 : Grey, Zigzag), 50, 50);
 
 			Assert.Equal(direction, Math.Sign(Brightness(c) - 3 * 0x80));
 		}

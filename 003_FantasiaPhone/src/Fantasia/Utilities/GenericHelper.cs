@@ -840,7 +840,7 @@ namespace Fantasia.Utilities
                     // again.
                     if (opacity >= 255)
                     {
-                        opacityMask[currentPixel] = 255;
+                        opacityMask[currentPixel] = opacity = 255;
                         // A fully opaque pen at full opacity is copied straight through. A partly
                         // transparent pen falls through to the blend with opacity 255.
                         if (nonTransparency == 255)
@@ -2036,6 +2036,13 @@ namespace Fantasia.Utilities
                     Rd = (temp >> 16) & 0xff;
                     Gd = (temp >> 8) & 0xff;
                     Bd = temp & 0xff;
+
+                    // A transparent destination pixel has no colour to remap and is left as it is.
+                    if (Ad == 0)
+                    {
+                        ++sourceLoop;
+                        continue;
+                    }
 
                     // This un-premultiplies by the destination alpha before lookup. For example,
                     // Ad = 128 and Rd = 64 give index 127.

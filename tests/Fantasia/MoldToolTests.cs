@@ -74,12 +74,16 @@ namespace Tests.Fantasia
 			try
 			{
 				_mold.SetBrushMode(DisplacementBrushMode.Move);
+				_mold.MacroGetCurrentAndClear(out _, out _);
 				_mold.MouseLeftButtonDown(new Point(110, 125), new Point(110, 125));
 				for (int x = 112; x <= 130; x += 2)
 				{
 					_mold.MouseMove(new Point(x, 125), new Point(x, 125));
 				}
 				_mold.MouseLeftButtonUp(new Point(130, 125), new Point(130, 125));
+				// The recorded drag replays through its pointer events alone, so each displacement is made once.
+				_mold.MacroGetCurrentAndClear(out var macro, out _);
+				Assert.DoesNotContain(macro, op => op.Function == MoldOperationFunction.Displace);
 				int moved = RedAt(125, 125);
 				Assert.True(moved < 125, "the pixels follow the finger to the right");
 

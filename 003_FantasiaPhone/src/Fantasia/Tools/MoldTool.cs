@@ -369,15 +369,16 @@ namespace Fantasia.Tools
 			// Bloat, shrink and repair keep acting every frame while the finger is held still, so
 			// holding longer strengthens the effect. The move brush acts only on pointer motion.
 			if (_isDrawing && _currentBrush != _moveBrush)
+			{
+				// Frame-driven displacements are recorded too, because replaying the pointer events
+				// alone would miss them; the pointer-driven ones come back with their events.
+				SaveOperationIfNeeded(new MoldOperation(MoldOperationFunction.Displace) { DisplaceX = (int)_lastX, DisplaceY = (int)_lastY });
 				Displace((int)_lastX, (int)_lastY);
+			}
 		}
 		
 		private void Displace(int x, int y)
 		{						
-			// Frame-driven displacements are recorded too, because replaying the pointer events
-			// alone would miss them.
-			SaveOperationIfNeeded(new MoldOperation(MoldOperationFunction.Displace) { DisplaceX = x, DisplaceY = y });
-			
 			if (_currentBrush == _repairBrush)
 				_currentBrush.Restore(_origPixels, _currPixels, _displacementX, _displacementY, _width, _height, x, y);
 			else
@@ -450,8 +451,8 @@ namespace Fantasia.Tools
 		}
 		
 		/// <summary>
-		/// Replays a single recorded operation. The handlers it calls record again whenever
-		/// _isRecording is set.
+		/// Replays a single recorded operation. The handlers it calls, all but Displace, record
+		/// again whenever _isRecording is set.
 		/// </summary>
 		private void ExecuteOperation(MoldOperation operation)
 		{

@@ -127,7 +127,7 @@ namespace FantasiaPhone
                             {
                                 _tempPoint2.X = _downPos.X - _translationX;
                                 _tempPoint2.Y = _downPos.Y - _translationY;
-                                if (_currentTool != null && _currentImage != null)
+                                if (_signaledMouseDown && _currentTool != null && _currentImage != null)
                                 {
                                     _currentTool.MouseLeftButtonUp(_downPos, _tempPoint2);
 

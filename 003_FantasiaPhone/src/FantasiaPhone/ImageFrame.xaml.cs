@@ -1690,7 +1690,7 @@ namespace FantasiaPhone
 
         #endregion
 
-        private bool _isMouseDown = true;
+        private bool _isMouseDown;
 
         #region Color Picker Fields
 

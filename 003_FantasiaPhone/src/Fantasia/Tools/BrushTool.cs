@@ -399,12 +399,13 @@ namespace Fantasia.Tools
             if (!_isMouseDown)
                 return;
 
-            // Work out how long it's been since the stroke started:
+            // Work out how long it's been since the press or the last move:
             DateTime now = DateTime.Now;
             float deltaTime = (float)(now - _lastUpdate).TotalMilliseconds;
             // Skips events with no time elapsed, so brushes never get a zero time step.
             if (deltaTime == 0)
                 return;
+            _lastUpdate = now;
 
             var oneOverZoom = _cursor.OneOverZoom;
             float newX = (float)posRelativeToImage.X * oneOverZoom;

@@ -30,10 +30,10 @@ namespace FantasiaPhone
                     // Put the image into the WriteableBitmap
                     wb.SetSource(stream);
 
-                // The first caller gets the cached instance itself, not a clone, so changes it
-                // makes reach later clones.
+                // The cache keeps its own copy, so changes the first caller makes don't reach later
+                // clones.
                 result = new SilverlightBitmap(wb);
-                _cache[uri] = result;
+                _cache[uri] = (SilverlightBitmap)result.Clone();
             }
             
             return result;

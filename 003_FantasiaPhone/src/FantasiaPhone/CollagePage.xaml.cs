@@ -195,6 +195,7 @@ namespace FantasiaPhone
                         {
                             replaced = true;
                             _differentLoadedPhotos[replaceIndex].Bitmap = photo;
+                            _differentLoadedPhotos[replaceIndex].CanOverwrite = false;
                             // swap the least-recently used thing to the end
                             var count = _differentLoadedPhotos.Count;
                             var replacing = _differentLoadedPhotos[replaceIndex];

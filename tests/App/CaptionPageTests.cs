@@ -93,6 +93,8 @@ namespace Tests.App
 		/// </summary>
 		private static void AssertPlaced(byte[] jpeg)
 		{
+			// exactly the JPEG: it ends with its end-of-image marker
+			Assert.Equal(new byte[] { 0xFF, 0xD9 }, jpeg[^2..]);
 			var image = StbImageSharp.ImageResult.FromMemory(jpeg, StbImageSharp.ColorComponents.RedGreenBlue);
 			Assert.Equal(150, image.Width);
 			Assert.Equal(200, image.Height);
@@ -133,7 +135,7 @@ namespace Tests.App
 		}
 
 		[Fact]
-		public void EmailLinksToThePictureInTheBucket()
+		public void EmailLinksToThePictureInTheBucketThenWithTheServerDownOpensNoMail()
 		{
 			ShownTasks.Clear();
 			PlacePicture("btnEmail", "x");
@@ -143,6 +145,12 @@ namespace Tests.App
 			string link = ((EmailComposeTask)ShownTasks.Tasks[0]).Body;
 			Assert.StartsWith(_server.BaseUrl + "/s3/example-bucket/5374616E64496E50686F6E6555736572_", link);
 			AssertPlaced(_http.GetByteArrayAsync(link).Result);
+
+			// a failed upload opens no mail
+			_server.Stop();
+			Tap("btnSave");
+			PumpUntil(() => Saved.StartsWith("Error sharing painting"));
+			Assert.Single(ShownTasks.Tasks);
 		}
 	}
 }

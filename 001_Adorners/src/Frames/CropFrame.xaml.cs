@@ -38,9 +38,9 @@ namespace Adorners.Frames
             // Dividing by zoom turns on-screen size into original pixels, e.g. a 300 x 150 frame
             // at zoom 0.5 reads "600 x 300". A zoom of zero gives infinity, which the int cast
             // does not guard against.
-            string szt = string.Format("{0} x {1}", (int)Math.Round(_width / _zoom), (int)Math.Round(_height / _zoom));
-            textSize1.Text = szt;
-            textSize2.Text = szt;
+            string sizeText = string.Format("{0} x {1}", (int)Math.Round(_width / _zoom), (int)Math.Round(_height / _zoom));
+            textSize1.Text = sizeText;
+            textSize2.Text = sizeText;
         }
 
         public void SetZoom(double newZoomLevel)

@@ -29,8 +29,8 @@ namespace Adorners {
         /// infinity here.
         /// </summary>
         public float _oneOverZoomLevel = 1.0f;
-        double _currentWidth = 1.0f;
-        double _currentHeight = 1.0f;
+        double _currentWidth = 1.0;
+        double _currentHeight = 1.0;
         Thickness _sizeThickness = new Thickness ();
 
         public CursorPlane () {

@@ -177,7 +177,7 @@ namespace Adorners
         /// </summary>
         private void gridControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Callc sizechanged on the base
+            // Call sizechanged on the base
             SizeChanged(this.Width, this.Height);
         }
 

@@ -582,7 +582,7 @@ namespace Facebook
             messageBuilder.Append("--").Append(Boundary).Append("\r\n");
 
             // access token
-            messageBuilder.Append("Content-Disposition: form-data; name=\"").Append("access_token").Append("\"");
+            messageBuilder.Append("Content-Disposition: form-data; name=\"").Append(Constants.AccessToken).Append("\"");
             messageBuilder.Append("\r\n");
             messageBuilder.Append("\r\n");
             messageBuilder.Append(accessToken);

@@ -812,7 +812,7 @@ namespace Fantasia
         {
             // The border is one twentieth of the width, kept between 8 and 34 pixels. Example: a
             // width of 480 gives 24.
-            int border = Width / INVALIDATE_FPS;
+            int border = Width / 20;
             if (border > 34) border = 34;
             if (border < 8) border = 8;
 

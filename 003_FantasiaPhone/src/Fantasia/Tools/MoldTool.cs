@@ -67,8 +67,8 @@ namespace Fantasia.Tools
 		/// These are static, so a size computed for one zoom level carries over to the next time
 		/// the tool is opened.
 		/// </summary>
-		private static int _sizeAllButMove = 200;
-		private static int _sizeMove = 140;
+		private static int _sizeAllButMove = SIZE_AT_SCALE_ONE_ALL_BUT_MOVE;
+		private static int _sizeMove = SIZE_AT_SCALE_ONE_MOVE;
 
 		private double _lastOneOverZoom = 1.0;
 		

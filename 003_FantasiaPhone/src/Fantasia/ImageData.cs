@@ -381,7 +381,7 @@ namespace Fantasia
         }
         #endregion
 
-        #region M: Preview mode
+        #region Preview mode
         /// <summary>
         /// Swaps in a temporary surface for an effect preview, saving every field it changes so
         /// ExitPreviewMode can restore them exactly. Calls cannot be nested; a second call throws.
@@ -479,7 +479,7 @@ namespace Fantasia
 
         #endregion
 
-        #region M: Painting API
+        #region Painting API
         public void DrawBrushRoundDownNoInvalidate(int fromX, int fromY, int toX, int toY, PaintBrushFace brush)
         {
             // Every stroke method shifts the endpoints by half the brush size, so the dab is

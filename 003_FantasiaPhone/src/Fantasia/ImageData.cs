@@ -612,12 +612,12 @@ namespace Fantasia
             // Narrows the post-blend to a linear pixel range that covers the stroke. It is padded
             // by one brush height of rows plus half the jitter, plus one brush width. Example: a
             // width of 480, a 20×20 brush and no jitter pad each end by 20×480+20 = 9620 pixels.
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -861,12 +861,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, PaintOpacityHandlerBlendUp);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -899,12 +899,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, PaintOpacityHandlerBlendUp);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -941,12 +941,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, EraseOpacityHandlerBlendDown);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +

@@ -381,7 +381,7 @@ namespace Fantasia
         }
         #endregion
 
-        #region M: Preview mode
+        #region Preview mode
         /// <summary>
         /// Swaps in a temporary surface for an effect preview, saving every field it changes so
         /// ExitPreviewMode can restore them exactly. Calls cannot be nested; a second call throws.
@@ -479,7 +479,7 @@ namespace Fantasia
 
         #endregion
 
-        #region M: Painting API
+        #region Painting API
         public void DrawBrushRoundDownNoInvalidate(int fromX, int fromY, int toX, int toY, PaintBrushFace brush)
         {
             // Every stroke method shifts the endpoints by half the brush size, so the dab is
@@ -612,12 +612,12 @@ namespace Fantasia
             // Narrows the post-blend to a linear pixel range that covers the stroke. It is padded
             // by one brush height of rows plus half the jitter, plus one brush width. Example: a
             // width of 480, a 20×20 brush and no jitter pad each end by 20×480+20 = 9620 pixels.
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -812,7 +812,7 @@ namespace Fantasia
         {
             // The border is one twentieth of the width, kept between 8 and 34 pixels. Example: a
             // width of 480 gives 24.
-            int border = Width / INVALIDATE_FPS;
+            int border = Width / 20;
             if (border > 34) border = 34;
             if (border < 8) border = 8;
 
@@ -861,12 +861,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, PaintOpacityHandlerBlendUp);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -899,12 +899,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, PaintOpacityHandlerBlendUp);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +
@@ -941,12 +941,12 @@ namespace Fantasia
 
             GenericHelper.LineForEach(fromX, fromY, toX, toY, brush, EraseOpacityHandlerBlendDown);
 
-            int y0 = fromY * CommitSurface.Width + fromX;
-            int y1 = toY * CommitSurface.Width + toX;
+            int fromIndex = fromY * CommitSurface.Width + fromX;
+            int toIndex = toY * CommitSurface.Width + toX;
 
             int min, max;
-            if (y0 < y1) { min = y0; max = y1; }
-            else { min = y1; max = y0; }
+            if (fromIndex < toIndex) { min = fromIndex; max = toIndex; }
+            else { min = toIndex; max = fromIndex; }
 
             int delta = brush.JitterAbs >> 1;
             int lineDelta = (brush.Height + delta) * CommitSurface.Width +

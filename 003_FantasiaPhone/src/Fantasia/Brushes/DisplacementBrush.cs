@@ -76,8 +76,8 @@ namespace Fantasia.Brushes
 				{
 					float cx = x;
 					float cy = y;
-					cx /= (float)_size;
-					cy /= (float)_size;
+					cx /= _size;
+					cy /= _size;
 					cx -= 0.5f;
 					cy -= 0.5f;
 					float dist = (float)Math.Sqrt(cx * cx + cy * cy);
@@ -121,8 +121,8 @@ namespace Fantasia.Brushes
 				{
 					float cx = x;
 					float cy = y;
-					cx /= (float)_size;
-					cy /= (float)_size;
+					cx /= _size;
+					cy /= _size;
 					cx -= 0.5f;
 					cy -= 0.5f;
 
@@ -308,7 +308,7 @@ namespace Fantasia.Brushes
 					vb = (byte)p3 + ( ( dx * ( (byte)p4 - (byte)p3 ) ) >> PRECISION_SHIFT );
 					b = (byte)( va + ( ( dy * ( vb - va ) ) >> PRECISION_SHIFT ) );
 
-					displacedPixels[ i ] = (int)( (a<<24) | (r<<16) | (g<<8) | b );
+					displacedPixels[ i ] = (a<<24) | (r<<16) | (g<<8) | b;
 					i++;
 				}
 			}
@@ -383,7 +383,7 @@ namespace Fantasia.Brushes
 					vb = (byte)p3 + ( ( dx * ( (byte)p4 - (byte)p3 ) ) >> PRECISION_SHIFT );
 					b = (byte)( va + ( ( dy * ( vb - va ) ) >> PRECISION_SHIFT ) );
 
-					displacedPixels[ i ] = (int)(unchecked((int)0xff000000) | (r<<16) | (g<<8) | b);
+					displacedPixels[ i ] = unchecked((int)0xff000000) | (r<<16) | (g<<8) | b;
 					i++;
 				}
 			}
@@ -529,7 +529,7 @@ namespace Fantasia.Brushes
 					vb = (byte)p3 + ( ( dx * ( (byte)p4 - (byte)p3 ) ) >> PRECISION_SHIFT );
 					b = (byte)( va + ( ( dy * ( vb - va ) ) >> PRECISION_SHIFT ) );
 
-					displacedPixels[ mapI ] = (int)(unchecked((int)0xff000000) | (r<<16) | (g<<8) | b);
+					displacedPixels[ mapI ] = unchecked((int)0xff000000) | (r<<16) | (g<<8) | b;
 					smudgeI++;
 					mapI++;
 				}
@@ -663,7 +663,7 @@ namespace Fantasia.Brushes
 					vb = (byte)p3 + ( ( dx * ( (byte)p4 - (byte)p3 ) ) >> PRECISION_SHIFT );
 					b = (byte)( va + ( ( dy * ( vb - va ) ) >> PRECISION_SHIFT ) );
 
-					displacedPixels[ mapI ] = (int)(unchecked((int)0xff000000) | (r<<16) | (g<<8) | b);
+					displacedPixels[ mapI ] = unchecked((int)0xff000000) | (r<<16) | (g<<8) | b;
 					smudgeI++;
 					mapI++;
 				}
@@ -734,7 +734,7 @@ namespace Fantasia.Brushes
 			vb = (byte)(p3)    + ( ( xx * ( (byte)(p4)-(byte)(p3) ) ) >> PRECISION_SHIFT );
 			b = (byte)( va + ( ( yy  *(vb-va) ) >> PRECISION_SHIFT ) );
 
-			return (int)(unchecked((int)0xff000000) | (r<<16) | (g<<8) | b);
+			return unchecked((int)0xff000000) | (r<<16) | (g<<8) | b;
 		}
 
 		// ---------------------------------------------------------------------------------------
@@ -789,7 +789,7 @@ namespace Fantasia.Brushes
 			vb = (byte)(p3)    + ( ( xx * ( (byte)(p4)-(byte)(p3) ) ) >> PRECISION_SHIFT );
 			b = (byte)( va + ( ( yy  *(vb-va) ) >> PRECISION_SHIFT ) );
 
-			return (int)(unchecked((int)0xff000000) | (r<<16) | (g<<8) | b);
+			return unchecked((int)0xff000000) | (r<<16) | (g<<8) | b;
 		}
 		#endregion
 	} // class DisplacementBrush

@@ -52,7 +52,7 @@ namespace Fantasia.Brushes
 
 			this.SupportsReset = false; //Mark that we require an old image
 			// A FillColor other than 0 or 1 makes Preview fill the bitmap with it.
-			this.FillColor = unchecked ((uint)0xff888888); //Gray background to distinguish empty spaces
+			this.FillColor = 0xff888888; //Gray background to distinguish empty spaces
 
 			if (Effect == null)
 				Effect = new T(); //This is fine - static constructor will still be called later and override derived classes' settrings

@@ -46,7 +46,7 @@ namespace Fantasia.Brushes
 			//Don't initialize stuff here because it will be overwritten later without notice - initialize at constructor of _actual_ brush
 
 			this.SupportsReset = false; //Mark that we require an old image
-			this.FillColor = unchecked ((uint)0xff888888); //Gray background to distinguish empty spaces
+			this.FillColor = 0xff888888; //Gray background to distinguish empty spaces
 
 			if (Effect == null)
 				Effect = new T(); //This is fine - static constructor will still be called later and override derived classes' settrings

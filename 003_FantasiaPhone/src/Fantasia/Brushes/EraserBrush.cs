@@ -26,7 +26,7 @@ namespace Fantasia.Brushes
 			//Don't initialize stuff here because it will be overwritten later without notice - initialize at constructor of _actual_ brush
 
 			this.SupportsReset = false; //Mark that we require an old image
-			this.FillColor = unchecked ((uint)0xff888888); //Gray background to distinguish empty spaces
+			this.FillColor = 0xff888888; //Gray background to distinguish empty spaces
 
 			// int.MaxValue means no stroke length limit is applied.
 			MaximumStrokeLengthSquared = int.MaxValue; //This brush is fast - no need to limit stroke length

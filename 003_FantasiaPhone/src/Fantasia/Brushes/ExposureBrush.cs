@@ -41,7 +41,7 @@ namespace Fantasia.Brushes
             _isDodging = isDodging;
             SupportsReset = false;
             MaximumStrokeLengthSquared = int.MaxValue;
-            FillColor = (uint)0;
+            FillColor = 0;
         }
 
         public override Color Color { get; set; }

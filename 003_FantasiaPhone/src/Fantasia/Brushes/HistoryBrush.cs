@@ -275,8 +275,8 @@ namespace Fantasia.Brushes
             int remainder = 200;
             for (int i = _pointsX.Count - 1; i >= 0; i--)
             {
-                float deltaY = (float)_pointsY[i] - y;
-                float deltaX = (float)_pointsX[i] - x;
+                float deltaY = _pointsY[i] - y;
+                float deltaX = _pointsX[i] - x;
                 float dist = deltaX * deltaX + deltaY * deltaY;
                 // Closer points are more likely to be linked. The chance falls to zero at
                 // sqrt(ActivationChance) times the activation distance, about 54 px for 70 px and

@@ -52,7 +52,7 @@ namespace Fantasia.Brushes
         public override void Stroke(float x, float y, float dx, float dy, float timeMsec)
         {
             DrawingHelper.AALine(_surface.Pixels, _surface.Width, _surface.Height,
-                (short)_prevX, (short)_prevY, (short)x, (short)y, (int)120, _srb, _sg);
+                (short)_prevX, (short)_prevY, (short)x, (short)y, 120, _srb, _sg);
         }
 
         #endregion

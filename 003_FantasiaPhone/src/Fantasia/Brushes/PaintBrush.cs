@@ -286,7 +286,7 @@ namespace Fantasia.Brushes
 
                     var hdrColor = FantasiaPhone.Globals.CurrentColor.Color;
 
-                    ColorHelper.ConvertRgbToHsv((float)hdrColor.R / 255.0f, (float)hdrColor.G / 255.0f, (float)hdrColor.B / 255.0f, out h, out s, out v);
+                    ColorHelper.ConvertRgbToHsv(hdrColor.R / 255.0f, hdrColor.G / 255.0f, hdrColor.B / 255.0f, out h, out s, out v);
 
                     // The factor is 0.5 + 0.6 + 0.7 = 1.8, capped at 1. For example, v = 0.4 gives
                     // 0.72, and v = 0.6 gives 1.08, which becomes 1.0.
@@ -350,7 +350,7 @@ namespace Fantasia.Brushes
                 // Hardness in the range 0..1 is scaled to a byte, so 0.5 becomes 127. The face is
                 // square, size by size.
                 _brushFace = BrushStore.CreateNewBrush(_faceType, size, size, false,
-                    FantasiaPhone.Globals.CurrentColor.Color, _opacity, (byte)((float)255 * _hardness),
+                    FantasiaPhone.Globals.CurrentColor.Color, _opacity, (byte)(255 * _hardness),
                     _spacing, _jitter, _angle);
                 
                 // In HDR mode the face is white, so the colour comes from _colorMap.
@@ -381,7 +381,7 @@ namespace Fantasia.Brushes
 
                         var hdrColor = FantasiaPhone.Globals.CurrentColor.Color;
 
-                        ColorHelper.ConvertRgbToHsv((float)hdrColor.R / 255.0f, (float)hdrColor.G / 255.0f, (float)hdrColor.B / 255.0f, out h, out s, out v);
+                        ColorHelper.ConvertRgbToHsv(hdrColor.R / 255.0f, hdrColor.G / 255.0f, hdrColor.B / 255.0f, out h, out s, out v);
 
                         v *= 0.5f + 0.6f + 0.7f;
 

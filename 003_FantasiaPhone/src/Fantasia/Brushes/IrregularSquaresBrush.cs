@@ -28,9 +28,9 @@ namespace Fantasia.Brushes
             PreviewStrokesData = SquaresStrokes;
             MaximumStrokeLengthSquared = 30 * 30;
 
-            _brush.GradientStops.Add(new GradientStop() { Color = Colors.Black, Offset = 0f });
-            _brush.GradientStops.Add(new GradientStop() { Color = Colors.White, Offset = 0.5f });
-            _brush.GradientStops.Add(new GradientStop() { Color = Colors.Black, Offset = 1f });
+            _brush.GradientStops.Add(new GradientStop() { Color = Colors.Black, Offset = 0 });
+            _brush.GradientStops.Add(new GradientStop() { Color = Colors.White, Offset = 0.5 });
+            _brush.GradientStops.Add(new GradientStop() { Color = Colors.Black, Offset = 1 });
         }
 
         #endregion

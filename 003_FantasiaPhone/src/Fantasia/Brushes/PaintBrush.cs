@@ -61,7 +61,7 @@ namespace Fantasia.Brushes
         /// <summary>
         /// Starts at 1.0, so the first face is built at the full _size.
         /// </summary>
-        double _lastOneOverZoom = 1.0f;
+        double _lastOneOverZoom = 1.0;
         #endregion
 
 

@@ -1,7 +1,7 @@
 namespace Fantasia.Brushes
 {
     /// <summary>
-    /// PaintBrush tests DrawMode == 0 for direct painting, so RoundDown must stay 0.
+    /// PaintBrush tests DrawMode == RoundDown for direct painting.
     /// </summary>
     public enum DrawMode
     {

@@ -313,9 +313,9 @@ namespace Fantasia.Brushes
                 }
 
                 // Apply color on opacity layer
-                if (this.DrawMode == 0 || this.DrawMode == DrawMode.Highlight || this.DrawMode == DrawMode.Light)
+                if (this.DrawMode == DrawMode.RoundDown || this.DrawMode == DrawMode.Highlight || this.DrawMode == DrawMode.Light)
                 {
-                    // DrawMode 0, Highlight and Light paint directly. Every other mode paints
+                    // RoundDown, Highlight and Light paint directly. Every other mode paints
                     // through the opacity mask using the current colour and _colorMap.
                     _image.SetDirectPaintingMode();
                 }
@@ -403,7 +403,7 @@ namespace Fantasia.Brushes
                     }
 
                     // Apply color on opacity layer
-                    if (this.DrawMode == 0 || this.DrawMode == DrawMode.Highlight || this.DrawMode == DrawMode.Light)
+                    if (this.DrawMode == DrawMode.RoundDown || this.DrawMode == DrawMode.Highlight || this.DrawMode == DrawMode.Light)
                     {
                         _image.SetDirectPaintingMode();
                     }

@@ -18,7 +18,7 @@ namespace Fantasia.Brushes
 		public static T Effect = default(T);
 
 		PaintBrushFace _brushFace;
-		SilverlightBitmap _orignalBitmap;
+		SilverlightBitmap _originalBitmap;
 		SilverlightBitmap _opacityBitmap;
 		protected SilverlightBitmap _effectBitmap;
 
@@ -94,13 +94,13 @@ namespace Fantasia.Brushes
 
 			CreateBrushAndEffectIfNeeded();
 			// A start point is drawn as a stroke that begins and ends at the same spot.
-			_image.DrawEffectNoInvalidate((int) x, (int) y, (int) x, (int) y, _brushFace, _orignalBitmap, _opacityBitmap, _effectBitmap);
+			_image.DrawEffectNoInvalidate((int) x, (int) y, (int) x, (int) y, _brushFace, _originalBitmap, _opacityBitmap, _effectBitmap);
 		}
 
 		public override void Stroke(float x, float y, float dx, float dy, float timeMsec)
 		{
 			CreateBrushAndEffectIfNeeded();
-			_image.DrawEffectNoInvalidate((int) _prevX, (int) _prevY, (int) x, (int) y, _brushFace, _orignalBitmap, _opacityBitmap, _effectBitmap);
+			_image.DrawEffectNoInvalidate((int) _prevX, (int) _prevY, (int) x, (int) y, _brushFace, _originalBitmap, _opacityBitmap, _effectBitmap);
 		}
 
 		public override void SignalZoomChanged(double newOneOverZoom)

@@ -101,16 +101,16 @@ namespace Fantasia.Brushes
                 _sg = (uint)_g;
             }
 
-            var _pixels = _surface.Pixels;
+            var pixels = _surface.Pixels;
             int width = _surface.Width;
             int height = _surface.Height;
 
             // The four edges run: across the previous point, along one side, across the current
             // point, and back. Coordinates are truncated to short.
-            DrawingHelper.AALine(_pixels, width, height, (short)(_prevX - x1), (short)(_prevY - y1), (short)(_prevX + x1), (short)(_prevY + y1), 255, _srb, _sg);
-            DrawingHelper.AALine(_pixels, width, height, (short)(_prevX + x1), (short)(_prevY + y1), (short)(x + x1), (short)(y + y1), 255, _srb, _sg);
-            DrawingHelper.AALine(_pixels, width, height, (short)(x + x1), (short)(y + y1), (short)(x - x1), (short)(y - y1), 255, _srb, _sg);
-            DrawingHelper.AALine(_pixels, width, height, (short)(x - x1), (short)(y - y1), (short)(_prevX - x1), (short)(_prevY - y1), 255, _srb, _sg);
+            DrawingHelper.AALine(pixels, width, height, (short)(_prevX - x1), (short)(_prevY - y1), (short)(_prevX + x1), (short)(_prevY + y1), 255, _srb, _sg);
+            DrawingHelper.AALine(pixels, width, height, (short)(_prevX + x1), (short)(_prevY + y1), (short)(x + x1), (short)(y + y1), 255, _srb, _sg);
+            DrawingHelper.AALine(pixels, width, height, (short)(x + x1), (short)(y + y1), (short)(x - x1), (short)(y - y1), 255, _srb, _sg);
+            DrawingHelper.AALine(pixels, width, height, (short)(x - x1), (short)(y - y1), (short)(_prevX - x1), (short)(_prevY - y1), 255, _srb, _sg);
         }
 
         #region Interface implementations

@@ -36,7 +36,7 @@ namespace Fantasia.Brushes
 
         private int _width;
         private int _height;
-        private int _w3;
+        private int _quarterWidth;
 
         private int _frame;
         private Color _color = Color.FromArgb(255, 25, 87, 100);
@@ -387,7 +387,7 @@ namespace Fantasia.Brushes
                 _gen2.StartParticles();
                 // The preview width is divided into quarters. The emitter steps between x = W/4,
                 // 2W/4 and 3W/4.
-                _w3 = previewSurface.Width/4;
+                _quarterWidth = previewSurface.Width/4;
                 _frame = 1;
             }
 
@@ -396,8 +396,8 @@ namespace Fantasia.Brushes
             {
                 _frame = 1;
             }
-            _gen1.PosX = _w3 * _frame;
-            _gen2.PosX = _w3 * _frame;
+            _gen1.PosX = _quarterWidth * _frame;
+            _gen2.PosX = _quarterWidth * _frame;
             _gen1.UpdateAndRender(previewSurface.Pixels, previewSurface.Width, previewSurface.Height, delta);
             _gen2.UpdateAndRender(previewSurface.Pixels, previewSurface.Width, previewSurface.Height, delta);
 

@@ -229,9 +229,9 @@ namespace Fantasia.Brushes
 					// example, 144 gives 16 << 6 = 1024, one pixel down and right.
 					h -= 128;
 					h <<= 6;
-					int vx = h;
+					int vy = h;
 					cx = x + ( h >> PRECISION_SHIFT );
-					cy = y + ( vx >> PRECISION_SHIFT );
+					cy = y + ( vy >> PRECISION_SHIFT );
 					// Arithmetic >> floors negative offsets and & PRECISION_MASK gives a positive
 					// fraction. For example, -1536 gives -2 plus 512/1024, which is -1.5.
 					if ( cx < 0 )	cx = 0;
@@ -267,7 +267,7 @@ namespace Fantasia.Brushes
 					int p3 = origPixels[ ci + cy2 ];
 					int p4 = origPixels[ ci + cy2 + cx2 ];
 					int dx = h & PRECISION_MASK;
-					int dy = vx & PRECISION_MASK;
+					int dy = vy & PRECISION_MASK;
 					
 					byte a, r, g, b;
 

@@ -290,9 +290,9 @@ namespace Fantasia.Brushes
 			using (var stream = res.Stream)
 			{
 				//Create small 1x1 image and expand it to the jpg size - otherwise syncronous call will take forever
-				WriteableBitmap twiddle = new WriteableBitmap(1, 1);
-				twiddle.SetSource(stream);
-				PreviewPixels360x100 = twiddle.Pixels;
+				WriteableBitmap previewBitmap = new WriteableBitmap(1, 1);
+				previewBitmap.SetSource(stream);
+				PreviewPixels360x100 = previewBitmap.Pixels;
 			}
 		}
 

@@ -508,7 +508,7 @@ namespace FantasiaPhone
             _targetsLoc[targetLocIndex] = xNorm;
             _targetsLoc[targetLocIndex + 1] = yNorm;
 
-            UIElement imgTarget = ((Panel)panelTargetPickRoot).Children[targetIndex];
+            UIElement imgTarget = panelTargetPickRoot.Children[targetIndex];
 
             // On-screen markers move only in the Active and Inactive modes. In other modes only
             // the stored location changes.
@@ -697,7 +697,7 @@ namespace FantasiaPhone
                     // Show first target
                     _currentTargetCount = 1;
                     _currentTargetIndex = 0;
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _downPos.X);
                     ImageFrame.SetTop(tarImg, _downPos.Y);
 
@@ -717,7 +717,7 @@ namespace FantasiaPhone
                 SetPickerMode(PickerMode.TargetActive);
 
                 // Show first target
-                UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                 ImageFrame.SetLeft(tarImg, _downPos.X);
                 ImageFrame.SetTop(tarImg, _downPos.Y);
 
@@ -1081,7 +1081,7 @@ namespace FantasiaPhone
                     if (_pickerMode == PickerMode.TargetInactive)
                         SetPickerMode(PickerMode.TargetActive);
 
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _tempPoint1.X);
                     ImageFrame.SetTop(tarImg, _tempPoint1.Y);
 
@@ -1201,7 +1201,7 @@ namespace FantasiaPhone
                     // uses _currentTargetIndex.
                     SetPickerMode(PickerMode.TargetInactive);
 
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _tempPoint1.X);
                     ImageFrame.SetTop(tarImg, _tempPoint1.Y);
 
@@ -1403,7 +1403,7 @@ namespace FantasiaPhone
 
                     if (_currentTargetIndex >= 0)
                     {
-                        TargetPick tp = ((Panel)panelTargetPickRoot).
+                        TargetPick tp = panelTargetPickRoot.
                             Children[_currentTargetIndex] as TargetPick;
                         tp.IsActive = true;
                     }
@@ -1414,7 +1414,7 @@ namespace FantasiaPhone
 
                     if (_currentTargetIndex >= 0)
                     {
-                        TargetPick tp = ((Panel)panelTargetPickRoot).
+                        TargetPick tp = panelTargetPickRoot.
                             Children[_currentTargetIndex] as TargetPick;
                         tp.IsActive = false;
                     }
@@ -1459,7 +1459,7 @@ namespace FantasiaPhone
             Array.Copy(locationsNorm, _targetsLoc, _currentTargetCount * 2);
 
             // Show only the targets in use
-            UIElementCollection targets = ((Panel)panelTargetPickRoot).Children;
+            UIElementCollection targets = panelTargetPickRoot.Children;
             for (int i = 0; i < _currentTargetCount; i++)
                 targets[i].Visibility = Visibility.Visible;
 
@@ -1483,7 +1483,7 @@ namespace FantasiaPhone
         {
             for (int i = 0; i < _currentTargetCount; i++)
             {
-                TargetPick tp = (TargetPick)((Panel)panelTargetPickRoot).Children[i];
+                TargetPick tp = (TargetPick)panelTargetPickRoot.Children[i];
                 tp.IsSimple = !doShow;
             }
         }
@@ -1497,7 +1497,7 @@ namespace FantasiaPhone
             if (_currentImage == null)
                 return;
 
-            UIElementCollection targets = ((Panel)panelTargetPickRoot).Children;
+            UIElementCollection targets = panelTargetPickRoot.Children;
             for (int i = 0; i < _currentTargetCount; i++)
             {
                 double left = _targetsLoc[i << 1] * _currentImage.Width;

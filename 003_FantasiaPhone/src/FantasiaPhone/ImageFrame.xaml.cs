@@ -352,8 +352,8 @@ namespace FantasiaPhone
             float imageWidth = _currentImage.Width;
             float imageHeight = _currentImage.Height;
 
-            _scale = (float)FrameWidth / imageWidth;
-            float zoomB = (float)FrameHeight / imageHeight;
+            _scale = FrameWidth / imageWidth;
+            float zoomB = FrameHeight / imageHeight;
 
             // Use larger scale
             if (_scale < zoomB)
@@ -369,8 +369,8 @@ namespace FantasiaPhone
 
             // Centres the image. A negative offset means the image is larger than the frame on
             // that axis.
-            _translationX = ((float)FrameWidth - imageWidth * _scale) * 0.5f;
-            _translationY = ((float)FrameHeight - imageHeight * _scale) * 0.5f;
+            _translationX = (FrameWidth - imageWidth * _scale) * 0.5f;
+            _translationY = (FrameHeight - imageHeight * _scale) * 0.5f;
 
             // snap to 0 if within limits
             if (_translationX > -TRANSLATE_SNAP && _translationX < TRANSLATE_SNAP)
@@ -451,8 +451,8 @@ namespace FantasiaPhone
             float imageWidth = _currentImage.Width;
             float imageHeight = _currentImage.Height;
 
-            _scale = (float)FrameWidth / imageWidth;
-            float zoomB = (float)FrameHeight / imageHeight;
+            _scale = FrameWidth / imageWidth;
+            float zoomB = FrameHeight / imageHeight;
 
             // get smaller scale
             if (_scale > zoomB)
@@ -471,8 +471,8 @@ namespace FantasiaPhone
             _scaleActualSnap = _scale * SCALE_SNAP_TOLERANCE;
             _bestFitScale = _scale;
 
-            _translationX = ((float)FrameWidth - imageWidth * _scale) * 0.5f;
-            _translationY = ((float)FrameHeight - imageHeight * _scale) * 0.5f;
+            _translationX = (FrameWidth - imageWidth * _scale) * 0.5f;
+            _translationY = (FrameHeight - imageHeight * _scale) * 0.5f;
 
             // snap to 0 if within limits
             if (_translationX > -TRANSLATE_SNAP && _translationX < TRANSLATE_SNAP)
@@ -538,8 +538,8 @@ namespace FantasiaPhone
             yFrame -= _translationY;
             xFrame *= _cursor.OneOverZoom;
             yFrame *= _cursor.OneOverZoom;
-            _targetsLoc[index] = xFrame / (double)(_currentImage.Width);
-            _targetsLoc[index + 1] = yFrame / (double)(_currentImage.Height);
+            _targetsLoc[index] = xFrame / _currentImage.Width;
+            _targetsLoc[index + 1] = yFrame / _currentImage.Height;
 
             if (TargetsSelected != null)
                 TargetsSelected(false, _currentTargetCount, targetIndex, _targetsLoc);
@@ -565,8 +565,8 @@ namespace FantasiaPhone
             yFrame -= _translationY;
             xFrame *= _cursor.OneOverZoom;
             yFrame *= _cursor.OneOverZoom;
-            _targetsLoc[index] = xFrame / (double)(_currentImage.Width);
-            _targetsLoc[index + 1] = yFrame / (double)(_currentImage.Height);
+            _targetsLoc[index] = xFrame / _currentImage.Width;
+            _targetsLoc[index + 1] = yFrame / _currentImage.Height;
 
             if (TargetsSelected != null)
                 TargetsSelected(true, _currentTargetCount, targetIndex, _targetsLoc);

@@ -936,8 +936,8 @@ namespace FantasiaPhone
             // are 0.648 and 0.667, so the scale is 0.648 and the frame shows about 467 pixels
             // wide.
             double computedWidth = _frameViewport.Width, computedHeight = _frameViewport.Height;
-            double widthIfFilled = computedHeight / info.Height, heightIfFilled = computedWidth / info.Width;
-            var scale = Math.Min(widthIfFilled, heightIfFilled);
+            double scaleToHeight = computedHeight / info.Height, scaleToWidth = computedWidth / info.Width;
+            var scale = Math.Min(scaleToHeight, scaleToWidth);
 
             double frameWidthOnScreen = info.Width * scale;
             double frameHeightOnScreen = info.Height * scale;

@@ -963,9 +963,9 @@ namespace FantasiaPhone
             _controller.FrameYOrigin = 94;
             if (info.Frame != null)
             {
-                var trans = info.Frame.GetControl();
-                trans.Width = info.Width;
-                trans.Height = info.Height;
+                var control = info.Frame.GetControl();
+                control.Width = info.Width;
+                control.Height = info.Height;
                 info.Frame.SetDisplayTransform(scale, _frameXOrigin, _frameYOrigin);
             }
             SetImagePanels(info, _frameTransform);

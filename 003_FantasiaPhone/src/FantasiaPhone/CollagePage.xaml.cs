@@ -1247,13 +1247,13 @@ namespace FantasiaPhone
 
             // Undo the on-screen frame transform so the render comes out at the frame's native
             // pixel size. If the display scale is 0.5, the render is scaled by 2.
-            var inverseTransform = 1 / _frameTransform.ScaleX;
+            var inverseScale = 1 / _frameTransform.ScaleX;
             var transform = new CompositeTransform
             {
-                ScaleX = inverseTransform,
-                ScaleY = inverseTransform,
-                TranslateX = -_frameTransform.TranslateX * inverseTransform,
-                TranslateY = -(_frameTransform.TranslateY + 94) * inverseTransform
+                ScaleX = inverseScale,
+                ScaleY = inverseScale,
+                TranslateX = -_frameTransform.TranslateX * inverseScale,
+                TranslateY = -(_frameTransform.TranslateY + 94) * inverseScale
             };
 
             // The whole LayoutRoot is rendered. SetView(Edit) is called first so the command bar

@@ -349,8 +349,7 @@ namespace FantasiaPhone
                 var img = new Image();
                 img.IsHitTestVisible = false;
                 img.RenderTransformOrigin = _zeroPointFive;
-                var trans = new CompositeTransform();
-                img.RenderTransform = trans;
+                img.RenderTransform = new CompositeTransform();
                 canvas.Children.Add(img);
                 _imagePanels.Add(canvas);
                 panelChildren.Add(canvas);

@@ -681,13 +681,13 @@ namespace FantasiaPhone
             // Show only if there is a change
             if (!_sourceThumbnailComputed)
             {
-                int sourceThumbnailWidth = _sourceImage.CommitSurface.Width;
-                int sourceThumbnailHeight = _sourceImage.CommitSurface.Height;
+                int sourceWidth = _sourceImage.CommitSurface.Width;
+                int sourceHeight = _sourceImage.CommitSurface.Height;
                 _heightFrom = ICON_SIZE_FROM;
                 // Integer arithmetic: the width is truncated before being stored as a double. For
                 // example, 4000x3000 gives 4000*36/3000 = 48. The source height must be nonzero,
                 // or this throws.
-                _widthFrom = sourceThumbnailWidth * ICON_SIZE_FROM / sourceThumbnailHeight;
+                _widthFrom = sourceWidth * ICON_SIZE_FROM / sourceHeight;
                 rectAimFrom.Width = _widthFrom;
                 rectAimFrom.Height = _heightFrom;
 

@@ -349,8 +349,7 @@ namespace FantasiaPhone
                 var img = new Image();
                 img.IsHitTestVisible = false;
                 img.RenderTransformOrigin = _zeroPointFive;
-                var trans = new CompositeTransform();
-                img.RenderTransform = trans;
+                img.RenderTransform = new CompositeTransform();
                 canvas.Children.Add(img);
                 _imagePanels.Add(canvas);
                 panelChildren.Add(canvas);
@@ -936,8 +935,8 @@ namespace FantasiaPhone
             // are 0.648 and 0.667, so the scale is 0.648 and the frame shows about 467 pixels
             // wide.
             double computedWidth = _frameViewport.Width, computedHeight = _frameViewport.Height;
-            double widthIfFilled = computedHeight / info.Height, heightIfFilled = computedWidth / info.Width;
-            var scale = Math.Min(widthIfFilled, heightIfFilled);
+            double scaleToHeight = computedHeight / info.Height, scaleToWidth = computedWidth / info.Width;
+            var scale = Math.Min(scaleToHeight, scaleToWidth);
 
             double frameWidthOnScreen = info.Width * scale;
             double frameHeightOnScreen = info.Height * scale;
@@ -963,9 +962,9 @@ namespace FantasiaPhone
             _controller.FrameYOrigin = 94;
             if (info.Frame != null)
             {
-                var trans = info.Frame.GetControl();
-                trans.Width = info.Width;
-                trans.Height = info.Height;
+                var control = info.Frame.GetControl();
+                control.Width = info.Width;
+                control.Height = info.Height;
                 info.Frame.SetDisplayTransform(scale, _frameXOrigin, _frameYOrigin);
             }
             SetImagePanels(info, _frameTransform);
@@ -1247,13 +1246,13 @@ namespace FantasiaPhone
 
             // Undo the on-screen frame transform so the render comes out at the frame's native
             // pixel size. If the display scale is 0.5, the render is scaled by 2.
-            var inverseTransform = 1 / _frameTransform.ScaleX;
+            var inverseScale = 1 / _frameTransform.ScaleX;
             var transform = new CompositeTransform
             {
-                ScaleX = inverseTransform,
-                ScaleY = inverseTransform,
-                TranslateX = -_frameTransform.TranslateX * inverseTransform,
-                TranslateY = -(_frameTransform.TranslateY + 94) * inverseTransform
+                ScaleX = inverseScale,
+                ScaleY = inverseScale,
+                TranslateX = -_frameTransform.TranslateX * inverseScale,
+                TranslateY = -(_frameTransform.TranslateY + 94) * inverseScale
             };
 
             // The whole LayoutRoot is rendered. SetView(Edit) is called first so the command bar

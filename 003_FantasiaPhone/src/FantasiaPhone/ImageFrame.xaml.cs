@@ -352,8 +352,8 @@ namespace FantasiaPhone
             float imageWidth = _currentImage.Width;
             float imageHeight = _currentImage.Height;
 
-            _scale = (float)FrameWidth / imageWidth;
-            float zoomB = (float)FrameHeight / imageHeight;
+            _scale = FrameWidth / imageWidth;
+            float zoomB = FrameHeight / imageHeight;
 
             // Use larger scale
             if (_scale < zoomB)
@@ -369,8 +369,8 @@ namespace FantasiaPhone
 
             // Centres the image. A negative offset means the image is larger than the frame on
             // that axis.
-            _translationX = ((float)FrameWidth - imageWidth * _scale) * 0.5f;
-            _translationY = ((float)FrameHeight - imageHeight * _scale) * 0.5f;
+            _translationX = (FrameWidth - imageWidth * _scale) * 0.5f;
+            _translationY = (FrameHeight - imageHeight * _scale) * 0.5f;
 
             // snap to 0 if within limits
             if (_translationX > -TRANSLATE_SNAP && _translationX < TRANSLATE_SNAP)
@@ -451,8 +451,8 @@ namespace FantasiaPhone
             float imageWidth = _currentImage.Width;
             float imageHeight = _currentImage.Height;
 
-            _scale = (float)FrameWidth / imageWidth;
-            float zoomB = (float)FrameHeight / imageHeight;
+            _scale = FrameWidth / imageWidth;
+            float zoomB = FrameHeight / imageHeight;
 
             // get smaller scale
             if (_scale > zoomB)
@@ -471,8 +471,8 @@ namespace FantasiaPhone
             _scaleActualSnap = _scale * SCALE_SNAP_TOLERANCE;
             _bestFitScale = _scale;
 
-            _translationX = ((float)FrameWidth - imageWidth * _scale) * 0.5f;
-            _translationY = ((float)FrameHeight - imageHeight * _scale) * 0.5f;
+            _translationX = (FrameWidth - imageWidth * _scale) * 0.5f;
+            _translationY = (FrameHeight - imageHeight * _scale) * 0.5f;
 
             // snap to 0 if within limits
             if (_translationX > -TRANSLATE_SNAP && _translationX < TRANSLATE_SNAP)
@@ -508,7 +508,7 @@ namespace FantasiaPhone
             _targetsLoc[targetLocIndex] = xNorm;
             _targetsLoc[targetLocIndex + 1] = yNorm;
 
-            UIElement imgTarget = ((Panel)panelTargetPickRoot).Children[targetIndex];
+            UIElement imgTarget = panelTargetPickRoot.Children[targetIndex];
 
             // On-screen markers move only in the Active and Inactive modes. In other modes only
             // the stored location changes.
@@ -538,8 +538,8 @@ namespace FantasiaPhone
             yFrame -= _translationY;
             xFrame *= _cursor.OneOverZoom;
             yFrame *= _cursor.OneOverZoom;
-            _targetsLoc[index] = xFrame / (double)(_currentImage.Width);
-            _targetsLoc[index + 1] = yFrame / (double)(_currentImage.Height);
+            _targetsLoc[index] = xFrame / _currentImage.Width;
+            _targetsLoc[index + 1] = yFrame / _currentImage.Height;
 
             if (TargetsSelected != null)
                 TargetsSelected(false, _currentTargetCount, targetIndex, _targetsLoc);
@@ -565,8 +565,8 @@ namespace FantasiaPhone
             yFrame -= _translationY;
             xFrame *= _cursor.OneOverZoom;
             yFrame *= _cursor.OneOverZoom;
-            _targetsLoc[index] = xFrame / (double)(_currentImage.Width);
-            _targetsLoc[index + 1] = yFrame / (double)(_currentImage.Height);
+            _targetsLoc[index] = xFrame / _currentImage.Width;
+            _targetsLoc[index + 1] = yFrame / _currentImage.Height;
 
             if (TargetsSelected != null)
                 TargetsSelected(true, _currentTargetCount, targetIndex, _targetsLoc);
@@ -697,7 +697,7 @@ namespace FantasiaPhone
                     // Show first target
                     _currentTargetCount = 1;
                     _currentTargetIndex = 0;
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _downPos.X);
                     ImageFrame.SetTop(tarImg, _downPos.Y);
 
@@ -717,7 +717,7 @@ namespace FantasiaPhone
                 SetPickerMode(PickerMode.TargetActive);
 
                 // Show first target
-                UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                 ImageFrame.SetLeft(tarImg, _downPos.X);
                 ImageFrame.SetTop(tarImg, _downPos.Y);
 
@@ -1081,7 +1081,7 @@ namespace FantasiaPhone
                     if (_pickerMode == PickerMode.TargetInactive)
                         SetPickerMode(PickerMode.TargetActive);
 
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _tempPoint1.X);
                     ImageFrame.SetTop(tarImg, _tempPoint1.Y);
 
@@ -1201,7 +1201,7 @@ namespace FantasiaPhone
                     // uses _currentTargetIndex.
                     SetPickerMode(PickerMode.TargetInactive);
 
-                    UIElement tarImg = ((Panel)panelTargetPickRoot).Children[_currentTargetIndex];
+                    UIElement tarImg = panelTargetPickRoot.Children[_currentTargetIndex];
                     ImageFrame.SetLeft(tarImg, _tempPoint1.X);
                     ImageFrame.SetTop(tarImg, _tempPoint1.Y);
 
@@ -1403,7 +1403,7 @@ namespace FantasiaPhone
 
                     if (_currentTargetIndex >= 0)
                     {
-                        TargetPick tp = ((Panel)panelTargetPickRoot).
+                        TargetPick tp = panelTargetPickRoot.
                             Children[_currentTargetIndex] as TargetPick;
                         tp.IsActive = true;
                     }
@@ -1414,7 +1414,7 @@ namespace FantasiaPhone
 
                     if (_currentTargetIndex >= 0)
                     {
-                        TargetPick tp = ((Panel)panelTargetPickRoot).
+                        TargetPick tp = panelTargetPickRoot.
                             Children[_currentTargetIndex] as TargetPick;
                         tp.IsActive = false;
                     }
@@ -1459,7 +1459,7 @@ namespace FantasiaPhone
             Array.Copy(locationsNorm, _targetsLoc, _currentTargetCount * 2);
 
             // Show only the targets in use
-            UIElementCollection targets = ((Panel)panelTargetPickRoot).Children;
+            UIElementCollection targets = panelTargetPickRoot.Children;
             for (int i = 0; i < _currentTargetCount; i++)
                 targets[i].Visibility = Visibility.Visible;
 
@@ -1483,7 +1483,7 @@ namespace FantasiaPhone
         {
             for (int i = 0; i < _currentTargetCount; i++)
             {
-                TargetPick tp = (TargetPick)((Panel)panelTargetPickRoot).Children[i];
+                TargetPick tp = (TargetPick)panelTargetPickRoot.Children[i];
                 tp.IsSimple = !doShow;
             }
         }
@@ -1497,7 +1497,7 @@ namespace FantasiaPhone
             if (_currentImage == null)
                 return;
 
-            UIElementCollection targets = ((Panel)panelTargetPickRoot).Children;
+            UIElementCollection targets = panelTargetPickRoot.Children;
             for (int i = 0; i < _currentTargetCount; i++)
             {
                 double left = _targetsLoc[i << 1] * _currentImage.Width;

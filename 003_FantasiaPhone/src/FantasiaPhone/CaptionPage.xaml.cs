@@ -436,7 +436,7 @@ namespace FantasiaPhone
                                 filename = Guid.NewGuid().ToString("N") + ".jpg";
                             }
                             
-                            Facebook.Api.QueueFileUploadAmazonS3(Facebook.Api.AmazonS3BucketUri, "image/jpeg", stream.ToArray(), string.Format("{0}/{1}", Facebook.Api.AmazonS3BucketUri.OriginalString, filename),
+                            Facebook.Api.QueueFileUploadAmazonS3(Facebook.Api.AmazonS3BucketUri, Facebook.Constants.Mime.Jpeg, stream.ToArray(), string.Format("{0}/{1}", Facebook.Api.AmazonS3BucketUri.OriginalString, filename),
                                 new WebWorkItem.CompletedHandler(FileUpload_Completed),
                                  new string[] { "acl", "public-read", "success_action_status", "201", "key", filename });
 
@@ -451,7 +451,7 @@ namespace FantasiaPhone
                         progressBar.IsLoading = true;
                         btnOK.Visibility = Visibility.Collapsed;
                         panelSaved.Visibility = Visibility.Visible;
-                        Facebook.Api.QueueFileUpload(Facebook.Api.PostPhotoUri, Globals.AccessToken, "image/jpeg", stream.ToArray(), new WebWorkItem.CompletedHandler(FileUpload_Completed),
+                        Facebook.Api.QueueFileUpload(Facebook.Api.PostPhotoUri, Globals.AccessToken, Facebook.Constants.Mime.Jpeg, stream.ToArray(), new WebWorkItem.CompletedHandler(FileUpload_Completed),
                             new string[] { "message", caption });
                         break;
                     case Globals.SaveLocation.Phone:

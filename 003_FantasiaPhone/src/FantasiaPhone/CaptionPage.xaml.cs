@@ -359,7 +359,7 @@ namespace FantasiaPhone
                 pic = new WriteableBitmap(w, frameBitmap.PixelHeight);
                 // Converts on-screen frame coordinates into frame-bitmap pixels. For example, a
                 // 960-pixel frame shown 480 wide gives a ratio of 2.
-                double zoomRatio = (double)frameBitmap.PixelWidth / _frameScreenWidth; //this is a ratio for zoom between the bitmap (full frame native dimensions) and the frame layout (viewport) dimensions
+                double zoomRatio = frameBitmap.PixelWidth / _frameScreenWidth; //this is a ratio for zoom between the bitmap (full frame native dimensions) and the frame layout (viewport) dimensions
                 
                 //image transform calculation
                 img.Width = imagePainting.Width * zoomRatio;

@@ -384,7 +384,7 @@ namespace FantasiaPhone
 			// faces: a value of 0x2003 with the Bitmap bit set maps to 0x2003 - 0x2000 + 10 = 13.
 			// Plain faces use their enum value as the index.
 			if( (ft & BrushFaceType.Bitmap) == BrushFaceType.Bitmap )
-				faceTypeIndex = faceTypeIndex - 0x2000 + 10;
+				faceTypeIndex = faceTypeIndex - (int)BrushFaceType.Bitmap + 10;
 			BrushFaceSettings[] set = faceTypeBrush.Settings.FaceSettings;
 			// A stored size of zero means this face has no saved settings yet, so the sliders keep
 			// their current values, and these are stored for it.

@@ -40,7 +40,7 @@ namespace FantasiaPhone
             var storyboard = new Storyboard();
             var animation = new DoubleAnimation
             {
-                From = 480,
+                From = Globals.SCREEN_WIDTH,
                 To = 0,
                 Duration = TimeSpan.FromSeconds(0.4),
                 EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut },

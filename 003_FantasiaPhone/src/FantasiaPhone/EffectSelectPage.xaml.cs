@@ -105,9 +105,9 @@ namespace FantasiaPhone
                 Globals.ReleaseImages();
             }
 
-            foreach (UIElement effet in panel1.Children)
+            foreach (UIElement child in panel1.Children)
             {
-                var but = effet as Button;
+                var but = child as Button;
                 if (but != null)
                 {
                     var image = (Image)((Panel)but.Content).Children[0];
@@ -167,9 +167,9 @@ namespace FantasiaPhone
         /// </summary>
         void LoadTopImages()
         {
-            foreach (UIElement effet in panel1.Children)
+            foreach (UIElement child in panel1.Children)
             {
-                var but = effet as Button;
+                var but = child as Button;
                 if (but != null)
                 {
                     var image = (Image)((Panel)but.Content).Children[0];
@@ -243,9 +243,9 @@ namespace FantasiaPhone
         void CompositionTarget_Rendering(object sender, EventArgs e)
         {
             int count = 0;
-            foreach (UIElement effet in panel1.Children)
+            foreach (UIElement child in panel1.Children)
             {
-                var but = effet as Button;
+                var but = child as Button;
                 if (but != null)
                 {
                     var image = (Image)((Panel)but.Content).Children[0];
@@ -644,9 +644,9 @@ namespace FantasiaPhone
                     break;
             }
 
-            foreach (UIElement effet in panel.Children)
+            foreach (UIElement child in panel.Children)
             {
-                var but = effet as Button;
+                var but = child as Button;
                 if (but != null)
                 {
                     var tag = but.Tag as string;
@@ -672,9 +672,9 @@ namespace FantasiaPhone
                 }
             }
 
-            foreach (UIElement effet in panel1.Children)
+            foreach (UIElement child in panel1.Children)
             {
-                var but = effet as Button;
+                var but = child as Button;
                 if (but != null)
                 {
                     var tag = but.Tag as string;

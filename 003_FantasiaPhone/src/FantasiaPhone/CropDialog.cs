@@ -398,14 +398,14 @@ namespace FantasiaPhone
             // Swaps the frame's width and height around its centre. A 300x200 frame at (10,20)
             // gives offset 50 and becomes 200x300 at (60,-30); the centre stays at (160,120).
             double offset = (_adorner.Width - _adorner.Height) * 0.5;
-            double bucketHeight = _adorner.Height;
-            double bucketWidth = _adorner.Width;
+            double oldHeight = _adorner.Height;
+            double oldWidth = _adorner.Width;
 
             _adorner.X += offset;
             _adorner.Y -= offset;
 
-            _adorner.Width = bucketHeight;
-            _adorner.Height = bucketWidth;
+            _adorner.Width = oldHeight;
+            _adorner.Height = oldWidth;
 
             _adorner_Updated();
         }

@@ -462,7 +462,7 @@ namespace FantasiaPhone
             }
 
             // Check to see if Wallpaper or Facebook is selected
-            bool DOES_SAMPLE = true;
+            bool doesSample = true;
             if (_ctlCropMustInit != null)
             {
                 // Wallpaper and Facebook get a fixed output width, which may enlarge the crop; the
@@ -470,17 +470,17 @@ namespace FantasiaPhone
                 if (_ctlCropMustInit.CropRegion == CropRegion.Phone)
                 {
                     scale = Globals.SCREEN_PHYSICAL_WIDTH / targetImageWidth;
-                    DOES_SAMPLE = false;
+                    doesSample = false;
                 }
                 else if (_ctlCropMustInit.CropRegion == CropRegion.FacebookCover851x315)
                 {
                     scale = 851.0 / targetImageWidth;
-                    DOES_SAMPLE = false;
+                    doesSample = false;
                 }
             }
 
             // Just use the regular image if the crop box is smaller than target sampling size
-            if (scale > 1 && DOES_SAMPLE == true)
+            if (scale > 1 && doesSample == true)
             {
                 scale = 1;
 

@@ -728,8 +728,8 @@ namespace FantasiaPhone
             // 196.8).
             useScaleX *= scaleMod;
 
-            w *= (double)useScaleX;
-            h *= (double)useScaleX;
+            w *= useScaleX;
+            h *= useScaleX;
 
             double x = _viewport.X + (_viewport.Width / 2.0 - w / 2.0);
             double y = _viewport.Y + (_viewport.Height / 2.0 - h / 2.0);

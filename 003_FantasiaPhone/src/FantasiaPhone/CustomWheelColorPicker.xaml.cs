@@ -132,18 +132,18 @@ namespace FantasiaPhone
                     _color = WheelColor;
 
                     float finePercentage = _colorFineY / (float)FINE_HEIGHT;
-                    _color.R = (byte)(((float)byte.MaxValue) * finePercentage + _color.R * (1f - finePercentage));
-                    _color.G = (byte)(((float)byte.MaxValue) * finePercentage + _color.G * (1f - finePercentage));
-                    _color.B = (byte)(((float)byte.MaxValue) * finePercentage + _color.B * (1f - finePercentage));
+                    _color.R = (byte)(byte.MaxValue * finePercentage + _color.R * (1f - finePercentage));
+                    _color.G = (byte)(byte.MaxValue * finePercentage + _color.G * (1f - finePercentage));
+                    _color.B = (byte)(byte.MaxValue * finePercentage + _color.B * (1f - finePercentage));
 
                     // Add black, depending on the X pos of the color fine picker mark.
                     finePercentage = _colorFineX / (float)(WHEEL_AND_FINE_WIDTH);
                     // X in the range 0 to 290 never reaches a factor of 0, so pure black cannot be
                     // picked.
                     finePercentage = 1f - finePercentage;
-                    _color.R = (byte)(((float)_color.R) * finePercentage);
-                    _color.G = (byte)(((float)_color.G) * finePercentage);
-                    _color.B = (byte)(((float)_color.B) * finePercentage);
+                    _color.R = (byte)(_color.R * finePercentage);
+                    _color.G = (byte)(_color.G * finePercentage);
+                    _color.B = (byte)(_color.B * finePercentage);
 
                     _colorInvalid = false;
                 }

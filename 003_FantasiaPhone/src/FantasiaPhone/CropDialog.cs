@@ -398,14 +398,14 @@ namespace FantasiaPhone
             // Swaps the frame's width and height around its centre. A 300x200 frame at (10,20)
             // gives offset 50 and becomes 200x300 at (60,-30); the centre stays at (160,120).
             double offset = (_adorner.Width - _adorner.Height) * 0.5;
-            double bucketHeight = _adorner.Height;
-            double bucketWidth = _adorner.Width;
+            double oldHeight = _adorner.Height;
+            double oldWidth = _adorner.Width;
 
             _adorner.X += offset;
             _adorner.Y -= offset;
 
-            _adorner.Width = bucketHeight;
-            _adorner.Height = bucketWidth;
+            _adorner.Width = oldHeight;
+            _adorner.Height = oldWidth;
 
             _adorner_Updated();
         }
@@ -462,7 +462,7 @@ namespace FantasiaPhone
             }
 
             // Check to see if Wallpaper or Facebook is selected
-            bool DOES_SAMPLE = true;
+            bool doesSample = true;
             if (_ctlCropMustInit != null)
             {
                 // Wallpaper and Facebook get a fixed output width, which may enlarge the crop; the
@@ -470,17 +470,17 @@ namespace FantasiaPhone
                 if (_ctlCropMustInit.CropRegion == CropRegion.Phone)
                 {
                     scale = Globals.SCREEN_PHYSICAL_WIDTH / targetImageWidth;
-                    DOES_SAMPLE = false;
+                    doesSample = false;
                 }
                 else if (_ctlCropMustInit.CropRegion == CropRegion.FacebookCover851x315)
                 {
                     scale = 851.0 / targetImageWidth;
-                    DOES_SAMPLE = false;
+                    doesSample = false;
                 }
             }
 
             // Just use the regular image if the crop box is smaller than target sampling size
-            if (scale > 1 && DOES_SAMPLE == true)
+            if (scale > 1 && doesSample == true)
             {
                 scale = 1;
 
@@ -728,8 +728,8 @@ namespace FantasiaPhone
             // 196.8).
             useScaleX *= scaleMod;
 
-            w *= (double)useScaleX;
-            h *= (double)useScaleX;
+            w *= useScaleX;
+            h *= useScaleX;
 
             double x = _viewport.X + (_viewport.Width / 2.0 - w / 2.0);
             double y = _viewport.Y + (_viewport.Height / 2.0 - h / 2.0);

@@ -38,7 +38,7 @@ namespace FantasiaPhone
         /// Cleared on touch down and set by any scroll change, so a press that turns into a scroll
         /// does not report a symbol.
         /// </summary>
-        private bool _scolledWhileMouseDown;
+        private bool _scrolledWhileMouseDown;
 
         public SymbolMap()
 		{
@@ -100,7 +100,7 @@ namespace FantasiaPhone
         {
             // Set before the null check so any scroll during a press cancels the pending symbol,
             // even before items are set.
-            _scolledWhileMouseDown = true;
+            _scrolledWhileMouseDown = true;
             if (_virtualItems == null)
                 return;
 
@@ -147,7 +147,7 @@ namespace FantasiaPhone
 
         private void totalRect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            _scolledWhileMouseDown = false;
+            _scrolledWhileMouseDown = false;
 
             // Position is measured on the shown part of the strip, so the scroll offset is added
             // before dividing by the cell width.
@@ -168,7 +168,7 @@ namespace FantasiaPhone
 
             //if popup text was selected and user has not scrolled the symbol map while popup has been
             //showed we claim the popup text as selected string
-            if (!_scolledWhileMouseDown)
+            if (!_scrolledWhileMouseDown)
                 if (SymbolPressed != null)
                     SymbolPressed(popupText.Text);
         }

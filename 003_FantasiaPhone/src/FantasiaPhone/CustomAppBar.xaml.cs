@@ -58,12 +58,12 @@ namespace FantasiaPhone
         public void SetItems(List<AppBarItem> items)
         {
             _items = items;
-            UIElementCollection childs = panelChildren.Children;
-            childs.Clear();
+            UIElementCollection children = panelChildren.Children;
+            children.Clear();
             foreach (AppBarItem item in items)
             {
                 item.SetParentControl(this);
-                childs.Add(item);
+                children.Add(item);
             }
         }
 

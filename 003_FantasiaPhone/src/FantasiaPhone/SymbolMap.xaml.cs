@@ -117,12 +117,12 @@ namespace FantasiaPhone
             if (_virtualItems == null)
                 return;
 
-            int newOffset = (int)_offset / ItemWidth;
+            int newFirstItemIndex = (int)_offset / ItemWidth;
             // Texts are reassigned only when the first visible index changes; in between,
             // scrolling just shifts the panel.
-            if ((newOffset != _firstItemIndex) || (forceDataUpdate))
+            if ((newFirstItemIndex != _firstItemIndex) || (forceDataUpdate))
             {
-                _firstItemIndex = newOffset;
+                _firstItemIndex = newFirstItemIndex;
 
                 for (int i = 0; i < _itemsPerPage; i++)
                 {

@@ -211,7 +211,7 @@ namespace FantasiaPhone
             }
 
             // Create the tile and pin it to Start
-            Microsoft.Phone.Shell.StandardTileData f = new Microsoft.Phone.Shell.StandardTileData
+            Microsoft.Phone.Shell.StandardTileData tileData = new Microsoft.Phone.Shell.StandardTileData
             {
                 Title = "Fantasia Painter",
                 BackgroundImage = new Uri("ApplicationIconAbstract.png", UriKind.Relative),
@@ -223,7 +223,7 @@ namespace FantasiaPhone
 
             // Creating the tile leaves the app to show it on Start; the query string lets MainPage
             // tell this tile apart from the main tile.
-            Microsoft.Phone.Shell.ShellTile.Create(new Uri("/MainPage.xaml?FanIconId=Abstract", UriKind.Relative), f);
+            Microsoft.Phone.Shell.ShellTile.Create(new Uri("/MainPage.xaml?FanIconId=Abstract", UriKind.Relative), tileData);
         }
     }
 }

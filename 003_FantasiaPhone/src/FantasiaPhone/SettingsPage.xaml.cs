@@ -46,10 +46,10 @@ namespace FantasiaPhone
             // Only these four values check a radio button; any other stored value leaves all four
             // unchecked. Initialization has finished, so checking one here runs its handler and
             // writes the same value back.
-            radioNormalFidelity.IsChecked = Globals.SamplingQuality == 1024;
+            radioNormalFidelity.IsChecked = Globals.SamplingQuality == NORMAL;
             radioMediumFidelity.IsChecked = Globals.SamplingQuality == 1366;
-            radioHighFidelity.IsChecked = Globals.SamplingQuality == 1920;
-            radioMaxFidelity.IsChecked = Globals.SamplingQuality == 4096;
+            radioHighFidelity.IsChecked = Globals.SamplingQuality == HIGH;
+            radioMaxFidelity.IsChecked = Globals.SamplingQuality == MAX;
 
             // The handlers are attached before IsChecked is set so that a stored auto mode
             // disables the fidelity buttons right away.

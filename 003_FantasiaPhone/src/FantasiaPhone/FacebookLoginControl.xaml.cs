@@ -50,19 +50,19 @@ namespace FantasiaPhone
 			{
 				// The added 1 skips the '=' after the key; for "#access_token=ab%2Bc&x=1" the
 				// value runs from index 14 to the '&' and decodes to "ab+c".
-				int expBeg = tokenIndex + "access_token".Length + 1;
-				int expEnd = fragment.IndexOf('&', expBeg);
-				string enc;
-				if (expEnd < 0) 
+				int valueStart = tokenIndex + "access_token".Length + 1;
+				int valueEnd = fragment.IndexOf('&', valueStart);
+				string encodedToken;
+				if (valueEnd < 0) 
 				{
-					enc = fragment.Substring(expBeg);
+					encodedToken = fragment.Substring(valueStart);
 				}
 				else 
 				{
-					enc = fragment.Substring(expBeg, expEnd - expBeg);
+					encodedToken = fragment.Substring(valueStart, valueEnd - valueStart);
 				}
 				// The token is URL-decoded before being stored, so callers get the raw value.
-				Globals.AccessToken = System.Net.HttpUtility.UrlDecode(enc);
+				Globals.AccessToken = System.Net.HttpUtility.UrlDecode(encodedToken);
 				
 				if (Login != null)
 				{

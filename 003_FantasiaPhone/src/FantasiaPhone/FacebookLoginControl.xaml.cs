@@ -16,7 +16,7 @@ namespace FantasiaPhone
 		{
 			InitializeComponent();
 			
-			this.Loaded += FacebookLoginPage_Loaded;
+			this.Loaded += FacebookLoginControl_Loaded;
 		}
 		
 		public void ReleaseResources()
@@ -26,7 +26,7 @@ namespace FantasiaPhone
 		}
 
 		///////////////////////////////////////////////////////////////////////
-		private void FacebookLoginPage_Loaded(object sender, RoutedEventArgs e)
+		private void FacebookLoginControl_Loaded(object sender, RoutedEventArgs e)
 		{
 			ApplicationTitle.Text = "Connecting to Facebook";
 			panelTitle.Visibility = Visibility.Visible;			

@@ -72,12 +72,12 @@ namespace FantasiaPhone
 			var geoms = new Geometry[2];
 			// Each clip is inset from its slot by a quarter of the line thickness, and along the
 			// diagonal also by half its stroke, so selection stays inside the drawn lines.
-			double Z = LINE_THICKNESS / 4;
-			double top = BORDER_SIZE + Z;
-			double bottom = height - BORDER_SIZE - Z;
-			double left1 = BORDER_SIZE + Z;
-			double right1 = BORDER_SIZE + PERCENT_OFFSET * width - Z - LINE_THICKNESS_2;
-			double left2 = width - BORDER_SIZE - PERCENT_OFFSET * width - Z - LINE_THICKNESS_2;
+			double inset = LINE_THICKNESS / 4;
+			double top = BORDER_SIZE + inset;
+			double bottom = height - BORDER_SIZE - inset;
+			double left1 = BORDER_SIZE + inset;
+			double right1 = BORDER_SIZE + PERCENT_OFFSET * width - inset - LINE_THICKNESS_2;
+			double left2 = width - BORDER_SIZE - PERCENT_OFFSET * width - inset - LINE_THICKNESS_2;
 			double right2 = left1;
 
 			PathGeometry pg = new PathGeometry();
@@ -94,9 +94,9 @@ namespace FantasiaPhone
 			// The second clip's top-left starts twice LINE_THICKNESS_2 right of the first clip's
 			// top-right, leaving the gap for the dividing line.
 			left1 = right1 +2* LINE_THICKNESS_2;
-			right1 = width - BORDER_SIZE- Z;
+			right1 = width - BORDER_SIZE- inset;
 			left2 = right1;
-			right2 = width - BORDER_SIZE - PERCENT_OFFSET * width + Z + LINE_THICKNESS_2;
+			right2 = width - BORDER_SIZE - PERCENT_OFFSET * width + inset + LINE_THICKNESS_2;
 			pg = new PathGeometry();
 			pf = new PathFigure {StartPoint = new Point(left1, top)};
 			pls = new PolyLineSegment();

@@ -11,7 +11,7 @@ namespace FantasiaPhone
 		/// </summary>
 		private const int BORDER_SIZE = 20;
 		private const double LINE_THICKNESS = 8;
-		private const double LINE_THICKNESS_2 = 4;
+		private const double HALF_LINE_THICKNESS = 4;
 		
 		/// <summary>
 		/// Fraction of the full width where the dividing line meets the top edge; the bottom point
@@ -76,8 +76,8 @@ namespace FantasiaPhone
 			double top = BORDER_SIZE + inset;
 			double bottom = height - BORDER_SIZE - inset;
 			double left1 = BORDER_SIZE + inset;
-			double right1 = BORDER_SIZE + PERCENT_OFFSET * width - inset - LINE_THICKNESS_2;
-			double left2 = width - BORDER_SIZE - PERCENT_OFFSET * width - inset - LINE_THICKNESS_2;
+			double right1 = BORDER_SIZE + PERCENT_OFFSET * width - inset - HALF_LINE_THICKNESS;
+			double left2 = width - BORDER_SIZE - PERCENT_OFFSET * width - inset - HALF_LINE_THICKNESS;
 			double right2 = left1;
 
 			PathGeometry pg = new PathGeometry();
@@ -91,12 +91,12 @@ namespace FantasiaPhone
 			pg.Figures.Add(pf);
 			geoms[0] = pg;
 			
-			// The second clip's top-left starts twice LINE_THICKNESS_2 right of the first clip's
+			// The second clip's top-left starts twice HALF_LINE_THICKNESS right of the first clip's
 			// top-right, leaving the gap for the dividing line.
-			left1 = right1 +2* LINE_THICKNESS_2;
+			left1 = right1 +2* HALF_LINE_THICKNESS;
 			right1 = width - BORDER_SIZE- inset;
 			left2 = right1;
-			right2 = width - BORDER_SIZE - PERCENT_OFFSET * width + inset + LINE_THICKNESS_2;
+			right2 = width - BORDER_SIZE - PERCENT_OFFSET * width + inset + HALF_LINE_THICKNESS;
 			pg = new PathGeometry();
 			pf = new PathFigure {StartPoint = new Point(left1, top)};
 			pls = new PolyLineSegment();

@@ -182,10 +182,10 @@ namespace FantasiaPhone
             if (x >= 364) x = 363;
             if (y >= 60) y = 59;
 
-            int color = _linePickerPixels[y * 364 + x];
+            int pixel = _linePickerPixels[y * 364 + x];
             // Alpha is forced to 255; the red, green and blue bytes come from bits 16, 8 and 0 of
             // the packed pixel.
-            Color selectedColor = Color.FromArgb(255, (byte)(color >> 16), (byte)(color >> 8), (byte)color);
+            Color selectedColor = Color.FromArgb(255, (byte)(pixel >> 16), (byte)(pixel >> 8), (byte)pixel);
 
             _color = selectedColor;
             _rectColorFill.Color = _color;

@@ -95,13 +95,13 @@ namespace FantasiaPhone
 
             // Columns of 364 run from the right edge: x=0, y=0 gives 21476, and x=59, y=363 gives
             // 363.
-            int idx = _linePickerPixels[(60 - x-1) * 364 + y];
+            int pixel = _linePickerPixels[(60 - x-1) * 364 + y];
 
             // The low 24 bits give red, green and blue, and alpha is always 255.
             Color color = Color.FromArgb(255,
-                                            (byte)(idx >> 16),
-                                            (byte)(idx >> 8),
-                                            (byte)idx
+                                            (byte)(pixel >> 16),
+                                            (byte)(pixel >> 8),
+                                            (byte)pixel
                                             );
              
             _color = color;

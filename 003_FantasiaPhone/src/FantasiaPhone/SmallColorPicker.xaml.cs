@@ -185,9 +185,7 @@ namespace FantasiaPhone
             int pixel = _linePickerPixels[y * 364 + x];
             // Alpha is forced to 255; the red, green and blue bytes come from bits 16, 8 and 0 of
             // the packed pixel.
-            Color selectedColor = Color.FromArgb(255, (byte)(pixel >> 16), (byte)(pixel >> 8), (byte)pixel);
-
-            _color = selectedColor;
+            _color = Color.FromArgb(255, (byte)(pixel >> 16), (byte)(pixel >> 8), (byte)pixel);
             _rectColorFill.Color = _color;
             _brushPicker.Color = _color;
 

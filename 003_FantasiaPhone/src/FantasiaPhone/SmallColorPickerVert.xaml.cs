@@ -98,13 +98,11 @@ namespace FantasiaPhone
             int pixel = _linePickerPixels[(60 - x-1) * 364 + y];
 
             // The low 24 bits give red, green and blue, and alpha is always 255.
-            Color color = Color.FromArgb(255,
+            _color = Color.FromArgb(255,
                                             (byte)(pixel >> 16),
                                             (byte)(pixel >> 8),
                                             (byte)pixel
                                             );
-             
-            _color = color;
 
             _brushPicker.Color = _color;
             // The ellipse's top-left corner, not its center, is placed at the touch point.

@@ -9,7 +9,6 @@ namespace FantasiaPhone {
   public class VertWrapPanel : Panel {
     protected override Size MeasureOverride(Size constraint) {
       UIElementCollection children = base.Children;
-      int count = children.Count;
 
       
       double width = constraint.Width;
@@ -56,7 +55,6 @@ namespace FantasiaPhone {
 
     protected override Size ArrangeOverride(Size arrangeSize) {
       UIElementCollection children = base.Children;
-      int count = children.Count;
 
       Rect finalPos = new Rect(0, 0, arrangeSize.Width, arrangeSize.Height);
       double width = arrangeSize.Width;

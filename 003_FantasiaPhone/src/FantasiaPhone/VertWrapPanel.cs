@@ -12,7 +12,7 @@ namespace FantasiaPhone {
 
       
       double width = constraint.Width;
-      double childWidth = 0;
+      double currentWidth = 0;
       double totalWidth = 0;
       double totalHeight = 0;
       double maxHeight = 0;
@@ -27,25 +27,25 @@ namespace FantasiaPhone {
         // The elemCount check lets a child wider than the panel sit alone on its own row instead
         // of wrapping into an empty one. For example, with width 100 and widths 60 and 50, the
         // rows are 60 and 50, and totalWidth is 60.
-        if (childWidth + elemWidth > width && elemCount > 0) {
+        if (currentWidth + elemWidth > width && elemCount > 0) {
           totalHeight += maxHeight;
           maxHeight = elemHeight;
-          if (childWidth > totalWidth) {
-            totalWidth = childWidth;
+          if (currentWidth > totalWidth) {
+            totalWidth = currentWidth;
           }
-          childWidth = elemWidth;
+          currentWidth = elemWidth;
           elemCount = 1;
         } else {
           if (maxHeight < elemHeight) {
             maxHeight = elemHeight;
           }
-          childWidth += elemWidth;
+          currentWidth += elemWidth;
           ++elemCount;
         }
       }
 
-      if (childWidth > totalWidth) {
-        totalWidth = childWidth;
+      if (currentWidth > totalWidth) {
+        totalWidth = currentWidth;
       }
 
       // The loop only adds a row's height on a wrap, so the last row is added here. With no

@@ -114,7 +114,7 @@ namespace FantasiaPhone
             // With an extension of 10 the ellipse top and line end move to 74.
             Canvas.SetTop(ellipse, DEFAULT_ROPE_LENGTH + extension);
             line.Y2 = DEFAULT_ROPE_LENGTH + extension;
-            line.Height = DEFAULT_ROPE_LENGTH + extension; ;
+            line.Height = DEFAULT_ROPE_LENGTH + extension;
         }
 
         private void animDelete_Completed(object sender, EventArgs e)

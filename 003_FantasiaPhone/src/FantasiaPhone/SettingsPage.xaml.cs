@@ -46,10 +46,10 @@ namespace FantasiaPhone
             // Only these four values check a radio button; any other stored value leaves all four
             // unchecked. Initialization has finished, so checking one here runs its handler and
             // writes the same value back.
-            radioNormalFidelity.IsChecked = Globals.SamplingQuality == 1024;
+            radioNormalFidelity.IsChecked = Globals.SamplingQuality == NORMAL;
             radioMediumFidelity.IsChecked = Globals.SamplingQuality == 1366;
-            radioHighFidelity.IsChecked = Globals.SamplingQuality == 1920;
-            radioMaxFidelity.IsChecked = Globals.SamplingQuality == 4096;
+            radioHighFidelity.IsChecked = Globals.SamplingQuality == HIGH;
+            radioMaxFidelity.IsChecked = Globals.SamplingQuality == MAX;
 
             // The handlers are attached before IsChecked is set so that a stored auto mode
             // disables the fidelity buttons right away.
@@ -211,7 +211,7 @@ namespace FantasiaPhone
             }
 
             // Create the tile and pin it to Start
-            Microsoft.Phone.Shell.StandardTileData f = new Microsoft.Phone.Shell.StandardTileData
+            Microsoft.Phone.Shell.StandardTileData tileData = new Microsoft.Phone.Shell.StandardTileData
             {
                 Title = "Fantasia Painter",
                 BackgroundImage = new Uri("ApplicationIconAbstract.png", UriKind.Relative),
@@ -223,7 +223,7 @@ namespace FantasiaPhone
 
             // Creating the tile leaves the app to show it on Start; the query string lets MainPage
             // tell this tile apart from the main tile.
-            Microsoft.Phone.Shell.ShellTile.Create(new Uri("/MainPage.xaml?FanIconId=Abstract", UriKind.Relative), f);
+            Microsoft.Phone.Shell.ShellTile.Create(new Uri("/MainPage.xaml?FanIconId=Abstract", UriKind.Relative), tileData);
         }
     }
 }

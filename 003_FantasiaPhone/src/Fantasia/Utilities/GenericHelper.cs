@@ -16,8 +16,7 @@ namespace Fantasia.Utilities
     public static class GenericHelper
     {
         /// <summary>
-        /// Brush lookup tables are sampled four times per pixel of distance from the centre. The
-        /// window code below indexes readings with % 4, which assumes this value.
+        /// Brush lookup tables are sampled four times per pixel of distance from the centre.
         /// </summary>
         private const int SamplesPerPixelForNewBrushes = 4;
 
@@ -143,21 +142,21 @@ namespace Fantasia.Utilities
             {
                 // This is a rolling box filter: the oldest of the four readings is removed before
                 // the new one is added.
-                simpleAverage -= readings[j % 4];
+                simpleAverage -= readings[j % SamplesPerPixelForNewBrushes];
                 if (currentDistance > radius)
                 {
-                    readings[j % 4] = 0;
+                    readings[j % SamplesPerPixelForNewBrushes] = 0;
                 }
                 else
                 {
-                    readings[j % 4] = BrushHalo(Math.Pow(currentDistance / radius, power));
+                    readings[j % SamplesPerPixelForNewBrushes] = BrushHalo(Math.Pow(currentDistance / radius, power));
                 }
-                simpleAverage += readings[j % 4];
+                simpleAverage += readings[j % SamplesPerPixelForNewBrushes];
 
                 double brushValue;
                 // The sum of four readings divided by 4 is the average, in 0..1, which is scaled
                 // by alpha and 255.
-                brushValue = (alpha * simpleAverage * 255 / 4);
+                brushValue = (alpha * simpleAverage * 255 / SamplesPerPixelForNewBrushes);
 
                 brushValue = (brushValue * colorRatio) + minValue;
                 lookupTable[j] = (byte)brushValue;

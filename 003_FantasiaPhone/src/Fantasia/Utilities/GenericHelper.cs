@@ -832,8 +832,8 @@ namespace Fantasia.Utilities
                 if ((opacity & DIRTY_BIT) != 0)
                 {
                     opacity &= NOT_DIRTY_BIT;
-                    int alpha = updatedBitmap[currentPixel];
-                    int nonTransparency = (alpha >> 24) & 0xff;
+                    int pen = updatedBitmap[currentPixel];
+                    int nonTransparency = (pen >> 24) & 0xff;
                     // Accumulated opacity is clamped to 255 here, and the clamped value is written
                     // back without the dirty bit, so the pixel stays clean until it is stamped
                     // again.
@@ -844,7 +844,7 @@ namespace Fantasia.Utilities
                         // transparent pen falls through to the blend with opacity 255.
                         if (nonTransparency == 255)
                         {
-                            destPixels[currentPixel] = alpha;
+                            destPixels[currentPixel] = pen;
                             continue;
                         }
                     }
@@ -853,9 +853,9 @@ namespace Fantasia.Utilities
 
                     int origPixel = origBitmap[currentPixel];
 
-                    int r = (alpha >> 16) & 0xff;
-                    int g = (alpha >> 8) & 0xff;
-                    int b = (alpha) & 0xff;
+                    int r = (pen >> 16) & 0xff;
+                    int g = (pen >> 8) & 0xff;
+                    int b = (pen) & 0xff;
 
                     int a = (origPixel >> 24) & 0xff;
                     int or = (origPixel >> 16) & 0xff;
@@ -891,11 +891,11 @@ namespace Fantasia.Utilities
                 if ((opacity & DIRTY_BIT) != 0)
                 {
                     opacity &= NOT_DIRTY_BIT;
-                    int alpha = updatedBitmap[currentPixel];
+                    int pen = updatedBitmap[currentPixel];
                     if (opacity >= 255)
                     {
                         opacityMask[currentPixel] = 255;
-                        destPixels[currentPixel] = alpha;
+                        destPixels[currentPixel] = pen;
                         continue;
                     }
 
@@ -903,9 +903,9 @@ namespace Fantasia.Utilities
 
                     int origPixel = origBitmap[currentPixel];
 
-                    int r = (alpha >> 16) & 0xff;
-                    int g = (alpha >> 8) & 0xff;
-                    int b = (alpha) & 0xff;
+                    int r = (pen >> 16) & 0xff;
+                    int g = (pen >> 8) & 0xff;
+                    int b = (pen) & 0xff;
 
                     int or = (origPixel >> 16) & 0xff;
                     int og = (origPixel >> 8) & 0xff;

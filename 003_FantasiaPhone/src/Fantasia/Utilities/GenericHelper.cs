@@ -2325,7 +2325,7 @@ namespace Fantasia.Utilities
 
             
             int alpha = 0;
-            int effAlpha = 0;
+            int destAlpha = 0;
             int current = 0;
             int effect = 0;
             int effectR, effectG, effectB;
@@ -2377,8 +2377,8 @@ namespace Fantasia.Utilities
                             }
                             //dest composite op
                             current = destPixels[destPixelIndex];
-                            effAlpha = (byte)(current >> 24);
-                            current = alpha + (effAlpha * (255 - alpha) * 32897 >> 23) << 24 |
+                            destAlpha = (byte)(current >> 24);
+                            current = alpha + (destAlpha * (255 - alpha) * 32897 >> 23) << 24 |
                                       effectR + (((current >> 16) & 0xff) * (255 - alpha) * 32897 >> 23) << 16 |
                                       effectG + (((current >> 8) & 0xff) * (255 - alpha) * 32897 >> 23) << 8 |
                                       effectB + ((current & 0xff) * (255 - alpha) * 32897 >> 23);
@@ -2482,7 +2482,7 @@ namespace Fantasia.Utilities
 
 
             int alpha = 0;
-            int effAlpha = 0;
+            int destAlpha = 0;
             int current = 0;
             int effect = 0;
             int effectR, effectG, effectB;
@@ -2532,8 +2532,8 @@ namespace Fantasia.Utilities
                             }
                             //dest composite op
                             current = destPixels[destPixelIndex];
-                            effAlpha = (byte)(current >> 24);
-                            current = alpha + (effAlpha * (255 - alpha) * 32897 >> 23) << 24 |
+                            destAlpha = (byte)(current >> 24);
+                            current = alpha + (destAlpha * (255 - alpha) * 32897 >> 23) << 24 |
                                       effectR + (((current >> 16) & 0xff) * (255 - alpha) * 32897 >> 23) << 16 |
                                       effectG + (((current >> 8) & 0xff) * (255 - alpha) * 32897 >> 23) << 8 |
                                       effectB + ((current & 0xff) * (255 - alpha) * 32897 >> 23);

@@ -2643,17 +2643,17 @@ namespace Fantasia.Utilities
                     uint Ad = destPixel >> 24;
                     // Red and blue are masked into separate 16-bit lanes so one multiply scales
                     // both. Each product fits its lane because 255*255 < 65536. Green is held in
-                    // destAlpha.
-                    uint destNotAlpha = destPixel & 0xff00ff;
-                    uint destAlpha = destPixel & 0xff00;
+                    // destGreen.
+                    uint destRedBlue = destPixel & 0xff00ff;
+                    uint destGreen = destPixel & 0xff00;
 
-                    destAlpha = ((destAlpha * Asrc)>> 8) & 0xff00;
-                    destNotAlpha = ((destNotAlpha * Asrc) >> 8) & 0xff00ff;
+                    destGreen = ((destGreen * Asrc)>> 8) & 0xff00;
+                    destRedBlue = ((destRedBlue * Asrc) >> 8) & 0xff00ff;
                     // At a brush alpha of 255, alpha shrinks slightly, for example 255 becomes
                     // 254.
                     Ad = (Ad * Asrc) >> 8;
 
-                    destPixel = Ad << 24 | destAlpha | destNotAlpha;
+                    destPixel = Ad << 24 | destGreen | destRedBlue;
 
                     paintFace[rowThroughPaintFace + xind] = (int)destPixel;
                     ++srcind;

@@ -555,9 +555,9 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
@@ -566,25 +566,25 @@ namespace Fantasia.Utilities
                 {
                     // Only the top byte of a brush pixel is used as the opacity. A pixel of 0
                     // means no coverage and is skipped.
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         // This adds the brush alpha with no clamp, so repeated stamps can push the
                         // stored opacity past 255. The ApplyOpacityPost* routines clamp it when
                         // they consume the dirty pixel. Then the dirty bit is set again.
                         destPixels[destPixelIndex] = (destPixels[destPixelIndex] & NOT_DIRTY_BIT) + alpha | DIRTY_BIT;
 
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }
@@ -661,30 +661,30 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
             {
                 for (int currentX = destBrushStartX; currentX < xend; ++currentX)
                 {
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         if (alpha == 255)
                         {
                             // Full brush alpha saturates the mask directly, skipping the
                             // arithmetic.
                             destPixels[destPixelIndex] = DIRTY_AND_MAX_OPACITY;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                         else
@@ -694,12 +694,12 @@ namespace Fantasia.Utilities
                             // and a = 128 give 128 + 128 - 64 = 192. The result never exceeds 255
                             // when both inputs are 255 or less.
                             destPixels[destPixelIndex] = alpha + oldColor - ((oldColor * alpha * 32897 >> 23)) | DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }
@@ -776,29 +776,29 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
             {
                 for (int currentX = destBrushStartX; currentX < xend; ++currentX)
                 {
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         if (alpha == 255)
                         {
                             // Full brush alpha clears the mask to 0 and marks it dirty.
                             destPixels[destPixelIndex] = DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                         else
@@ -806,12 +806,12 @@ namespace Fantasia.Utilities
                             // This scales the stored opacity by (256 - a)/256. For example, o =
                             // 200 and a = 128 give 100.
                             destPixels[destPixelIndex] = (((256 - alpha) * (destPixels[destPixelIndex] & NOT_DIRTY_BIT)) >> 8) | DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }

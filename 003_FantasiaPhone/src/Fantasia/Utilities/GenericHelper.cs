@@ -2808,7 +2808,7 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             // The longer axis drives the loop. Each step moves one unit along that axis, and the
@@ -2817,8 +2817,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2826,8 +2826,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -2846,8 +2846,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {
@@ -2890,15 +2890,15 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             if (dx > dy)
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2906,8 +2906,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -2931,8 +2931,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {
@@ -2980,15 +2980,15 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             if (dx > dy)
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2996,8 +2996,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -3019,8 +3019,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {

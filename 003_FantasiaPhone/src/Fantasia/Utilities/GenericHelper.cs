@@ -257,8 +257,8 @@ namespace Fantasia.Utilities
                     int low_left_alpha = data[uindex * width + left];
                     int low_right_alpha = data[uindex * width + lindex];
 
-                    float top = (float)(up_left_alpha + (realLeft * (up_right_alpha - up_left_alpha)));
-                    float bottom = (float)(low_left_alpha + (realLeft * (low_right_alpha - low_left_alpha)));
+                    float top = up_left_alpha + (realLeft * (up_right_alpha - up_left_alpha));
+                    float bottom = low_left_alpha + (realLeft * (low_right_alpha - low_left_alpha));
 
                     byte color = (byte)(top + realUp * (bottom - top));
 
@@ -1378,7 +1378,7 @@ namespace Fantasia.Utilities
 
                 if (opacity == 0)
                 {
-                    origBitmap[currentPixel] = (int)0;
+                    origBitmap[currentPixel] = 0;
                 }
                 else if (opacity != 255)
                 {                    
@@ -2028,7 +2028,7 @@ namespace Fantasia.Utilities
                         ++sourceLoop;
                         continue;
                     }
-                    AlphaSource = (uint)(temp >> 24);
+                    AlphaSource = temp >> 24;
 
                     temp = (uint)paintFace[yind * xd + xind];
                     Ad = temp >> 24;
@@ -2189,7 +2189,7 @@ namespace Fantasia.Utilities
                     // and paints nothing there on this stamp.
                     if (temp == 0)
                     {
-                        smudgeFace[destind * xs + srcind] = (int)paintFace[yind * xd + xind];
+                        smudgeFace[destind * xs + srcind] = paintFace[yind * xd + xind];
                         ++srcind;
                         continue;
                     }

@@ -869,10 +869,10 @@ namespace Fantasia.Utilities
 
                     // Every channel is lerped as orig + (new - orig)*opacity/255. For alpha, the
                     // target is 255, so coverage only ever grows toward opaque.
-                    destPixels[currentPixel] = unchecked((int)((int)(a + (((255 - a) * opacity * 32897 >> 23)))    << 24) | 
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
-                                                               (int)(og  + (((g - og) * opacity * 32897 >> 23)))     << 8  |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((a + (((255 - a) * opacity * 32897 >> 23)))    << 24 | 
+                                                               (or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
+                                                               (og  + (((g - og) * opacity * 32897 >> 23)))     << 8  |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -912,9 +912,9 @@ namespace Fantasia.Utilities
                     int ob = (origPixel) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 | 
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23)))     << 8  |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23)))     << 8  |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -950,9 +950,9 @@ namespace Fantasia.Utilities
                             int og = (origPixel >> 8) & 0xff;
                             int ob = (origPixel) & 0xff;
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((ub - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((ub - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -1011,9 +1011,9 @@ namespace Fantasia.Utilities
                             int ob = (origPixel) & 0xff;
 
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((b - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -1064,10 +1064,10 @@ namespace Fantasia.Utilities
                     if (ua != 255)
                         opacity = (opacity * ua * 32897 >> 23);
 
-                    destPixels[currentPixel] = unchecked((int)((int)(oa + (((255 - oa) * opacity * 32897 >> 23))) << 24) |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((oa + (((255 - oa) * opacity * 32897 >> 23))) << 24 |
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1102,9 +1102,9 @@ namespace Fantasia.Utilities
                             int og = (origPixel >> 8) & 0xff;
                             int ob = (origPixel) & 0xff;
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((ub - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((ub - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -1182,9 +1182,9 @@ namespace Fantasia.Utilities
 
                 // The output alpha is always forced to 255; only RGB is blended.
                 destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                           (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                           (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                           (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                           (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                           (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                           (ob + (((b - ob) * opacity * 32897 >> 23))));
             }
         }
 
@@ -1223,9 +1223,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1263,9 +1263,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1309,10 +1309,10 @@ namespace Fantasia.Utilities
                     if (nonTransparency != 255)
                         opacity = (opacity * nonTransparency * 32897 >> 23);
 
-                    destPixels[currentPixel] = unchecked((int)((int)(a + (((255 - a) * opacity * 32897 >> 23))) << 24) |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((a + (((255 - a) * opacity * 32897 >> 23))) << 24 |
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1354,9 +1354,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }

@@ -412,7 +412,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
             int temp = 0;
 
             int Asrc = 0, As = 0;
@@ -426,7 +426,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxs; xind < xend; ++xind)
                 {
-                    int src = brushFace[destind * xs + srcind];
+                    int src = brushFace[srcRow * xs + srcind];
 
                     // A zero source pixel is fully transparent and leaves the destination
                     // unchanged.
@@ -469,7 +469,7 @@ namespace Fantasia.Utilities
                         }
                     }
                 }
-                destind++;
+                srcRow++;
             }
 
             // The whole inverse bitmap is refreshed, not only the stamped rectangle, so it always
@@ -1476,7 +1476,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
             UInt32 temp = 0;
             UInt32 tempWork = 0;
             UInt32 Rsrc = 0;
@@ -1494,7 +1494,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxs; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1529,7 +1529,7 @@ namespace Fantasia.Utilities
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -1613,7 +1613,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 Rsrc = 0;
             UInt32 Gsrc = 0;
             UInt32 Bsrc = 0;
@@ -1628,7 +1628,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1660,7 +1660,7 @@ namespace Fantasia.Utilities
 
                     ++srcind;
                 }
-                destind++;
+                srcRow++;
             }
         }
         
@@ -1739,7 +1739,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 temp = 0;
             UInt32 Rsrc = 0;
             UInt32 Gsrc = 0;
@@ -1754,7 +1754,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1790,7 +1790,7 @@ namespace Fantasia.Utilities
 
                     ++srcind;
                 }
-                ++destind;
+                ++srcRow;
             }
         }
 
@@ -1869,7 +1869,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 temp = 0;
             UInt32 tempWork = 0;
             UInt32 Rsrc = 0;
@@ -1887,7 +1887,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1922,7 +1922,7 @@ namespace Fantasia.Utilities
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -2004,7 +2004,7 @@ namespace Fantasia.Utilities
             }
 
             int sourceLoop = startxs;
-            int targetLoop = startys;
+            int sourceRow = startys;
 
             #endregion            
 
@@ -2021,7 +2021,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = unchecked((uint)(brushFace[targetLoop * xs + sourceLoop]));
+                    temp = unchecked((uint)(brushFace[sourceRow * xs + sourceLoop]));
 
                     if (temp == 0)
                     {
@@ -2082,7 +2082,7 @@ namespace Fantasia.Utilities
                         ++sourceLoop;
                     }
                 }
-                ++targetLoop;
+                ++sourceRow;
             }
         }
 
@@ -2162,7 +2162,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
 
             uint temp = 0;
 
@@ -2176,9 +2176,9 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = unchecked((uint)smudgeFace[destind * xs + srcind]);
+                    temp = unchecked((uint)smudgeFace[srcRow * xs + srcind]);
 
-                    As = unchecked((uint)(brushFace[destind * xs + srcind]));
+                    As = unchecked((uint)(brushFace[srcRow * xs + srcind]));
 
                     if (As == 0)
                     {
@@ -2189,7 +2189,7 @@ namespace Fantasia.Utilities
                     // and paints nothing there on this stamp.
                     if (temp == 0)
                     {
-                        smudgeFace[destind * xs + srcind] = paintFace[yind * xd + xind];
+                        smudgeFace[srcRow * xs + srcind] = paintFace[yind * xd + xind];
                         ++srcind;
                         continue;
                     }
@@ -2229,11 +2229,11 @@ namespace Fantasia.Utilities
                     paintFace[yind * xd + xind] = (int)temp;
                     // The blended result is fed back into the buffer, so colour drags along with
                     // the brush.
-                    smudgeFace[destind * xs + srcind] = (int)temp;
+                    smudgeFace[srcRow * xs + srcind] = (int)temp;
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -2624,9 +2624,9 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
 
-            int currentRow = destind * xs;
+            int currentRow = srcRow * xs;
             int rowThroughPaintFace = startyd * xd;
             
             for (int yind = startyd; yind < yend; ++yind)
@@ -2739,21 +2739,21 @@ namespace Fantasia.Utilities
                 return;
             }
 
-            int rowIndex = startxsour;
-            int destInd = startysour;
+            int srcind = startxsour;
+            int srcRow = startysour;
             UInt32 srcPix;
             UInt32 destPix;
             UInt32 destAlpha;
 
             for (int currentHeightDestInd = startyd; currentHeightDestInd < yend; ++currentHeightDestInd)
             {
-                rowIndex = startxsour;
+                srcind = startxsour;
 
                 for (int currentWidthDestInd = startxs; currentWidthDestInd < xend; ++currentWidthDestInd)
                 {
-                    int paintFaceHeight = destInd * xs;
+                    int paintFaceHeight = srcRow * xs;
 
-                    srcPix = (uint)brushFace[paintFaceHeight + rowIndex];
+                    srcPix = (uint)brushFace[paintFaceHeight + srcind];
                     UInt32 Asrc = srcPix >> 24 & 0xff;
 
                     paintFaceHeight = currentHeightDestInd * xd;
@@ -2767,9 +2767,9 @@ namespace Fantasia.Utilities
                     destPix = destPix & 0x00ffffff | Ars;
                     paintFace[paintFaceHeight + currentWidthDestInd] = (int)destPix;
 
-                    ++rowIndex;
+                    ++srcind;
                 }
-                ++destInd;
+                ++srcRow;
             }
         }
         

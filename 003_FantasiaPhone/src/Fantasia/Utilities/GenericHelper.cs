@@ -226,19 +226,19 @@ namespace Fantasia.Utilities
             float heightRatio = (float)height / destHeight;
 
             //variables for bilinear stuff
-            float realWidth;
-            float realHeight = 0.0f;
+            float sourceX;
+            float sourceY = 0.0f;
             destInd = 0;
             for (int row = 0; row < destHeight; ++row)
             {
-                realWidth = 0.0f;
+                sourceX = 0.0f;
                 for (int col = 0; col < destWidth; ++col)
                 {
 
-                    int left = (int)realWidth;
-                    int up = (int)realHeight;
-                    float realLeft = realWidth - left;
-                    float realUp = realHeight - up;
+                    int left = (int)sourceX;
+                    int up = (int)sourceY;
+                    float realLeft = sourceX - left;
+                    float realUp = sourceY - up;
                     int lindex = left + 1;
                     int uindex = up + 1;
 
@@ -266,9 +266,9 @@ namespace Fantasia.Utilities
                     // alpha 128 give 100.
                     map[destInd] = (byte)((color * alpha * 32897 >> 23));
                     ++destInd;
-                    realWidth += widthRatio;
+                    sourceX += widthRatio;
                 }
-                realHeight += heightRatio;
+                sourceY += heightRatio;
             }
 
             return (map);

@@ -41,19 +41,19 @@ namespace Fantasia.Imaging.Silverlight.Filters.Effects.Phone
 
                     // Clip toward grey at the same luminance.
                     int l = Luminance(r, g, b);
-                    int n = r < g ? (r < b ? r : b) : (g < b ? g : b);
-                    int x = r > g ? (r > b ? r : b) : (g > b ? g : b);
-                    if (n < 0 && l != n)
+                    int min = r < g ? (r < b ? r : b) : (g < b ? g : b);
+                    int max = r > g ? (r > b ? r : b) : (g > b ? g : b);
+                    if (min < 0 && l != min)
                     {
-                        r = l + (r - l) * l / (l - n);
-                        g = l + (g - l) * l / (l - n);
-                        b = l + (b - l) * l / (l - n);
+                        r = l + (r - l) * l / (l - min);
+                        g = l + (g - l) * l / (l - min);
+                        b = l + (b - l) * l / (l - min);
                     }
-                    if (x > 255 && x != l)
+                    if (max > 255 && max != l)
                     {
-                        r = l + (r - l) * (255 - l) / (x - l);
-                        g = l + (g - l) * (255 - l) / (x - l);
-                        b = l + (b - l) * (255 - l) / (x - l);
+                        r = l + (r - l) * (255 - l) / (max - l);
+                        g = l + (g - l) * (255 - l) / (max - l);
+                        b = l + (b - l) * (255 - l) / (max - l);
                     }
 
                     _colorByLuminance[lum] = Clamp(r) << 16 | Clamp(g) << 8 | Clamp(b);

@@ -971,7 +971,7 @@ namespace Fantasia.Utilities
 
             int maxVal = updatedColorMap.Length - 1;
 
-            int currentColorMap;
+            int mapColor;
             int r, g, b;
             for (int currentPixel = from; currentPixel < to; ++currentPixel)
             {
@@ -989,12 +989,12 @@ namespace Fantasia.Utilities
                     }
                     else
                     {
-                        currentColorMap = updatedColorMap[opacity];
+                        mapColor = updatedColorMap[opacity];
                         // From index 255 up to maxVal, the map colour is written as-is. The stored
                         // mask value keeps its dirty bit here.
                         if (opacity >= 255)
                         {
-                            destPixels[currentPixel] = currentColorMap;
+                            destPixels[currentPixel] = mapColor;
                         }
                         else
                         {
@@ -1002,9 +1002,9 @@ namespace Fantasia.Utilities
 
                             origPixel = origBitmap[currentPixel];
 
-                            r = (byte)(currentColorMap >> 16);
-                            g = (byte)(currentColorMap >> 8);
-                            b = (byte)(currentColorMap);
+                            r = (byte)(mapColor >> 16);
+                            g = (byte)(mapColor >> 8);
+                            b = (byte)(mapColor);
 
                             int or = (origPixel >> 16) & 0xff;
                             int og = (origPixel >> 8) & 0xff;

@@ -16,8 +16,7 @@ namespace Fantasia.Utilities
     public static class GenericHelper
     {
         /// <summary>
-        /// Brush lookup tables are sampled four times per pixel of distance from the centre. The
-        /// window code below indexes readings with % 4, which assumes this value.
+        /// Brush lookup tables are sampled four times per pixel of distance from the centre.
         /// </summary>
         private const int SamplesPerPixelForNewBrushes = 4;
 
@@ -143,21 +142,21 @@ namespace Fantasia.Utilities
             {
                 // This is a rolling box filter: the oldest of the four readings is removed before
                 // the new one is added.
-                simpleAverage -= readings[j % 4];
+                simpleAverage -= readings[j % SamplesPerPixelForNewBrushes];
                 if (currentDistance > radius)
                 {
-                    readings[j % 4] = 0;
+                    readings[j % SamplesPerPixelForNewBrushes] = 0;
                 }
                 else
                 {
-                    readings[j % 4] = BrushHalo(Math.Pow(currentDistance / radius, power));
+                    readings[j % SamplesPerPixelForNewBrushes] = BrushHalo(Math.Pow(currentDistance / radius, power));
                 }
-                simpleAverage += readings[j % 4];
+                simpleAverage += readings[j % SamplesPerPixelForNewBrushes];
 
                 double brushValue;
                 // The sum of four readings divided by 4 is the average, in 0..1, which is scaled
                 // by alpha and 255.
-                brushValue = (alpha * simpleAverage * 255 / 4);
+                brushValue = (alpha * simpleAverage * 255 / SamplesPerPixelForNewBrushes);
 
                 brushValue = (brushValue * colorRatio) + minValue;
                 lookupTable[j] = (byte)brushValue;
@@ -227,19 +226,19 @@ namespace Fantasia.Utilities
             float heightRatio = (float)height / destHeight;
 
             //variables for bilinear stuff
-            float realWidth;
-            float realHeight = 0.0f;
+            float sourceX;
+            float sourceY = 0.0f;
             destInd = 0;
             for (int row = 0; row < destHeight; ++row)
             {
-                realWidth = 0.0f;
+                sourceX = 0.0f;
                 for (int col = 0; col < destWidth; ++col)
                 {
 
-                    int left = (int)realWidth;
-                    int up = (int)realHeight;
-                    float realLeft = realWidth - left;
-                    float realUp = realHeight - up;
+                    int left = (int)sourceX;
+                    int up = (int)sourceY;
+                    float realLeft = sourceX - left;
+                    float realUp = sourceY - up;
                     int lindex = left + 1;
                     int uindex = up + 1;
 
@@ -258,8 +257,8 @@ namespace Fantasia.Utilities
                     int low_left_alpha = data[uindex * width + left];
                     int low_right_alpha = data[uindex * width + lindex];
 
-                    float top = (float)(up_left_alpha + (realLeft * (up_right_alpha - up_left_alpha)));
-                    float bottom = (float)(low_left_alpha + (realLeft * (low_right_alpha - low_left_alpha)));
+                    float top = up_left_alpha + (realLeft * (up_right_alpha - up_left_alpha));
+                    float bottom = low_left_alpha + (realLeft * (low_right_alpha - low_left_alpha));
 
                     byte color = (byte)(top + realUp * (bottom - top));
 
@@ -267,9 +266,9 @@ namespace Fantasia.Utilities
                     // alpha 128 give 100.
                     map[destInd] = (byte)((color * alpha * 32897 >> 23));
                     ++destInd;
-                    realWidth += widthRatio;
+                    sourceX += widthRatio;
                 }
-                realHeight += heightRatio;
+                sourceY += heightRatio;
             }
 
             return (map);
@@ -413,7 +412,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
             int temp = 0;
 
             int Asrc = 0, As = 0;
@@ -427,7 +426,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxs; xind < xend; ++xind)
                 {
-                    int src = brushFace[destind * xs + srcind];
+                    int src = brushFace[srcRow * xs + srcind];
 
                     // A zero source pixel is fully transparent and leaves the destination
                     // unchanged.
@@ -470,7 +469,7 @@ namespace Fantasia.Utilities
                         }
                     }
                 }
-                destind++;
+                srcRow++;
             }
 
             // The whole inverse bitmap is refreshed, not only the stamped rectangle, so it always
@@ -556,9 +555,9 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
@@ -567,25 +566,25 @@ namespace Fantasia.Utilities
                 {
                     // Only the top byte of a brush pixel is used as the opacity. A pixel of 0
                     // means no coverage and is skipped.
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         // This adds the brush alpha with no clamp, so repeated stamps can push the
                         // stored opacity past 255. The ApplyOpacityPost* routines clamp it when
                         // they consume the dirty pixel. Then the dirty bit is set again.
                         destPixels[destPixelIndex] = (destPixels[destPixelIndex] & NOT_DIRTY_BIT) + alpha | DIRTY_BIT;
 
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }
@@ -662,30 +661,30 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
             {
                 for (int currentX = destBrushStartX; currentX < xend; ++currentX)
                 {
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         if (alpha == 255)
                         {
                             // Full brush alpha saturates the mask directly, skipping the
                             // arithmetic.
                             destPixels[destPixelIndex] = DIRTY_AND_MAX_OPACITY;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                         else
@@ -695,12 +694,12 @@ namespace Fantasia.Utilities
                             // and a = 128 give 128 + 128 - 64 = 192. The result never exceeds 255
                             // when both inputs are 255 or less.
                             destPixels[destPixelIndex] = alpha + oldColor - ((oldColor * alpha * 32897 >> 23)) | DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }
@@ -777,29 +776,29 @@ namespace Fantasia.Utilities
             if (testY < 0)
                 return;
 
-            int brushSourceIndex = 0;
+            int brushPixel = 0;
             int alpha = 0;
-            int brushDestIndex = brushStartX + brushStartY * brushWidth;
+            int brushSourceIndex = brushStartX + brushStartY * brushWidth;
             int destPixelIndex = destBrushStartX + destBrushStartY * destWidth;
 
             for (int currentY = destBrushStartY; currentY < yend; ++currentY)
             {
                 for (int currentX = destBrushStartX; currentX < xend; ++currentX)
                 {
-                    brushSourceIndex = brushPixels[brushDestIndex];
-                    if (brushSourceIndex == 0)
+                    brushPixel = brushPixels[brushSourceIndex];
+                    if (brushPixel == 0)
                     {
-                        ++brushDestIndex;
+                        ++brushSourceIndex;
                         ++destPixelIndex;
                     }
                     else
                     {
-                        alpha = (byte)(brushSourceIndex >> 24);
+                        alpha = (byte)(brushPixel >> 24);
                         if (alpha == 255)
                         {
                             // Full brush alpha clears the mask to 0 and marks it dirty.
                             destPixels[destPixelIndex] = DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                         else
@@ -807,12 +806,12 @@ namespace Fantasia.Utilities
                             // This scales the stored opacity by (256 - a)/256. For example, o =
                             // 200 and a = 128 give 100.
                             destPixels[destPixelIndex] = (((256 - alpha) * (destPixels[destPixelIndex] & NOT_DIRTY_BIT)) >> 8) | DIRTY_BIT;
-                            ++brushDestIndex;
+                            ++brushSourceIndex;
                             ++destPixelIndex;
                         }
                     }
                 }
-                brushDestIndex += leftOverBrushX;
+                brushSourceIndex += leftOverBrushX;
                 destPixelIndex += leftOverDestX;
             }
         }
@@ -833,8 +832,8 @@ namespace Fantasia.Utilities
                 if ((opacity & DIRTY_BIT) != 0)
                 {
                     opacity &= NOT_DIRTY_BIT;
-                    int alpha = updatedBitmap[currentPixel];
-                    int nonTransparency = (alpha >> 24) & 0xff;
+                    int pen = updatedBitmap[currentPixel];
+                    int nonTransparency = (pen >> 24) & 0xff;
                     // Accumulated opacity is clamped to 255 here, and the clamped value is written
                     // back without the dirty bit, so the pixel stays clean until it is stamped
                     // again.
@@ -845,7 +844,7 @@ namespace Fantasia.Utilities
                         // transparent pen falls through to the blend with opacity 255.
                         if (nonTransparency == 255)
                         {
-                            destPixels[currentPixel] = alpha;
+                            destPixels[currentPixel] = pen;
                             continue;
                         }
                     }
@@ -854,9 +853,9 @@ namespace Fantasia.Utilities
 
                     int origPixel = origBitmap[currentPixel];
 
-                    int r = (alpha >> 16) & 0xff;
-                    int g = (alpha >> 8) & 0xff;
-                    int b = (alpha) & 0xff;
+                    int r = (pen >> 16) & 0xff;
+                    int g = (pen >> 8) & 0xff;
+                    int b = (pen) & 0xff;
 
                     int a = (origPixel >> 24) & 0xff;
                     int or = (origPixel >> 16) & 0xff;
@@ -870,10 +869,10 @@ namespace Fantasia.Utilities
 
                     // Every channel is lerped as orig + (new - orig)*opacity/255. For alpha, the
                     // target is 255, so coverage only ever grows toward opaque.
-                    destPixels[currentPixel] = unchecked((int)((int)(a + (((255 - a) * opacity * 32897 >> 23)))    << 24) | 
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
-                                                               (int)(og  + (((g - og) * opacity * 32897 >> 23)))     << 8  |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((a + (((255 - a) * opacity * 32897 >> 23)))    << 24 | 
+                                                               (or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
+                                                               (og  + (((g - og) * opacity * 32897 >> 23)))     << 8  |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -892,11 +891,11 @@ namespace Fantasia.Utilities
                 if ((opacity & DIRTY_BIT) != 0)
                 {
                     opacity &= NOT_DIRTY_BIT;
-                    int alpha = updatedBitmap[currentPixel];
+                    int pen = updatedBitmap[currentPixel];
                     if (opacity >= 255)
                     {
                         opacityMask[currentPixel] = 255;
-                        destPixels[currentPixel] = alpha;
+                        destPixels[currentPixel] = pen;
                         continue;
                     }
 
@@ -904,18 +903,18 @@ namespace Fantasia.Utilities
 
                     int origPixel = origBitmap[currentPixel];
 
-                    int r = (alpha >> 16) & 0xff;
-                    int g = (alpha >> 8) & 0xff;
-                    int b = (alpha) & 0xff;
+                    int r = (pen >> 16) & 0xff;
+                    int g = (pen >> 8) & 0xff;
+                    int b = (pen) & 0xff;
 
                     int or = (origPixel >> 16) & 0xff;
                     int og = (origPixel >> 8) & 0xff;
                     int ob = (origPixel) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 | 
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23)))     << 8  |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23)))     << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23)))     << 8  |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -951,9 +950,9 @@ namespace Fantasia.Utilities
                             int og = (origPixel >> 8) & 0xff;
                             int ob = (origPixel) & 0xff;
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((ub - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((ub - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -972,7 +971,7 @@ namespace Fantasia.Utilities
 
             int maxVal = updatedColorMap.Length - 1;
 
-            int currentColorMap;
+            int mapColor;
             int r, g, b;
             for (int currentPixel = from; currentPixel < to; ++currentPixel)
             {
@@ -990,12 +989,12 @@ namespace Fantasia.Utilities
                     }
                     else
                     {
-                        currentColorMap = updatedColorMap[opacity];
+                        mapColor = updatedColorMap[opacity];
                         // From index 255 up to maxVal, the map colour is written as-is. The stored
                         // mask value keeps its dirty bit here.
                         if (opacity >= 255)
                         {
-                            destPixels[currentPixel] = currentColorMap;
+                            destPixels[currentPixel] = mapColor;
                         }
                         else
                         {
@@ -1003,18 +1002,18 @@ namespace Fantasia.Utilities
 
                             origPixel = origBitmap[currentPixel];
 
-                            r = (byte)(currentColorMap >> 16);
-                            g = (byte)(currentColorMap >> 8);
-                            b = (byte)(currentColorMap);
+                            r = (byte)(mapColor >> 16);
+                            g = (byte)(mapColor >> 8);
+                            b = (byte)(mapColor);
 
                             int or = (origPixel >> 16) & 0xff;
                             int og = (origPixel >> 8) & 0xff;
                             int ob = (origPixel) & 0xff;
 
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((b - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -1065,10 +1064,10 @@ namespace Fantasia.Utilities
                     if (ua != 255)
                         opacity = (opacity * ua * 32897 >> 23);
 
-                    destPixels[currentPixel] = unchecked((int)((int)(oa + (((255 - oa) * opacity * 32897 >> 23))) << 24) |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((oa + (((255 - oa) * opacity * 32897 >> 23))) << 24 |
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1103,9 +1102,9 @@ namespace Fantasia.Utilities
                             int og = (origPixel >> 8) & 0xff;
                             int ob = (origPixel) & 0xff;
                             destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                                       (int)(or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
-                                                                       (int)(og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
-                                                                       (int)(ob + (((ub - ob) * opacity * 32897 >> 23))));
+                                                                       (or + (((ur - or) * opacity * 32897 >> 23))) << 16 |
+                                                                       (og + (((ug - og) * opacity * 32897 >> 23))) << 8 |
+                                                                       (ob + (((ub - ob) * opacity * 32897 >> 23))));
                         }
                     }
                 }
@@ -1183,9 +1182,9 @@ namespace Fantasia.Utilities
 
                 // The output alpha is always forced to 255; only RGB is blended.
                 destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                           (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                           (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                           (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                           (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                           (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                           (ob + (((b - ob) * opacity * 32897 >> 23))));
             }
         }
 
@@ -1224,9 +1223,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1264,9 +1263,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1310,10 +1309,10 @@ namespace Fantasia.Utilities
                     if (nonTransparency != 255)
                         opacity = (opacity * nonTransparency * 32897 >> 23);
 
-                    destPixels[currentPixel] = unchecked((int)((int)(a + (((255 - a) * opacity * 32897 >> 23))) << 24) |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                    destPixels[currentPixel] = unchecked((a + (((255 - a) * opacity * 32897 >> 23))) << 24 |
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1355,9 +1354,9 @@ namespace Fantasia.Utilities
                     int ob = (originalColor) & 0xff;
 
                     destPixels[currentPixel] = unchecked((int)0xff000000 |
-                                                               (int)(or + (((r - or) * opacity * 32897 >> 23))) << 16 |
-                                                               (int)(og + (((g - og) * opacity * 32897 >> 23))) << 8 |
-                                                               (int)(ob + (((b - ob) * opacity * 32897 >> 23))));
+                                                               (or + (((r - or) * opacity * 32897 >> 23))) << 16 |
+                                                               (og + (((g - og) * opacity * 32897 >> 23))) << 8 |
+                                                               (ob + (((b - ob) * opacity * 32897 >> 23))));
                 }
             }
         }
@@ -1379,7 +1378,7 @@ namespace Fantasia.Utilities
 
                 if (opacity == 0)
                 {
-                    origBitmap[currentPixel] = (int)0;
+                    origBitmap[currentPixel] = 0;
                 }
                 else if (opacity != 255)
                 {                    
@@ -1477,7 +1476,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
             UInt32 temp = 0;
             UInt32 tempWork = 0;
             UInt32 Rsrc = 0;
@@ -1495,7 +1494,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxs; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1530,7 +1529,7 @@ namespace Fantasia.Utilities
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -1614,7 +1613,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 Rsrc = 0;
             UInt32 Gsrc = 0;
             UInt32 Bsrc = 0;
@@ -1629,7 +1628,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1661,7 +1660,7 @@ namespace Fantasia.Utilities
 
                     ++srcind;
                 }
-                destind++;
+                srcRow++;
             }
         }
         
@@ -1740,7 +1739,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 temp = 0;
             UInt32 Rsrc = 0;
             UInt32 Gsrc = 0;
@@ -1755,7 +1754,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1791,7 +1790,7 @@ namespace Fantasia.Utilities
 
                     ++srcind;
                 }
-                ++destind;
+                ++srcRow;
             }
         }
 
@@ -1870,7 +1869,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
             UInt32 temp = 0;
             UInt32 tempWork = 0;
             UInt32 Rsrc = 0;
@@ -1888,7 +1887,7 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = (UInt32)brushFace[destind * xs + srcind];
+                    temp = (UInt32)brushFace[srcRow * xs + srcind];
 
                     if (temp == 0)
                     {
@@ -1923,7 +1922,7 @@ namespace Fantasia.Utilities
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -2005,7 +2004,7 @@ namespace Fantasia.Utilities
             }
 
             int sourceLoop = startxs;
-            int targetLoop = startys;
+            int sourceRow = startys;
 
             #endregion            
 
@@ -2022,14 +2021,14 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = unchecked((uint)(brushFace[targetLoop * xs + sourceLoop]));
+                    temp = unchecked((uint)(brushFace[sourceRow * xs + sourceLoop]));
 
                     if (temp == 0)
                     {
                         ++sourceLoop;
                         continue;
                     }
-                    AlphaSource = (uint)(temp >> 24);
+                    AlphaSource = temp >> 24;
 
                     temp = (uint)paintFace[yind * xd + xind];
                     Ad = temp >> 24;
@@ -2083,7 +2082,7 @@ namespace Fantasia.Utilities
                         ++sourceLoop;
                     }
                 }
-                ++targetLoop;
+                ++sourceRow;
             }
         }
 
@@ -2163,7 +2162,7 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxs;
-            int destind = startys;
+            int srcRow = startys;
 
             uint temp = 0;
 
@@ -2177,9 +2176,9 @@ namespace Fantasia.Utilities
 
                 for (int xind = startxd; xind < xend; ++xind)
                 {
-                    temp = unchecked((uint)smudgeFace[destind * xs + srcind]);
+                    temp = unchecked((uint)smudgeFace[srcRow * xs + srcind]);
 
-                    As = unchecked((uint)(brushFace[destind * xs + srcind]));
+                    As = unchecked((uint)(brushFace[srcRow * xs + srcind]));
 
                     if (As == 0)
                     {
@@ -2190,7 +2189,7 @@ namespace Fantasia.Utilities
                     // and paints nothing there on this stamp.
                     if (temp == 0)
                     {
-                        smudgeFace[destind * xs + srcind] = (int)paintFace[yind * xd + xind];
+                        smudgeFace[srcRow * xs + srcind] = paintFace[yind * xd + xind];
                         ++srcind;
                         continue;
                     }
@@ -2230,11 +2229,11 @@ namespace Fantasia.Utilities
                     paintFace[yind * xd + xind] = (int)temp;
                     // The blended result is fed back into the buffer, so colour drags along with
                     // the brush.
-                    smudgeFace[destind * xs + srcind] = (int)temp;
+                    smudgeFace[srcRow * xs + srcind] = (int)temp;
                     ++srcind;
 
                 }
-                destind++;
+                srcRow++;
             }
         }
 
@@ -2326,7 +2325,7 @@ namespace Fantasia.Utilities
 
             
             int alpha = 0;
-            int effAlpha = 0;
+            int destAlpha = 0;
             int current = 0;
             int effect = 0;
             int effectR, effectG, effectB;
@@ -2378,8 +2377,8 @@ namespace Fantasia.Utilities
                             }
                             //dest composite op
                             current = destPixels[destPixelIndex];
-                            effAlpha = (byte)(current >> 24);
-                            current = alpha + (effAlpha * (255 - alpha) * 32897 >> 23) << 24 |
+                            destAlpha = (byte)(current >> 24);
+                            current = alpha + (destAlpha * (255 - alpha) * 32897 >> 23) << 24 |
                                       effectR + (((current >> 16) & 0xff) * (255 - alpha) * 32897 >> 23) << 16 |
                                       effectG + (((current >> 8) & 0xff) * (255 - alpha) * 32897 >> 23) << 8 |
                                       effectB + ((current & 0xff) * (255 - alpha) * 32897 >> 23);
@@ -2483,7 +2482,7 @@ namespace Fantasia.Utilities
 
 
             int alpha = 0;
-            int effAlpha = 0;
+            int destAlpha = 0;
             int current = 0;
             int effect = 0;
             int effectR, effectG, effectB;
@@ -2533,8 +2532,8 @@ namespace Fantasia.Utilities
                             }
                             //dest composite op
                             current = destPixels[destPixelIndex];
-                            effAlpha = (byte)(current >> 24);
-                            current = alpha + (effAlpha * (255 - alpha) * 32897 >> 23) << 24 |
+                            destAlpha = (byte)(current >> 24);
+                            current = alpha + (destAlpha * (255 - alpha) * 32897 >> 23) << 24 |
                                       effectR + (((current >> 16) & 0xff) * (255 - alpha) * 32897 >> 23) << 16 |
                                       effectG + (((current >> 8) & 0xff) * (255 - alpha) * 32897 >> 23) << 8 |
                                       effectB + ((current & 0xff) * (255 - alpha) * 32897 >> 23);
@@ -2625,9 +2624,9 @@ namespace Fantasia.Utilities
             }
 
             int srcind = startxsour;
-            int destind = startysour;
+            int srcRow = startysour;
 
-            int currentRow = destind * xs;
+            int currentRow = srcRow * xs;
             int rowThroughPaintFace = startyd * xd;
             
             for (int yind = startyd; yind < yend; ++yind)
@@ -2644,17 +2643,17 @@ namespace Fantasia.Utilities
                     uint Ad = destPixel >> 24;
                     // Red and blue are masked into separate 16-bit lanes so one multiply scales
                     // both. Each product fits its lane because 255*255 < 65536. Green is held in
-                    // destAlpha.
-                    uint destNotAlpha = destPixel & 0xff00ff;
-                    uint destAlpha = destPixel & 0xff00;
+                    // destGreen.
+                    uint destRedBlue = destPixel & 0xff00ff;
+                    uint destGreen = destPixel & 0xff00;
 
-                    destAlpha = ((destAlpha * Asrc)>> 8) & 0xff00;
-                    destNotAlpha = ((destNotAlpha * Asrc) >> 8) & 0xff00ff;
+                    destGreen = ((destGreen * Asrc)>> 8) & 0xff00;
+                    destRedBlue = ((destRedBlue * Asrc) >> 8) & 0xff00ff;
                     // At a brush alpha of 255, alpha shrinks slightly, for example 255 becomes
                     // 254.
                     Ad = (Ad * Asrc) >> 8;
 
-                    destPixel = Ad << 24 | destAlpha | destNotAlpha;
+                    destPixel = Ad << 24 | destGreen | destRedBlue;
 
                     paintFace[rowThroughPaintFace + xind] = (int)destPixel;
                     ++srcind;
@@ -2740,21 +2739,21 @@ namespace Fantasia.Utilities
                 return;
             }
 
-            int rowIndex = startxsour;
-            int destInd = startysour;
+            int srcind = startxsour;
+            int srcRow = startysour;
             UInt32 srcPix;
             UInt32 destPix;
             UInt32 destAlpha;
 
             for (int currentHeightDestInd = startyd; currentHeightDestInd < yend; ++currentHeightDestInd)
             {
-                rowIndex = startxsour;
+                srcind = startxsour;
 
                 for (int currentWidthDestInd = startxs; currentWidthDestInd < xend; ++currentWidthDestInd)
                 {
-                    int paintFaceHeight = destInd * xs;
+                    int paintFaceHeight = srcRow * xs;
 
-                    srcPix = (uint)brushFace[paintFaceHeight + rowIndex];
+                    srcPix = (uint)brushFace[paintFaceHeight + srcind];
                     UInt32 Asrc = srcPix >> 24 & 0xff;
 
                     paintFaceHeight = currentHeightDestInd * xd;
@@ -2768,9 +2767,9 @@ namespace Fantasia.Utilities
                     destPix = destPix & 0x00ffffff | Ars;
                     paintFace[paintFaceHeight + currentWidthDestInd] = (int)destPix;
 
-                    ++rowIndex;
+                    ++srcind;
                 }
-                ++destInd;
+                ++srcRow;
             }
         }
         
@@ -2809,7 +2808,7 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             // The longer axis drives the loop. Each step moves one unit along that axis, and the
@@ -2818,8 +2817,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2827,8 +2826,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -2847,8 +2846,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {
@@ -2891,15 +2890,15 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             if (dx > dy)
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2907,8 +2906,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -2932,8 +2931,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {
@@ -2981,15 +2980,15 @@ namespace Fantasia.Utilities
                 yDir = 1;
             }
 
-            int x_inc, y_inc, error_inc, error_dec;
+            int x_inc, y_inc, diag_x_inc, diag_y_inc;
             int cycle, distance;
 
             if (dx > dy)
             {
                 x_inc = xDir;
                 y_inc = 0;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dy;
                 cycle = dx;
             }
@@ -2997,8 +2996,8 @@ namespace Fantasia.Utilities
             {
                 x_inc = 0;
                 y_inc = yDir;
-                error_inc = xDir;
-                error_dec = yDir;
+                diag_x_inc = xDir;
+                diag_y_inc = yDir;
                 distance = dx;
                 cycle = dy;
             }
@@ -3020,8 +3019,8 @@ namespace Fantasia.Utilities
                 if (error < 0)
                 {
                     error += cycle;
-                    x += error_inc;
-                    y += error_dec;
+                    x += diag_x_inc;
+                    y += diag_y_inc;
                 }
                 else
                 {
